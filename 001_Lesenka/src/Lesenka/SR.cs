@@ -1,0 +1,91 @@
+using Lesenka.Bot;
+using Lesenka.Bot.Worker;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+
+namespace Lesenka
+{
+    public class SR
+    {
+        public static MyHub MyHUB;
+        public static void SendTelegram(string message)
+        {
+            Dbg _log = new Dbg(message);
+            try
+            {
+                SerializableDictionary<string, string> obj = new SerializableDictionary<string, string>();
+                obj.Add("CommandForServer", "SendTelegram");
+                obj.Add("TextTelegram", message);
+
+                MyHUB.RunToServer_HUB(obj);
+
+                Dbg.StatLog.Debug($@"SendTelegram
+{message}");
+            }
+            catch (Exception e)
+            {
+                _log.SendLogExept(e);
+            }
+        }
+        private static string Smex()
+        {
+            return char.ConvertFromUtf32(0x1F601);
+        }
+        private static string Em(int key)
+        {
+            return char.ConvertFromUtf32(key);
+        }
+        public static void SendJob(int keyWork, SettingWork setting, List<JobCalc> job, decimal profit)
+        {
+            
+            Dbg _log = new Dbg(job);
+            StringBuilder sb = new StringBuilder();
+            try
+            {
+                string em = Smex() + Smex() + Smex();
+                sb.AppendLine($"{em} {setting.Description} {em}");
+                sb.AppendLine($"Задействованы ордера {setting.SideNormal}");
+                List<JobCalc> lst = job.Where(t => t.Side == setting.SideNormal & t.Level >= 0 & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
+                foreach (var i in lst)
+                {
+                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                }
+
+                lst = job.Where(t => t.Side == setting.SideNormal & t.Level == -1 & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
+                if (lst.Count > 0)
+                {
+                    sb.AppendLine($"Задействованы ордера усреднения {setting.SideNormal}");
+                    foreach (var i in lst)
+                    {
+                        sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                    }
+                }
+
+                sb.AppendLine($"Откупные ордера {setting.SideOtkup}");
+                lst = job.Where(t => t.Side == setting.SideOtkup & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
+                foreach (var i in lst)
+                {
+                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                }
+
+                sb.AppendLine();
+                sb.AppendLine($"{Em(0x1F44D)} Профит {profit.ToStringTrim()}");
+
+                DataTable t2 = MyProg.sqlBot.GetDataTable($@"Select SUM([Profit]) as Prof, SUM(1) as CountSession 
+From [Work_Job] Where CreateTime > @Date AND [keyWork] = @keyWork AND [Profit] > 0 AND [Level] = 0 AND [Side] = @Side", new Dictionary<string, object>() { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() }, { "@keyWork", keyWork }, { "@Side", (int)setting.SideNormal } }, "myDataTable", false);
+                sb.AppendLine($"{Em(0x1F550)} Доход за 24 часа {Convert.ToDecimal(t2.Rows[0]["Prof"]).ToStringTrim()}");
+
+            }
+            catch (Exception e)
+            {
+                _log.SendLogExept(e);
+            }
+
+
+            SendTelegram(sb.ToString());
+        }
+    }
+}
