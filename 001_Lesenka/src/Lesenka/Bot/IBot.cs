@@ -80,6 +80,39 @@ namespace Lesenka.Bot
 
 
 
+    /// <summary>
+    /// Stored in Work_Job as a byte, so the order of the members is kept; the states an order is
+    /// still alive in come before Canceled.
+    /// </summary>
+    public enum OrderStatus
+    {
+        New,
+        PartiallyFilled,
+        Filled,
+        Canceled,
+        PendingCancel,
+        Rejected,
+        Expired,
+        Insurance,
+        Adl
+    }
+
+    public enum OrderType
+    {
+        Limit,
+        Market,
+        StopLoss,
+        StopLossLimit,
+        Stop,
+        StopMarket,
+        TakeProfit,
+        TakeProfitMarket,
+        TakeProfitLimit,
+        LimitMaker,
+        TrailingStopMarket,
+        Liquidation
+    }
+
     public enum ExecutionType
     {
         New,

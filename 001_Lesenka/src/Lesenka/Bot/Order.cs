@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Utf8Json;
 
 namespace Lesenka.Bot
 {

@@ -277,7 +277,7 @@ namespace Lesenka.Bot
         public static decimal GetCorrect(decimal num, decimal step)
         {
             string strStep = step.ToString().Trim(new char[] { '0' }).TrimStart(new char[] {','});
-            if (strStep.Trim(new char[] {'0'}) == "1")
+            if (strStep.Trim(new char[] {'0'}) == "1" && step != 1)
             {
                 return Math.Round(num, strStep.Length);
             }
@@ -297,7 +297,7 @@ namespace Lesenka.Bot
         {
             string strStep = LotSizeFilter.StepSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
             decimal num1 = 0;
-            if (strStep.Trim(new char[] { '0'}) == "1")
+            if (strStep.Trim(new char[] { '0'}) == "1" && LotSizeFilter.StepSize != 1)
             {
                 num1= Math.Round(num, strStep.Length);
             }
@@ -326,7 +326,7 @@ namespace Lesenka.Bot
         {
             string strStep = PriceFilter.TickSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
             decimal num1 =0;
-            if (strStep.Trim(new char[] { '0' }) == "1")
+            if (strStep.Trim(new char[] { '0' }) == "1" && PriceFilter.TickSize != 1)
             {
                 num1= Math.Round(num, strStep.Length);
             }

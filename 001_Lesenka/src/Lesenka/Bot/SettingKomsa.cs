@@ -1,4 +1,3 @@
-using XBotLib;
 
 namespace Lesenka.Bot
 {

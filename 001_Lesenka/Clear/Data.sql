@@ -1,0 +1,2 @@
+-- Data.mdb: the program's second database (MyProg.sqlRevision), as SQL.AdoDB opens it (an SQLite file).
+-- Data.mdb is made from this file with:  sqlite3 Data.mdb < Data.sql
