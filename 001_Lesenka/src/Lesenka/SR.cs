@@ -1,5 +1,5 @@
 using Lesenka.Bot;
-using Lesenka.Bot.Worker;
+using static Lesenka.Bot.Worker;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -86,6 +86,22 @@ From [Work_Job] Where CreateTime > @Date AND [keyWork] = @keyWork AND [Profit] >
 
 
             SendTelegram(sb.ToString());
+        }
+
+        /// <summary>
+        /// The text about one order's fill, sent like SendJob's; it never throws into the worker.
+        /// </summary>
+        public static void SendTelegramOrder(JobCalc job)
+        {
+            Dbg _log = new Dbg(job);
+            try
+            {
+                SendTelegram($"{job.Symbol} {job.Side} {job.Type} уровень {job.Level}: исполнено {job.QuantityFilled.ToStringTrim()} из {job.Quantity.ToStringTrim()} p={job.Price.ToStringTrim()}");
+            }
+            catch (Exception e)
+            {
+                _log.SendLogExept(e);
+            }
         }
     }
 }
