@@ -24,7 +24,7 @@ namespace Lesenka
 			/// Values are restored at once and saved again when the form closes. The form and
 			/// control references are held by the Closing handler for the form's lifetime.
 			/// </summary>
-			public StoredControl(Form frm, Control[] ctrl)
+			public StoredControl(Form frm, params Control[] ctrl)
 			{
 				StoreFormControls(frm, false, ctrl);
 				frm.Closing += (sender, e) => { StoreFormControls(frm, true, ctrl); };
