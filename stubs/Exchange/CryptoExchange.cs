@@ -129,12 +129,12 @@ namespace CryptoExchange.Net
 
     /// <summary>check runs first and may refuse the stream with a MarketException.</summary>
     internal WebCallResult<UpdateSubscription> Subscribe(string symbol, Action<Sym> onBook, Action<OrderEvent> onOrder, Action check = null,
-                                                         Func<int, int> codeMap = null)
+                                                         Func<int, int> codeMap = null, bool snapshot = false)
     {
       return Api.Run(null, false, () =>
                                   {
                                     check?.Invoke();
-                                    var subscription = Market.Listen(symbol, onBook, onOrder);
+                                    var subscription = Market.Listen(symbol, onBook, onOrder, snapshot);
                                     lock (_subscriptions) _subscriptions.Add(subscription);
                                     return subscription;
                                   }, codeMap);

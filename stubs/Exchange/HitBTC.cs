@@ -178,9 +178,10 @@ namespace HitBTC.Net
                                       }, HitMap.Code);
     }
 
+    /// <summary>The current ticker goes out at once, then every change.</summary>
     public CallResult<UpdateSubscription> SubscribeTicker(string symbol, Action<HitBTCTicker> onUpdate)
     {
-      return Subscribe(symbol, s => onUpdate(HitMap.Ticker(s)), null, null, HitMap.Code);
+      return Subscribe(symbol, s => onUpdate(HitMap.Ticker(s)), null, null, HitMap.Code, true);
     }
   }
 }

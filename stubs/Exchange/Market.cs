@@ -364,14 +364,15 @@ namespace ExchangeStandIn
         if (key == null || !ListenKeys.Contains(key)) throw new MarketException(-1125, "This listenKey does not exist.");
     }
 
-    /// <summary>A book-ticker stream for symbol (onBook), or a user stream (symbol null, onOrder).</summary>
-    internal static UpdateSubscription Listen(string symbol, Action<Sym> onBook, Action<OrderEvent> onOrder)
+    /// <summary>A book-ticker stream for symbol (onBook; snapshot: the book as it stands goes out first), or a user stream (symbol null, onOrder).</summary>
+    internal static UpdateSubscription Listen(string symbol, Action<Sym> onBook, Action<OrderEvent> onOrder, bool snapshot)
     {
       lock (Gate)
       {
-        if (symbol != null) Get(symbol);
+        var book = symbol == null ? null : Get(symbol).Copy();
         var stream = new UpdateSubscription(symbol, onBook, onOrder);
         Streams.Add(stream);
+        if (snapshot) stream.Post(() => onBook(book));
         return stream;
       }
     }

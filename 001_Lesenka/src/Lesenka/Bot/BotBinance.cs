@@ -22,11 +22,6 @@ using CryptoExchange.Net.Sockets;
 
 using TypeLib;
 
-using OrderSide = Lesenka.Bot.Order.OrderSide;
-using OrderStatus = Lesenka.Bot.Order.OrderStatus;
-using OrderType = Lesenka.Bot.Order.OrderType;
-using TimeInForce = Lesenka.Bot.Order.TimeInForce;
-
 namespace Lesenka.Bot
 {
   /// <summary>
@@ -1044,7 +1039,7 @@ namespace Lesenka.Bot
     private System.Threading.Timer _timerRefresh;
     private readonly List<Order> _cash = new List<Order>();
 
-    public Order PlaceOrderSpot(string symbol, Order.OrderSide side, Order.OrderType type, decimal quantity, string clientOrderId, decimal price, Order.TimeInForce timeInForce)
+    public Order PlaceOrderSpot(string symbol, OrderSide side, OrderType type, decimal quantity, string clientOrderId, decimal price, TimeInForce timeInForce)
     {
       WebCallResult<BinancePlacedOrder> placeResult;
       // Price and time-in-force are sent only for Limit. Other types, LimitMaker included, go out

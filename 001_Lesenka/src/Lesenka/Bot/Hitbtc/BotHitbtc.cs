@@ -111,7 +111,7 @@ namespace Lesenka.Bot.Hitbtc
             {
                 var ok = false;
                 // ExchangeInfo is static, so every instance shares the same symbol rules.
-                ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(exchange, ref ok);
+                ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(exchange, out ok);
                 if (!ok)
                 {
                     MessageBox.Show(string.Format("Ошибка загрузки справочника {0}", exchange), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -329,13 +329,13 @@ namespace Lesenka.Bot.Hitbtc
             var opens = _socketClient.GetActiveOrders();
             // The first match is taken from active orders, and only when none match are the
             // history orders consulted.
-            var r = opens.Data.Where(a => a.Id == orderId || a.Symbol == symbol);
+            var r = opens.Data.Where(a => a.Id == orderId && a.Symbol == symbol);
             if (r.Count() != 0) return ToOrderUpdate(r.First());
 
 
             // The history request filters by symbol and client order id.
             var hist = Client.GetHistoryOrders(new HitBTC.Net.Filters.HistoryOrderRequestFilter() { Symbol = symbol, ClientOrderId = clientOrderId });
-            r = hist.Data.Where(a => a.Id == orderId || a.Symbol == symbol);
+            r = hist.Data.Where(a => a.Id == orderId && a.Symbol == symbol);
             if (r.Count() != 0) return ToOrderUpdate(r.First());
 
             // Reached only when neither active nor history orders contain a match.
@@ -502,14 +502,42 @@ namespace Lesenka.Bot.Hitbtc
             }
         }
 
+        /// <summary>
+        /// Handlers by "symbol_idBot_add", as in BotBinance; each listens to BookPriceUpdate for its symbol.
+        /// </summary>
+        private readonly Dictionary<string, EventHandler<BookPrice>> _actionList = new Dictionary<string, EventHandler<BookPrice>>();
+
         public void SubscribeBook(string symbol, int idBot, string add, Action<BookPrice> action)
         {
-            throw new NotImplementedException();
+            var dbg = new Dbg(symbol, idBot, add, action);
+            try
+            {
+                // A repeated subscribe replaces the old callback. The ticker stream of the symbol feeds BookPriceUpdate;
+                // the one pair is renamed as in GetCurrentKurs.
+                UnSubscribeBook(symbol, idBot, add);
+                var bookSymbol = symbol == "BTCUSDT" ? "BTCUSD" : symbol;
+                EventHandler<BookPrice> handler = (sender, book) => { if (book.Symbol == bookSymbol) action(book); };
+                lock (_actionList)
+                {
+                    _actionList.Add($"{symbol}_{idBot}_{add}", handler);
+                    BookPriceUpdate += handler;
+                }
+                SubscribeBookPrice(_socketClientData, bookSymbol);
+            }
+            catch (Exception e)
+            {
+                dbg.SendLogExept(e);
+            }
         }
 
         public void UnSubscribeBook(string symbol, int idBot, string add)
         {
-            throw new NotImplementedException();
+            lock (_actionList)
+            {
+                if (!_actionList.TryGetValue($"{symbol}_{idBot}_{add}", out var handler)) return;
+                BookPriceUpdate -= handler;
+                _actionList.Remove($"{symbol}_{idBot}_{add}");
+            }
         }
 
         public void StartUserStream()
@@ -526,6 +554,7 @@ namespace Lesenka.Bot.Hitbtc
                         // the order stream and the ticker streams are rebuilt together.
                         await _socketClient.UnsubscribeAll();
                         await _socketClientData.UnsubscribeAll();
+                        _symbolList.Clear();
                         _socketClient.SubscribeOrders(orderUpdate =>
                         {
                             OrderUpdate?.Invoke(this, ToOrderUpdate(orderUpdate));

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ExchangeStandIn;
+using Lesenka.Bot;
+using Lesenka.Bot.Hitbtc;
+using Xunit;
+
+/// <summary>The exchange clients, through IBot, on the stand-in exchange (stubs/Exchange).</summary>
+public class ExchangeTests : IDisposable
+{
+    private readonly List<IBot> _bots = new List<IBot>();
+    private readonly ConcurrentQueue<Order> _updates = new ConcurrentQueue<Order>();
+
+    public ExchangeTests()
+    {
+        Market.Reset();
+        Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.00000100m, 9000.00000000m, 0.00000100m, 0.01000000m, 1000000.00000000m, 0.01000000m, 10.00000000m);
+        Market.AddSymbol("BTCUSD", "BTC", "USD", 0.00001m, 1000m, 0.00001m, 0.01m, 1000000m, 0.01m, 0m);
+        Market.SetBook("BTCUSDT", 50000m, 1m, 50010m, 1m);
+        Market.SetBook("BTCUSD", 50000m, 1m, 50010m, 1m);
+        Market.SetBalance("USDT", 1000m);
+        Market.SetBalance("USD", 1000m);
+        Market.SetBalance("BTC", 0.1m);
+        // The clients take the symbol filters from the exchange only when their file is absent.
+        foreach (var file in new[] { "BinanceExchangeInfo.xml", "HitbtcExchangeInfo.xml" })
+            File.Delete(Path.Combine(Application.StartupPath, file));
+    }
+
+    public void Dispose()
+    {
+        foreach (var bot in _bots) bot.Dispose();
+    }
+
+    private IBot Start(IBot bot)
+    {
+        _bots.Add(bot);
+        var started = new ManualResetEventSlim();
+        bot.OrderUpdate += (s, o) => _updates.Enqueue(new Order(o));
+        bot.Reconnect += (s, e) => started.Set();
+        bot.StartUserStream();
+        Assert.True(started.Wait(5000));
+        return bot;
+    }
+
+    private static void WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
+        Assert.True(condition());
+    }
+
+    private bool Updated(string clientOrderId, Func<Order, bool> state) => _updates.Any(u => u.ClientOrderId == clientOrderId && state(u));
+
+    private static Balance Balance(IBot bot, string asset)
+    {
+        Assert.True(bot.GetBalance(out var balances));
+        return balances.Single(b => b.Asset == asset);
+    }
+
+    [Fact]
+    public void ABinanceLimitOrderRestsThenFillsWhenThePriceCrossesIt()
+    {
+        var bot = Start(new BotBinance("key", "secret"));
+        var placed = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.01m, "ladder1", 49000m, TimeInForce.GoodTillCancel);
+        Assert.Equal(OrderStatus.New, placed.Status);
+        Assert.Equal(OrderStatus.New, bot.GetOrderSpot("BTCUSDT", placed.OrderId, "ladder1").Status);
+        Assert.Equal(490m, Balance(bot, "USDT").Locked);
+
+        // The ask crosses the order with less on the book than the order wants, then with enough.
+        Market.SetBook("BTCUSDT", 48980m, 1m, 48990m, 0.004m);
+        WaitFor(() => Updated("ladder1", u => u.Status == OrderStatus.PartiallyFilled && u.QuantityFilled == 0.004m));
+        Market.SetBook("BTCUSDT", 48980m, 1m, 48990m, 1m);
+        WaitFor(() => Updated("ladder1", u => u.Status == OrderStatus.Filled && u.QuantityFilled == 0.01m));
+
+        var order = bot.GetOrderSpot("BTCUSDT", placed.OrderId, "ladder1");
+        Assert.Equal(OrderStatus.Filled, order.Status);
+        Assert.Equal(0.01m, order.QuantityFilled);
+        Assert.Equal(49000m, order.Price);
+        var usdt = Balance(bot, "USDT");
+        Assert.Equal(510m, usdt.Free);
+        Assert.Equal(0m, usdt.Locked);
+        Assert.Equal(0.1m + 0.01m * 0.999m, Balance(bot, "BTC").Free);
+    }
+
+    [Fact]
+    public void ABinanceCancelAnswersWithTheFillSoFarAndTheStreamCarriesTheOrdersOwnId()
+    {
+        var bot = Start(new BotBinance("key", "secret"));
+        var placed = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Sell, OrderType.Limit, 0.05m, "ladder2", 50500m, TimeInForce.GoodTillCancel);
+        Market.SetBook("BTCUSDT", 50500m, 0.02m, 50510m, 1m);
+        WaitFor(() => Updated("ladder2", u => u.QuantityFilled == 0.02m));
+
+        var canceled = bot.CancelOrderSpot("BTCUSDT", placed.OrderId, "ladder2");
+        Assert.Equal(OrderStatus.Canceled, canceled.Status);
+        Assert.Equal(0.02m, canceled.QuantityFilled);
+        WaitFor(() => Updated("ladder2", u => u.ExecutionType == ExecutionType.Canceled && u.Status == OrderStatus.Canceled));
+        var btc = Balance(bot, "BTC");
+        Assert.Equal(0.08m, btc.Free);
+        Assert.Equal(0m, btc.Locked);
+        Assert.Throws<Exception>(() => bot.CancelOrderSpot("BTCUSDT", placed.OrderId, "ladder2"));
+    }
+
+    [Fact]
+    public void ABinanceMarketOrderFillsAtOnceAtTheBook()
+    {
+        IBot bot = new BotBinance("key", "secret");
+        _bots.Add(bot);
+        var order = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Sell, OrderType.Market, 0.01m, "trail1", 0m, TimeInForce.GoodTillCancel);
+        Assert.Equal(OrderStatus.Filled, order.Status);
+        Assert.Equal(0.01m, order.QuantityFilled);
+        Assert.Equal(50000m, order.Price);
+        Assert.Equal(1000m + 500m * 0.999m, Balance(bot, "USDT").Free);
+    }
+
+    [Fact]
+    public void SymbolSettingsComeFromTheExchangesFilters()
+    {
+        IBot bot = new BotBinance("key", "secret");
+        _bots.Add(bot);
+        var s = bot.GetSettingSymbol("BTCUSDT");
+        Assert.Equal(0.00000100m, s.LotSizeFilter.StepSize);
+        Assert.Equal(9000m, s.LotSizeFilter.MaxQuantity);
+        Assert.Equal(0.01m, s.PriceFilter.TickSize);
+        Assert.Equal(10m, s.MinNotionalFilter.MinNotional);
+        Assert.Null(bot.GetSettingSymbol("NOPEUSDT"));
+    }
+
+    [Fact]
+    public void AnUnknownSymbolGivesNoPriceAndAnOrderBreakingAFilterOrTheBalanceIsRefused()
+    {
+        IBot bot = new BotBinance("key", "secret");
+        _bots.Add(bot);
+        Assert.False(bot.GetCurrentKurs("NOPEUSDT", out var ask, out var bid, false));
+        var e = Assert.Throws<Exception>(() => bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.0000015m, "x1", 49000m, TimeInForce.GoodTillCancel));
+        Assert.Contains("LOT_SIZE", e.Message);
+        e = Assert.Throws<Exception>(() => bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 1m, "x2", 49000m, TimeInForce.GoodTillCancel));
+        Assert.Contains("insufficient balance", e.Message);
+    }
+
+    [Fact]
+    public void OnePassThroughHitbtc()
+    {
+        IBot bot = new BotHitbtc("key", "secret");
+        Assert.Equal(0.00001m, bot.GetSettingSymbol("BTCUSD").LotSizeFilter.StepSize);
+        // The ladder looks up the price before the streams start; BTCUSDT is HitBTC's BTCUSD.
+        Assert.True(bot.GetCurrentKurs("BTCUSDT", out var ask, out var bid, true));
+        Assert.Equal(50010m, ask);
+        Start(bot);
+        var books = new ConcurrentQueue<BookPrice>();
+        bot.SubscribeBook("BTCUSD", 7, "wait", b => books.Enqueue(new BookPrice { BestAskPrice = b.BestAskPrice }));
+
+        var buy = bot.PlaceOrderSpot("BTCUSD", OrderSide.Buy, OrderType.Limit, 0.01m, "hit1", 49000m, TimeInForce.GoodTillCancel);
+        var sell = bot.PlaceOrderSpot("BTCUSD", OrderSide.Sell, OrderType.Limit, 0.01m, "hit2", 52000m, TimeInForce.GoodTillCancel);
+        Assert.Equal("hit2", bot.GetOrderSpot("BTCUSD", sell.OrderId, "hit2").ClientOrderId);
+        Market.SetBook("BTCUSD", 48980m, 1m, 48990m, 1m);
+        WaitFor(() => books.Any(b => b.BestAskPrice == 48990m));
+        WaitFor(() => Updated("hit1", u => u.Status == OrderStatus.Filled && u.QuantityFilled == 0.01m));
+        var order = bot.GetOrderSpot("BTCUSD", buy.OrderId, "hit1");
+        Assert.Equal("hit1", order.ClientOrderId);
+        Assert.Equal(OrderStatus.Filled, order.Status);
+
+        var canceled = bot.CancelOrderSpot("BTCUSD", sell.OrderId, "hit2");
+        Assert.Equal(OrderStatus.Canceled, canceled.Status);
+        WaitFor(() => Updated("hit2", u => u.ExecutionType == ExecutionType.Canceled));
+        Assert.Equal(510m, Balance(bot, "USD").Free);
+        Assert.Equal(0.1m + 0.01m * 0.999m, Balance(bot, "BTC").Free);
+
+        bot.UnSubscribeBook("BTCUSD", 7, "wait");
+        Market.SetBook("BTCUSD", 48000m, 1m, 48010m, 1m);
+        Thread.Sleep(300);
+        Assert.DoesNotContain(books, b => b.BestAskPrice == 48010m);
+    }
+}
