@@ -15,6 +15,17 @@ fi
 dotnet build tests/Lesenka.Tests/Lesenka.Tests.csproj -nologo -v q
 
 out=tests/Lesenka.Tests/bin/Debug/net48
+
+# The maker's servers can't be had: the stand-in server answers for them on this machine (README,
+# "Stand-ins"), and the host names the program writes are pointed here.
+for h in server.example bot-service.example; do
+  grep -qE "^127\.0\.0\.1\s(.*\s)?$h(\s|$)" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts
+done
+dotnet build stubs/StandInServer/StandInServer.csproj -nologo -v q
+mono stubs/StandInServer/bin/Debug/net48/StandInServer.exe > "$out/StandInServer.log" 2>&1 &
+srv=$!
+trap 'kill $srv 2>/dev/null' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/5123) 2>/dev/null && break; sleep 0.2; done
 log=$(mktemp)
 set +e
 (cd "$out" && MONO_IOMAP=all LANG=ru_RU.UTF-8 xvfb-run -a mono xunit.console.exe Lesenka.Tests.dll -noshadow) 2>&1 | tee "$log"
