@@ -22,7 +22,9 @@ for h in server.example bot-service.example; do
   grep -qE "^127\.0\.0\.1\s(.*\s)?$h(\s|$)" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts
 done
 dotnet build stubs/StandInServer/StandInServer.csproj -nologo -v q
-mono stubs/StandInServer/bin/Debug/net48/StandInServer.exe > "$out/StandInServer.log" 2>&1 &
+export STANDIN_UPDATE_FOLDER="$PWD/tests/Lesenka.Tests/bin/StandInUpdate"
+rm -rf "$STANDIN_UPDATE_FOLDER" && mkdir -p "$STANDIN_UPDATE_FOLDER"
+mono stubs/StandInServer/bin/Debug/net48/StandInServer.exe UpdateFolder="$STANDIN_UPDATE_FOLDER" > "$out/StandInServer.log" 2>&1 &
 srv=$!
 trap 'kill $srv 2>/dev/null' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/5123) 2>/dev/null && break; sleep 0.2; done

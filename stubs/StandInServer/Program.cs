@@ -1,5 +1,6 @@
 // Stand-in for the maker's servers that can't be had: one HttpListener on this machine only, serving
-// the XComBot service (XComBot.cs), the SignalR hub (SignalRHub.cs) and an IP echo (below).
+// the XComBot service (XComBot.cs), the SignalR hub (SignalRHub.cs), the update service (UpdateService.cs)
+// and an IP echo (below).
 // A further service is added by one more Route(...) line in Main.
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace StandInServer
             int port = int.Parse(Setting("Port", "5123"));
             Route(Setting("XComBotPath", "/XComBot/"), XComBot.Handle);
             Route(Setting("SignalRPath", "/signalr/"), SignalRHub.Handle);
+            Route(Setting("UpdatePath", "/Update"), UpdateService.Handle);
             Route(Setting("IpEchoPath", "/ip"), (ctx, rest) => Reply(ctx, 200, "text/plain", ctx.Request.RemoteEndPoint.Address.ToString()));
 
             var listener = new HttpListener();
