@@ -24,7 +24,7 @@ namespace Lesenka
         {
             _connection = new HubConnection(TelvoRa.AdressTelvoRa() + ":" + HubPort + "/", info);
             Hub = new MyHub(_connection.CreateHubProxy("MyHub"));
-            // SR.MyHUB = Hub;  (the hand-over to SR, once SR.cs is in the build with the Worker issue)
+            SR.MyHUB = Hub;
             _connection.StateChanged += s => ConnectionStateChanged?.Invoke(this, $"old: {s.OldState} new: {s.NewState}");
             _connection.Closed += () => Task.Delay(60000).ContinueWith(t => Start());
             Start();

@@ -12,6 +12,7 @@ using static Lesenka.Bot.SettingSymbolExchange;
 
 namespace Lesenka.Bot.Hitbtc
 {
+    using Lesenka = global::Lesenka;
     public class BotHitbtc : Lesenka.Bot.IBot, IDisposable
     {
         public event EventHandler<LogTrace> TraceLog;  // костыль он ничего не возвращает, возврат через OrderUpdate
