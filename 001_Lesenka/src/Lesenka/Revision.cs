@@ -21,7 +21,7 @@ namespace Lesenka
         readonly IBot _bot;
         readonly ISqlData _sql;
         readonly Label labelInfo = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft };
-        readonly Button btn_Revision = new Button { Text = "Провести ревизию", Dock = DockStyle.Right, Width = 150 };
+        readonly Button btn_Revision = new Button { Name = "btn_Revision", Text = "Провести ревизию", Dock = DockStyle.Right, Width = 150 };
         readonly DataGridView dgvBalance = NewGrid("dgvBalance");
         readonly DataGridView dgvOrders = NewGrid("dgvOrders");
 
