@@ -150,6 +150,7 @@ namespace Lesenka.Bot
                         OnErrorLog("Обнаружено вмешательство! Останавливаю работу!");
                         ResetWorkId(false);
                         SetStatus(BotStatus.Stop);
+                        _myWorkRunning = false;
                         return;
                     }
                     #endregion
@@ -551,6 +552,7 @@ namespace Lesenka.Bot
                         sb.AppendLine("Пользователь ожидал завершения");
                         sb.AppendLine("Restart (StartWorkStopCorrect) ...");
                         OnTraceLog(sb.ToString());
+                        _myWorkRunning = false;
                         return;
                     }
                     #endregion
@@ -976,6 +978,7 @@ namespace Lesenka.Bot
             // current cycle, both in memory and in the database.
             if (CurrentSetting.trailing != setting.trailing)
             {
+                SK = CalcLesenka.ConvertSettingKomsa(MyBot.GetSettingKomsa(setting.Symbol), setting.trailing);
                 var dt = _sql.GetDataTable($"Select * From [Work_Job] Where [QuantityFilled] > 0 AND keyWork = {KeyWork} AND CurrentWorkID = @CurrentWorkID",
                     new Dictionary<string, object>() { { "@CurrentWorkID", CurrentWorkId } });
                 foreach (DataRow row in dt.Rows)
@@ -1406,10 +1409,9 @@ namespace Lesenka.Bot
                     MessageBox.Show("Отсутствуют ключи для бирж! Создание невозможно", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return -1;
 
-                // With one exchange available, 0 is returned even when that exchange is the one
-                // added with id 1.
+                // With one exchange available, that exchange is returned.
                 case 1:
-                    return 0;
+                    return (int)dt.Rows[0]["id"];
 
                 default:
                 {
@@ -1449,7 +1451,7 @@ namespace Lesenka.Bot
                 GetPriceForQuantity(CurrentSetting.Val1, CurrentSetting.Val2, CurrentSetting.strateg, out decimal priceBtcUsdt, out decimal priceVal1Btc, out decimal priceVal1Val2, KeyWork, MyBot);
                 // Computed only for the log line.
                 decimal priceReload = priceVal1Val2 * (1 + (CurrentSetting.strateg == 0 ? -1 : 1) * CurrentSetting.reload / 100); // цена куда смещать при неудержании цены
-                CalcLesenka.CalcQuantity(CurrentSetting, SK, priceVal1Btc, priceBtcUsdt, priceVal1Val2, MyBot, out var quantity);
+                CalcLesenka.CalcQuantity(CurrentSetting, SK, priceBtcUsdt, priceVal1Btc, priceVal1Val2, MyBot, out var quantity);
                 CalcLesenka.CalcJob(CurrentSetting, SK, quantity, priceVal1Val2, 0, null, 0, out var job, out _);
                 quantity = job[0].quantity;
                 decimal price = job[0].price;
