@@ -16,6 +16,10 @@ dotnet build tests/Lesenka.Tests/Lesenka.Tests.csproj -nologo -v q
 
 out=tests/Lesenka.Tests/bin/Debug/net48
 
+# One run at a time on a machine: the stand-in server takes a fixed port.
+exec 9>/tmp/lesenka-tests.lock
+flock 9
+
 # The maker's servers can't be had: the stand-in server answers for them on this machine (README,
 # "Stand-ins"), and the host names the program writes are pointed here.
 for h in server.example bot-service.example; do
