@@ -45,10 +45,13 @@ public static class HelperType
     }
 
     /// <summary>
-    /// Runs the action on the control's thread.
+    /// Runs the action on the control's thread. A control not yet shown (no handle, e.g. on a hidden
+    /// panel) goes through its nearest parent that has one, as .NET's InvokeRequired does; Mono's
+    /// answers false from any thread.
     /// </summary>
     public static void InvokeEx(this Control c, Action a)
     {
+        while (!c.IsHandleCreated && c.Parent != null) c = c.Parent;
         if (c.InvokeRequired)
             c.Invoke(a);
         else

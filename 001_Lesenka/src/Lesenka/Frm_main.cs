@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using Lesenka.Bot;
 using Lesenka.Bot.Chart;
 using TypeLib;
-using XBotLib;
 using static Lesenka.Bot.Worker;
 
 namespace Lesenka
@@ -36,7 +35,7 @@ namespace Lesenka
 			string xx = XCoinBotSrv.Srv.CurrentUrl();
 			this.Load += Frm_main_Load;
 
-            var pref = new myForm.StoredControl(this, checkBox1);
+            var pref = new MyForm.StoredControl(this, checkBox1);
             // The three buttons switch between the bot, log and SWC panels.
             MyTabControl t = new MyTabControl(new MyTabControl.MyTabStruct() { But = btn_VisBot, Image1 = null, Panel = panelBotInfo });
             t.MyTabControlAdd(new MyTabControl.MyTabStruct() { But = btn_VisLog, Image1 = null, Panel = panel_Logger });
@@ -133,7 +132,7 @@ namespace Lesenka
 		    // _log must exist before this handler can fire, so it is created first.
 		    works.TraceLog+= (snd, arg) =>
 		    {
-		        _log.Log(arg.Error ? View_Log.StatusWarning.Error : View_Log.StatusWarning.Normal, arg.Message, arg.KeyWork);
+		        _log.Log(arg.Error ? View_Log.StatusWarning.ERROR : View_Log.StatusWarning.INFO, arg.Message, arg.KeyWork);
 		    };
             works.SetBoxRunning(listBox_Running, btn_BotRunStop, btn_BotCancelStop,btnSettingJobRunning);
             works.SetBoxUnRunning(listBox_UnRunning, btnRunUnRunning, btnSettingJobUnRunning, btnNewJob);

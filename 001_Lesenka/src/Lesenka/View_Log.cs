@@ -65,6 +65,8 @@ namespace Lesenka
 				_loggerData.Columns.Add(new DataColumn("KeyWork", typeof(int)));
 				BindingSource bs = new BindingSource {DataSource = _loggerData};
 				grid.DataSource = bs;
+				// Mono's grid doesn't show the rows added while it was hidden: they are bound again once it shows.
+				grid.VisibleChanged += (snd, arg) => { if (grid.Visible) grid.BeginInvoke((Action)(() => bs.ResetBindings(false))); };
 				grid.AllowUserToAddRows = false;
 				grid.Columns["Note"].Width = 1000;
 				grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;

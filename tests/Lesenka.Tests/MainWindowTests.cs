@@ -1,0 +1,214 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ExchangeStandIn;
+using Lesenka;
+using Lesenka.Bot;
+using TypeLib;
+using Xunit;
+
+/// <summary>The main window on the stand-in exchange, behind the key check as the activation leaves it.</summary>
+public class MainWindowTests : IDisposable
+{
+    private static readonly string Dir = Application.StartupPath;
+    private Frm_main _form;
+
+    public MainWindowTests()
+    {
+        Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ru-RU");
+        Market.Reset();
+        Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.000001m, 9000m, 0.000001m, 0.01m, 1000000m, 0.01m, 10m);
+        Market.AddSymbol("ETHUSDT", "ETH", "USDT", 0.0001m, 9000m, 0.0001m, 0.01m, 1000000m, 0.01m, 10m);
+        Market.SetBook("BTCUSDT", 50000m, 1m, 50010m, 1m);
+        Market.SetBook("ETHUSDT", 3000m, 10m, 3001m, 10m);
+        Market.SetBalance("USDT", 1000m);
+        Market.SetBalance("BTC", 0.05m);
+        Market.SetBalance("ETH", 1m);
+        foreach (var file in new[] { "BinanceExchangeInfo.xml", "Order.mdb" })
+            File.Delete(Path.Combine(Dir, file));
+        // What the activation stores in key.xml, which the window's MyProg.Start reads.
+        TestKeys.Activate();
+        MyProg.SettingKey.Data.myId = 1234567890;
+        MyProg.SettingKey.Store();
+    }
+
+    public void Dispose()
+    {
+        if (_form != null)
+        {
+            Works.CloseProgram();
+            _form.Close();
+            _form.Dispose();
+        }
+        File.Delete(Path.Combine(Dir, "key.xml"));
+    }
+
+    private BotList Works => (BotList)typeof(Frm_main).GetField("works", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+
+    private T Find<T>(string name, Form form = null) where T : Control => (T)(form ?? _form).Controls.Find(name, true)[0];
+
+    private static void WaitFor(Func<bool> condition, int seconds = 20)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+        {
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+        Assert.True(condition());
+    }
+
+    /// <summary>Order.mdb with bots of the given pairs and Mode, as CreateWorker stores them.</summary>
+    private static void Bots(params (string val1, byte mode)[] bots)
+    {
+        File.Copy(Path.Combine(Dir, "Clear", "Order.mdb"), Path.Combine(Dir, "Order.mdb"));
+        var sql = new SQL.AdoDB();
+        sql.SetConnectionString("Provider=Microsoft.Jet.OlEDB.4.0;Data Source = " + Path.Combine(Dir, "Order.mdb"));
+        foreach (var (val1, mode) in bots)
+        {
+            var cfg = new SettingWork
+            {
+                Val1 = val1, Val2 = "USDT", depositOrderVal = "USDT", depositOrder = 12, limitDeposit = 1000, KolOrder = 4,
+                firstStep = 0.2m, orderStep = 0.35m, plusStep = 0.15m, profit = 0.7m, trailing = 0.1m, martingale = 10
+            };
+            Assert.True(sql.RunSql("Insert Into [Work] (Val1, Val2, strateg, xmlCurrentSetting, Mode, Birga) Values (@Val1, 'USDT', 0, @xml, @Mode, 0)",
+                new System.Collections.Generic.Dictionary<string, object> { { "@Val1", val1 }, { "@xml", MyXml.ObjectToXml(cfg) }, { "@Mode", mode } }));
+        }
+    }
+
+    private void Open()
+    {
+        _form = new Frm_main();
+        _form.Show();
+        Application.DoEvents();
+    }
+
+    private static string[] Texts(ListBox box) => box.Items.Cast<object>().Select(box.GetItemText).ToArray();
+
+    private static int Mode(Worker work) => MyProg.sqlBot.GetScalarInt($"Select Mode From [Work] Where keyWork = {work.KeyWork}");
+
+    private Worker Running(int index = 0) => (Worker)Find<ListBox>("listBox_Running").Items[index];
+
+    private DataGridViewRow[] Orders => Find<DataGridView>("dataGridView_Orders").Rows.Cast<DataGridViewRow>().ToArray();
+
+    [Fact]
+    public void OpensWithTheBotsOfOrderMdbInItsTwoLists()
+    {
+        Bots(("BTC", 1), ("ETH", 0));
+        Open();
+        WaitFor(() => Find<ListBox>("listBox_Running").Items.Count == 1);
+        Assert.Equal(new[] { "1. BTCUSDT up BTC (Binance)" }, Texts(Find<ListBox>("listBox_Running")));
+        Assert.Equal(new[] { "2. ETHUSDT up ETH (Binance)" }, Texts(Find<ListBox>("listBox_UnRunning")));
+        // The running bot is the current one; its orders are shown.
+        Assert.Equal("BTCUSDT up BTC", Find<Label>("strNamePara").Text);
+        WaitFor(() => Orders.Length == 4);
+    }
+
+    [Fact]
+    public void ABotCreatedWithItsPromptsAnsweredRunsFromTheStoppedListAndItsFirstOrderShows()
+    {
+        Open();
+        var prompts = new System.Collections.Generic.List<string>();
+        using (var answer = new System.Windows.Forms.Timer { Interval = 100 })
+        {
+            answer.Tick += (s, e) =>
+            {
+                foreach (var dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    var text = string.Join(" ", new[] { dialog.Text }.Concat(dialog.Controls.OfType<Label>().Select(c => c.Text)));
+                    prompts.Add(text);
+                    var input = dialog.Controls.OfType<TextBox>().FirstOrDefault();
+                    if (input != null) input.Text = text.Contains("наращиваем") ? "btc" : "usdt";
+                    dialog.DialogResult = DialogResult.OK;
+                }
+            };
+            answer.Start();
+            Find<Button>("btnNewJob").PerformClick();
+        }
+        // The coin, its pair, and the confirmation.
+        Assert.Equal(new[] { "Внимание Введите монету которую наращиваем", "Внимание Введите пару к BTC", "Внимание !!!" }, prompts);
+        var stopped = Find<ListBox>("listBox_UnRunning");
+        Assert.Equal(new[] { "1. BTCUSDT up BTC (Binance)" }, Texts(stopped));
+        Assert.Equal(0, stopped.SelectedIndex);
+
+        Find<Button>("btnRunUnRunning").PerformClick();
+        // The first sell and the ladder above it (four orders in all).
+        WaitFor(() => Orders.Length == 4);
+        Assert.Empty(stopped.Items);
+        Assert.True(new BotBinance("k", "s").GetOpenOrders(out var open));
+        Assert.Equal(open.Select(o => o.Price).OrderBy(p => p), Orders.Select(r => (decimal)r.Cells["Price"].Value).OrderBy(p => p));
+        Assert.All(Orders, r => Assert.Equal("Sell", r.Cells["Side"].Value));
+        Assert.Equal(1, Mode(Running()));
+    }
+
+    [Fact]
+    public void ABotStopsAfterItsCycleAndTheStopCanBeCancelled()
+    {
+        Bots(("BTC", 1));
+        Open();
+        WaitFor(() => Orders.Length == 4);
+        var work = Running();
+        var first = work.ListJob[0].Price;
+        // The first sell fills: the bot hears it from the user stream and puts up the buy-back.
+        Market.SetBook("BTCUSDT", first, 1m, first + 10, 1m);
+        WaitFor(() => work.ListJob.Any(x => x.Side == OrderSide.Buy));
+
+        Find<Button>("btn_BotRunStop").PerformClick();
+        Assert.Equal(2, Mode(work));
+        Assert.EndsWith("стоп после цикла", Texts(Find<ListBox>("listBox_Running")).Single());
+        Find<Button>("btn_BotCancelStop").PerformClick();
+        Assert.Equal(1, Mode(work));
+        Assert.Equal(Worker.BotStatus.Runned, work.Status);
+
+        Find<Button>("btn_BotRunStop").PerformClick();
+        var back = work.ListJob.Single(x => x.Side == OrderSide.Buy).Price;
+        Market.SetBook("BTCUSDT", back - 10, 1m, back, 1m);
+        WaitFor(() => Find<ListBox>("listBox_UnRunning").Items.Count == 1);
+        Assert.Empty(Find<ListBox>("listBox_Running").Items);
+        Assert.Equal(0, Mode(work));
+        Assert.True(new BotBinance("k", "s").GetOpenOrders(out var open));
+        Assert.Empty(open);
+    }
+
+    [Fact]
+    public void SettingsAppliedThroughTheDialogReachTheWorkerAndWork()
+    {
+        Bots(("BTC", 1));
+        Open();
+        WaitFor(() => Orders.Length == 4);
+        Find<Button>("btnSettingJobRunning").PerformClick();
+        var dialog = Application.OpenForms.OfType<Frm_SettingJob>().Single();
+        Find<TextBox>("profit", dialog).Text = "1,5";
+        Find<Button>("btn_Store", dialog).PerformClick();
+
+        Assert.Equal(1.5m, Running().CurrentSetting.profit);
+        var xml = MyProg.sqlBot.GetScalarString("Select xmlCurrentSetting From [Work] Where keyWork = 1");
+        Assert.Equal(1.5m, MyXml.XmlToObject<SettingWork>(xml).profit);
+    }
+
+    [Fact]
+    public void TheLogShowsTheWorkersLinesAndFiltersThemByTheSelectedBot()
+    {
+        Bots(("BTC", 1), ("ETH", 1));
+        Open();
+        WaitFor(() => Find<ListBox>("listBox_Running").Items.Count == 2);
+        var log = Find<DataGridView>("dataGridView_logger");
+        int[] Keys() => log.Rows.Cast<DataGridViewRow>().Select(r => (int)r.Cells["KeyWork"].Value).Distinct().OrderBy(k => k).ToArray();
+        // The filter box keeps its state from the last window (tmp\StorePositionMyForm.xml).
+        Find<CheckBox>("checkBox1").Checked = false;
+        WaitFor(() => Keys().Contains(1) && Keys().Contains(2));
+        Assert.Contains(log.Rows.Cast<DataGridViewRow>(), r => ((string)r.Cells["Note"].Value).StartsWith("run Worker -= ETH USDT =-"));
+
+        Find<CheckBox>("checkBox1").Checked = true;
+        Find<ListBox>("listBox_Running").SelectedIndex = 1;
+        Assert.Equal(new[] { 2 }, Keys());
+        Find<ListBox>("listBox_Running").SelectedIndex = 0;
+        Assert.Equal(new[] { 1 }, Keys());
+        WaitFor(() => new BotBinance("k", "s").GetOpenOrders(out var open) && open.Count == 8);
+    }
+}
