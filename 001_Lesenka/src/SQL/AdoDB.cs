@@ -12,7 +12,7 @@ namespace SQL
     /// <summary>
     /// The program's ISqlData on the file named by "Data Source" in an Access-style connection
     /// string. Jet can't be had here, so the file is an SQLite database. As with OleDb, parameters
-    /// are bound by position: each @name in the query takes the next value of the dictionary.
+    /// are bound by position: each new @name in the query takes the next value of the dictionary.
     /// Enums are stored as their numbers.
     /// </summary>
     public class AdoDB : ISqlData
@@ -45,8 +45,12 @@ namespace SQL
                         cn.Open();
                         using (var cmd = cn.CreateCommand())
                         {
-                            cmd.CommandText = Regex.Replace(query, @"@\w+", "?");
-                            foreach (var value in (parameters ?? new Dictionary<string, object>()).Values)
+                            // As in Jet, a name used again in the query is the same parameter (names ignore case).
+                            var values = (parameters ?? new Dictionary<string, object>()).Values.ToList();
+                            var names = new List<string>();
+                            cmd.CommandText = Regex.Replace(query, @"@\w+", m => { names.Add(m.Value.ToLowerInvariant()); return "?"; });
+                            var distinct = names.Distinct().ToList();
+                            foreach (var value in names.Select(n => values[distinct.IndexOf(n)]))
                             {
                                 var p = cmd.CreateParameter();
                                 p.Value = value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value ?? DBNull.Value;
