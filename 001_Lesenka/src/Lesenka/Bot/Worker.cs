@@ -692,9 +692,9 @@ namespace Lesenka.Bot
             }
             else
             {
-                // The highest filled normal order is the base of the ladder. With no fills, the
-                // base is the single level-0 order.
-                var baseJobs = ListJob.Where(t => t.Side == sideNormal & t.QuantityFilled > 0).OrderByDescending(t => t.Level).ToList();
+                // The highest filled normal order is the base of the ladder; the user's level -1
+                // orders stand outside it. With no fills, the base is the single level-0 order.
+                var baseJobs = ListJob.Where(t => t.Side == sideNormal & t.QuantityFilled > 0 & t.Level >= 0).OrderByDescending(t => t.Level).ToList();
                 if (!baseJobs.Any())
                 {
                     baseJobs = ListJob.Where(t => t.Side == sideNormal & t.Level == 0).ToList();
