@@ -14,7 +14,7 @@ namespace Lesenka
     {
         public event EventHandler<SettingSymbolExchange> UpdateSymbolExchange;
 
-        private readonly TableLayoutPanel _table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true };
+        private readonly TableLayoutPanel _table = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 2, AutoSize = true };
 
         public Frm_SymbolExchange(Form owner, SettingSymbolExchange s)
         {
