@@ -276,6 +276,7 @@ namespace Lesenka
 
             // The first calculation starts from the constructor, so the fields are filled without
             // a click.
+            _ = Handle; // InvokeEx brings the write-back to this thread only once the window handle exists
             RefreshPrice();
 
             // With a non-zero trailing percent the profit field is labelled "Активация". The label
