@@ -99,7 +99,7 @@ public class SqlConnect
         /// <summary>
         /// Управляющий запрос к базе (0) на существующем подключении SQL
         /// </summary>
-        public bool RunSql(string command, SqlParameter[] parameters = null)
+        public bool RunSql(string command, params SqlParameter[] parameters)
         {
             return RunSql(command, parameters, true);
         }
