@@ -236,7 +236,7 @@ public class EnterSimviol{
             CSharpCodeProvider c = new CSharpCodeProvider();
             ICodeCompiler icc = c.CreateCompiler();
             CompilerParameters cp = new CompilerParameters();
-            cp.ReferencedAssemblies.Add("system.dll");
+            cp.ReferencedAssemblies.Add("System.dll");
             cp.GenerateExecutable = false;
             cp.GenerateInMemory = true;
 
