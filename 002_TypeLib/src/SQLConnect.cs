@@ -123,10 +123,9 @@ public class SqlConnect
             _lastTextError = "";
             _lastError = false;
 
-            SqlConnection _myCnn = connExist == null ? new SqlConnection(connectionString) : connExist;
-
             while (true)
             {
+                SqlConnection _myCnn = connExist == null ? new SqlConnection(connectionString) : connExist;
                 try
                 {
                     if (!WaitConnect)
