@@ -18,6 +18,8 @@ public partial class SQLConnectWait
     /// <summary>
     /// SQL Server's numbers for a server that can't be reached or a connection that broke (network
     /// errors, server not found, connection reset); errors of the query itself are not among them.
+    /// Besides these, an error of class 20 or more has closed the connection (Mono's client gives
+    /// a refused connection number 0, class 20).
     /// </summary>
     private static readonly int[] ConnectErrors = { -1, 2, 53, 64, 121, 233, 1231, 10053, 10054, 10060, 10061, 11001 };
 
@@ -26,7 +28,7 @@ public partial class SQLConnectWait
     /// </summary>
     public static bool ErrorConnect(SqlException e)
     {
-        return e.Errors.Cast<SqlError>().Any(err => ConnectErrors.Contains(err.Number));
+        return e.Errors.Cast<SqlError>().Any(err => ConnectErrors.Contains(err.Number) || err.Class >= 20);
     }
 
     /// <summary>
