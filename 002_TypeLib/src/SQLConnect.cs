@@ -99,7 +99,7 @@ public class SqlConnect
         /// <summary>
         /// Управляющий запрос к базе (0) на существующем подключении SQL
         /// </summary>
-        public bool RunSql(string command, SqlParameter[] parameters = null)
+        public bool RunSql(string command, params SqlParameter[] parameters)
         {
             return RunSql(command, parameters, true);
         }
@@ -123,10 +123,9 @@ public class SqlConnect
             _lastTextError = "";
             _lastError = false;
 
-            SqlConnection _myCnn = connExist == null ? new SqlConnection(connectionString) : connExist;
-
             while (true)
             {
+                SqlConnection _myCnn = connExist == null ? new SqlConnection(connectionString) : connExist;
                 try
                 {
                     if (!WaitConnect)
