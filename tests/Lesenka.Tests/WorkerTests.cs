@@ -33,6 +33,9 @@ public class WorkerTests : IDisposable
         Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.00000100m, 9000.00000000m, 0.00000100m, 0.01000000m, 1000000.00000000m, 0.01000000m, 10.00000000m);
         Market.SetBook("BTCUSDT", 50000m, 1m, 50010m, 1m);
         Market.SetBalance("USDT", 1000m);
+        // The Binance clients share one table of symbol filters, read by the last one made (from the exchange when its file is absent).
+        File.Delete(Path.Combine(Application.StartupPath, "BinanceExchangeInfo.xml"));
+        new BotBinance("", "").Dispose();
         if (_bot == null)
         {
             File.Delete(Path.Combine(Application.StartupPath, "Order.mdb"));
