@@ -7,17 +7,19 @@ using System.Threading;
 using System.Windows.Forms;
 using ExchangeStandIn;
 using Lesenka.Bot;
-using Lesenka.Bot.Hitbtc;
 using Xunit;
 
 /// <summary>The exchange clients, through IBot, on the stand-in exchange (stubs/Exchange).</summary>
 public class ExchangeTests : IDisposable
 {
-    private readonly List<IBot> _bots = new List<IBot>();
+    // BotCreate keeps one client per exchange until the form it was made for closes.
+    private readonly Form _form = new Form();
     private readonly ConcurrentQueue<Order> _updates = new ConcurrentQueue<Order>();
 
     public ExchangeTests()
     {
+        TestKeys.Activate();
+        _form.Show();
         Market.Reset();
         Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.00000100m, 9000.00000000m, 0.00000100m, 0.01000000m, 1000000.00000000m, 0.01000000m, 10.00000000m);
         Market.AddSymbol("BTCUSD", "BTC", "USD", 0.00001m, 1000m, 0.00001m, 0.01m, 1000000m, 0.01m, 0m);
@@ -33,12 +35,12 @@ public class ExchangeTests : IDisposable
 
     public void Dispose()
     {
-        foreach (var bot in _bots) bot.Dispose();
+        _form.Close();
+        _form.Dispose();
     }
 
     private IBot Start(IBot bot)
     {
-        _bots.Add(bot);
         var started = new ManualResetEventSlim();
         bot.OrderUpdate += (s, o) => _updates.Enqueue(new Order(o));
         bot.Reconnect += (s, e) => started.Set();
@@ -64,7 +66,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void ABinanceLimitOrderRestsThenFillsWhenThePriceCrossesIt()
     {
-        var bot = Start(new BotBinance("key", "secret"));
+        var bot = Start(BotCreate.CreateBot(0, _form));
         var placed = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.01m, "ladder1", 49000m, TimeInForce.GoodTillCancel);
         Assert.Equal(OrderStatus.New, placed.Status);
         Assert.Equal(OrderStatus.New, bot.GetOrderSpot("BTCUSDT", placed.OrderId, "ladder1").Status);
@@ -89,7 +91,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void ABinanceCancelAnswersWithTheFillSoFarAndTheStreamCarriesTheOrdersOwnId()
     {
-        var bot = Start(new BotBinance("key", "secret"));
+        var bot = Start(BotCreate.CreateBot(0, _form));
         var placed = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Sell, OrderType.Limit, 0.05m, "ladder2", 50500m, TimeInForce.GoodTillCancel);
         Market.SetBook("BTCUSDT", 50500m, 0.02m, 50510m, 1m);
         WaitFor(() => Updated("ladder2", u => u.QuantityFilled == 0.02m));
@@ -107,8 +109,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void ABinanceMarketOrderFillsAtOnceAtTheBook()
     {
-        IBot bot = new BotBinance("key", "secret");
-        _bots.Add(bot);
+        IBot bot = BotCreate.CreateBot(0, _form);
         var order = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Sell, OrderType.Market, 0.01m, "trail1", 0m, TimeInForce.GoodTillCancel);
         Assert.Equal(OrderStatus.Filled, order.Status);
         Assert.Equal(0.01m, order.QuantityFilled);
@@ -119,8 +120,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void SymbolSettingsComeFromTheExchangesFilters()
     {
-        IBot bot = new BotBinance("key", "secret");
-        _bots.Add(bot);
+        IBot bot = BotCreate.CreateBot(0, _form);
         var s = bot.GetSettingSymbol("BTCUSDT");
         Assert.Equal(0.00000100m, s.LotSizeFilter.StepSize);
         Assert.Equal(9000m, s.LotSizeFilter.MaxQuantity);
@@ -132,8 +132,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void AnUnknownSymbolGivesNoPriceAndAnOrderBreakingAFilterOrTheBalanceIsRefused()
     {
-        IBot bot = new BotBinance("key", "secret");
-        _bots.Add(bot);
+        IBot bot = BotCreate.CreateBot(0, _form);
         Assert.False(bot.GetCurrentKurs("NOPEUSDT", out var ask, out var bid, false));
         var e = Assert.Throws<Exception>(() => bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.0000015m, "x1", 49000m, TimeInForce.GoodTillCancel));
         Assert.Contains("LOT_SIZE", e.Message);
@@ -144,7 +143,7 @@ public class ExchangeTests : IDisposable
     [Fact]
     public void OnePassThroughHitbtc()
     {
-        IBot bot = new BotHitbtc("key", "secret");
+        IBot bot = BotCreate.CreateBot(1, _form);
         Assert.Equal(0.00001m, bot.GetSettingSymbol("BTCUSD").LotSizeFilter.StepSize);
         // The ladder looks up the price before the streams start; BTCUSDT is HitBTC's BTCUSD.
         Assert.True(bot.GetCurrentKurs("BTCUSDT", out var ask, out var bid, true));

@@ -8,7 +8,7 @@ using Lesenka;
 /// <summary>Keys as the service hands them out on activation.</summary>
 public static class TestKeys
 {
-    /// <summary>Sets MyProg.SettingKey as the key activation does: the service's public key, the Binance API key encrypted with its private key, the secret.</summary>
+    /// <summary>Sets MyProg.SettingKey as the key activation does: the service's public key, the API keys encrypted with its private key, the secrets.</summary>
     public static void Activate()
     {
         using (var service = new RSACryptoServiceProvider(1024))
@@ -17,6 +17,8 @@ public static class TestKeys
             data.Key_Public = service.ToXmlString(false);
             data.keyApiCryptRSABinance = EncryptWithPrivate(service.ExportParameters(true), "api-key");
             data.YOURSECRETCrypt_Binance = "api-secret";
+            data.keyApiCryptRSAHitBtc = data.keyApiCryptRSABinance;
+            data.YOURSECRETCrypt_HitBtc = "api-secret";
         }
     }
 
