@@ -130,8 +130,8 @@ public class MainWindowTests : IDisposable
             answer.Start();
             Find<Button>("btnNewJob").PerformClick();
         }
-        // The coin, its pair, and the confirmation.
-        Assert.Equal(new[] { "Внимание Введите монету которую наращиваем", "Внимание Введите пару к BTC", "Внимание !!!" }, prompts);
+        // The exchange (Binance, the first), the coin, its pair, and the confirmation.
+        Assert.Equal(new[] { "Внимание !!! Выберите биржу для бота", "Внимание Введите монету которую наращиваем", "Внимание Введите пару к BTC", "Внимание !!!" }, prompts);
         var stopped = Find<ListBox>("listBox_UnRunning");
         Assert.Equal(new[] { "1. BTCUSDT up BTC (Binance)" }, Texts(stopped));
         Assert.Equal(0, stopped.SelectedIndex);
