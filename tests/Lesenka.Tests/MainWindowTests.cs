@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -41,6 +42,9 @@ public class MainWindowTests : IDisposable
     {
         if (_form != null)
         {
+            // The bots stop first (a cycle with no fill ends at once), so no pass of theirs outlives the test.
+            foreach (var work in Find<ListBox>("listBox_Running").Items.Cast<Worker>().ToList()) work.StartStop();
+            WaitFor(() => Find<ListBox>("listBox_Running").Items.Count == 0);
             Works.CloseProgram();
             _form.Close();
             _form.Dispose();
@@ -77,7 +81,7 @@ public class MainWindowTests : IDisposable
                 firstStep = 0.2m, orderStep = 0.35m, plusStep = 0.15m, profit = 0.7m, trailing = 0.1m, martingale = 10
             };
             Assert.True(sql.RunSql("Insert Into [Work] (Val1, Val2, strateg, xmlCurrentSetting, Mode, Birga) Values (@Val1, 'USDT', 0, @xml, @Mode, 0)",
-                new System.Collections.Generic.Dictionary<string, object> { { "@Val1", val1 }, { "@xml", MyXml.ObjectToXml(cfg) }, { "@Mode", mode } }));
+                new Dictionary<string, object> { { "@Val1", val1 }, { "@xml", MyXml.ObjectToXml(cfg) }, { "@Mode", mode } }));
         }
     }
 
@@ -113,7 +117,7 @@ public class MainWindowTests : IDisposable
     public void ABotCreatedWithItsPromptsAnsweredRunsFromTheStoppedListAndItsFirstOrderShows()
     {
         Open();
-        var prompts = new System.Collections.Generic.List<string>();
+        var prompts = new List<string>();
         using (var answer = new System.Windows.Forms.Timer { Interval = 100 })
         {
             answer.Tick += (s, e) =>
@@ -178,17 +182,30 @@ public class MainWindowTests : IDisposable
     [Fact]
     public void SettingsAppliedThroughTheDialogReachTheWorkerAndWork()
     {
-        Bots(("BTC", 1));
+        Bots(("BTC", 1), ("ETH", 0));
         Open();
         WaitFor(() => Orders.Length == 4);
-        Find<Button>("btnSettingJobRunning").PerformClick();
-        var dialog = Application.OpenForms.OfType<Frm_SettingJob>().Single();
-        Find<TextBox>("profit", dialog).Text = "1,5";
-        Find<Button>("btn_Store", dialog).PerformClick();
+        void Apply(string button, string profit)
+        {
+            Find<Button>(button).PerformClick();
+            var dialog = Application.OpenForms.OfType<Frm_SettingJob>().Single();
+            Find<TextBox>("profit", dialog).Text = profit;
+            Find<Button>("btn_Store", dialog).PerformClick();
+        }
+        decimal Stored(int key) => MyXml.XmlToObject<SettingWork>(MyProg.sqlBot.GetScalarString($"Select xmlCurrentSetting From [Work] Where keyWork = {key}")).profit;
 
+        Apply("btnSettingJobRunning", "1,5");
         Assert.Equal(1.5m, Running().CurrentSetting.profit);
-        var xml = MyProg.sqlBot.GetScalarString("Select xmlCurrentSetting From [Work] Where keyWork = 1");
-        Assert.Equal(1.5m, MyXml.XmlToObject<SettingWork>(xml).profit);
+        Assert.Equal(1.5m, Stored(1));
+
+        // A stopped bot takes them for its next run, and places nothing.
+        Find<ListBox>("listBox_UnRunning").SelectedIndex = 0;
+        Apply("btnSettingJobUnRunning", "2");
+        Assert.Equal(2m, ((Worker)Find<ListBox>("listBox_UnRunning").Items[0]).CurrentSetting.profit);
+        Assert.Equal(2m, Stored(2));
+        Thread.Sleep(500);
+        Assert.True(new BotBinance("k", "s").GetOpenOrders(out var open));
+        Assert.DoesNotContain(open, o => o.Symbol == "ETHUSDT");
     }
 
     [Fact]
