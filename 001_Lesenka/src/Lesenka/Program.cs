@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using JalnetixControls;
 using TypeLib;
+using ServiceTelvoRa = TypeLib.ServiceTelvoRa;
 using Dbg = Lesenka.Dbg;
 
 namespace Lesenka {

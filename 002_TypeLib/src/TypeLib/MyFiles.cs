@@ -42,7 +42,7 @@ namespace TypeLib
         /// </summary>
         /// <param name="dir">Папка, в которой удаляются файлы</param>
         /// <param name="downDir">Удалять вложенные папки?</param>
-        public static bool DeleteTmpFiles(string dir, bool downDir)
+        public static bool DeleteTmpFiles(string dir, bool downDir = true)
         {
             bool retb = true;
 
@@ -88,7 +88,7 @@ namespace TypeLib
         /// </summary>
         /// <param name="dir">Папка, в которой восстанавливаются файлы</param>
         /// <param name="downDir">Обрабатывать вложенные папки?</param>
-        public static bool RestoreTmpFiles(string dir, bool downDir)
+        public static bool RestoreTmpFiles(string dir, bool downDir = true)
         {
             bool retb = true;
 
@@ -217,7 +217,7 @@ namespace TypeLib
             /// <summary>
             /// The whole tree is scanned in the constructor; null filter arrays mean no filtering.
             /// </summary>
-            public MyListFiles(string dir, String[] notDir, String[] onlyExt, String[] notExt, bool notSubDir)
+            public MyListFiles(string dir, String[] notDir = null, String[] onlyExt = null, String[] notExt = null, bool notSubDir = false)
             {
                 _startDir = dir;
                 _notDir = notDir;

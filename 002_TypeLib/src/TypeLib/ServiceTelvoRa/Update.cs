@@ -1,0 +1,75 @@
+using System;
+using System.Configuration;
+using System.ServiceModel;
+using System.Xml;
+using TelvoRaServiceUpdate;
+
+namespace TypeLib.ServiceTelvoRa
+{
+    /// <summary>
+    /// The update service of the maker's server (TelvoRa.AdressTelvoRa(), port 5123, path /Update).
+    /// </summary>
+    public static class Update
+    {
+        public static string Url()
+        {
+            return TelvoRa.AdressTelvoRa().TrimEnd('/') + ":5123/Update";
+        }
+
+        /// <summary>
+        /// A channel factory of the update service; the times are in seconds. The answers carry
+        /// whole files, so their size is not limited.
+        /// </summary>
+        public static ChannelFactory<TelvoRaUpdateContract> GetChannelVCF(int openTime, int closeTime, int sendTime, int receiveTime)
+        {
+            var binding = new BasicHttpBinding
+            {
+                OpenTimeout = TimeSpan.FromSeconds(openTime),
+                CloseTimeout = TimeSpan.FromSeconds(closeTime),
+                SendTimeout = TimeSpan.FromSeconds(sendTime),
+                ReceiveTimeout = TimeSpan.FromSeconds(receiveTime),
+                MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferSize = int.MaxValue,
+                ReaderQuotas = XmlDictionaryReaderQuotas.Max
+            };
+            return new ChannelFactory<TelvoRaUpdateContract>(binding, new EndpointAddress(Url()));
+        }
+
+        /// <summary>
+        /// Whether the update service answers now.
+        /// </summary>
+        public static bool LastConnect()
+        {
+            var cf = GetChannelVCF(5, 5, 5, 5);
+            try
+            {
+                cf.CreateChannel().TestConnected();
+                cf.Close();
+                return true;
+            }
+            catch (Exception e)
+            {
+                cf.Abort();
+                new Dbg().SendLogExept(e);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A setting the maker gives the client idKlient: the appSettings entry name of the exe's
+        /// config, which is that client's; def when there is none.
+        /// </summary>
+        public static string GetAdminSetting(string name, string def, long idKlient)
+        {
+            return ConfigurationManager.AppSettings[name] ?? def;
+        }
+    }
+
+    /// <summary>
+    /// The developer's machine (MyProg.JalnetixDebug), where the start asks before it updates.
+    /// </summary>
+    public static class MySetCafe
+    {
+        public static bool JalnetixDebug => global::Lesenka.MyProg.JalnetixDebug;
+    }
+}
