@@ -389,7 +389,7 @@ using TelvoRaServiceUpdate;
                     if (File.Exists(str))
                     {
                         message("LogStartNewVersionProgramm", "Запуск обновленной версии программы...", 1);
-                        var inf = new ProcessStartInfo(str) {CreateNoWindow = true, UseShellExecute = false, Arguments = "\\update"};
+                        var inf = new ProcessStartInfo(str) {CreateNoWindow = true, UseShellExecute = false, Arguments = "\"\\update\""};
                         if (MyComputer.IsAdmin(false)) inf.Verb = "runas";
                         Process.Start(inf);
                         while (!CheckOneInstance.IsInstExist(CheckOneInstance.MutexName))

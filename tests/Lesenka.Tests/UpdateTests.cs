@@ -48,7 +48,7 @@ public class UpdateTests
     {
         // The other copy: a small program of this folder that takes the program's one-copy lock.
         string exe = Path.Combine(Dir, "OtherCopy.exe");
-        var options = new CompilerParameters(new[] { "System.Windows.Forms.dll", Path.Combine(Dir, "Lesenka.exe") }, exe) { GenerateExecutable = true };
+        var options = new CompilerParameters(new[] { "System.Windows.Forms.dll", typeof(CheckOneInstance).Assembly.Location }, exe) { GenerateExecutable = true };
         var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options,
             "class P { static void Main() { System.Console.WriteLine(TypeLib.CheckOneInstance.IsInstanceExist(true)); System.Console.ReadLine(); } }");
         Assert.False(compiled.Errors.HasErrors);
