@@ -12,7 +12,7 @@ namespace TypeLib
     /// Whether another copy of the program (from the same folder) runs. A name stands for a lock
     /// each process may hold: a file name.pid.lock in the temp folder with its first byte locked
     /// (FileStream.Lock is seen by other processes under Mono too, a named Mutex is not). The lock
-    /// goes with the process.
+    /// goes with the process; its file is removed when the program ends.
     /// </summary>
     public static class CheckOneInstance
     {
@@ -94,11 +94,13 @@ namespace TypeLib
                     }
                 }
                 Held[name] = fs;
-                AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+                EventHandler release = (s, e) =>
                 {
                     fs.Dispose();
                     File.Delete(file);
                 };
+                AppDomain.CurrentDomain.ProcessExit += release;
+                AppDomain.CurrentDomain.DomainUnload += release;
             }
         }
     }
