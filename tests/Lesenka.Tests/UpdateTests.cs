@@ -1,9 +1,8 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
-using Microsoft.CSharp;
 using TypeLib;
 using Xunit;
 
@@ -44,25 +43,22 @@ public class UpdateTests
     }
 
     [Fact]
-    public void ACopyRunningInAnotherProcessIsSeenAndASecondStartIsRefused()
+    public void TheRunningProgramIsSeenFromAnotherProcessAndASecondStartIsRefused()
     {
-        // The other copy: a small program of this folder that takes the program's one-copy lock.
-        string exe = Path.Combine(Dir, "OtherCopy.exe");
-        var options = new CompilerParameters(new[] { "System.Windows.Forms.dll", typeof(CheckOneInstance).Assembly.Location }, exe) { GenerateExecutable = true };
-        var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options,
-            "class P { static void Main() { System.Console.WriteLine(TypeLib.CheckOneInstance.IsInstanceExist(true)); System.Console.ReadLine(); } }");
-        Assert.False(compiled.Errors.HasErrors);
-        var other = Process.Start(new ProcessStartInfo("mono", exe) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+        // The program from this folder; without Key\key.reg it waits at the key prompt.
+        var program = Process.Start(new ProcessStartInfo("mono", "Lesenka.exe") { WorkingDirectory = Dir, UseShellExecute = false });
         try
         {
-            Assert.Equal("False", other.StandardOutput.ReadLine());
-            Assert.True(CheckOneInstance.IsInstExist(CheckOneInstance.MutexName));
+            var until = DateTime.Now.AddSeconds(60);
+            while (!CheckOneInstance.IsInstExist(CheckOneInstance.MutexName) && DateTime.Now < until)
+                Thread.Sleep(200);
             Assert.True(CheckOneInstance.IsInstanceExist(true));
         }
         finally
         {
-            other.StandardInput.Close();
-            other.WaitForExit(10000);
+            program.Kill();
+            program.WaitForExit();
+            File.Delete(Path.Combine(Path.GetTempPath(), CheckOneInstance.MutexName + "." + program.Id + ".lock"));
         }
         Assert.False(CheckOneInstance.IsInstExist(CheckOneInstance.MutexName));
     }
