@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using TypeLib;
+using Xunit;
+
+// The self-update against the stand-in update service that test.sh starts (its folder of current
+// files is STANDIN_UPDATE_FOLDER), and the one-copy check seen from another process.
+public class UpdateTests
+{
+    private static string Dir => Application.StartupPath;
+
+    [Fact]
+    public void UpdateLoadsTheNewerFilesRenamesTheReplacedOneAndThenFindsNothingNewer()
+    {
+        string current = Environment.GetEnvironmentVariable("STANDIN_UPDATE_FOLDER");
+        string mine = Path.Combine(Dir, "UpdateTest.txt"), added = Path.Combine(Dir, "upd", "Added.txt");
+        File.WriteAllText(mine, "old");
+        File.SetLastWriteTime(mine, DateTime.Now.AddDays(-1));
+        File.WriteAllText(Path.Combine(current, "UpdateTest.txt"), "new");
+        Directory.CreateDirectory(Path.Combine(current, "upd"));
+        File.WriteAllText(Path.Combine(current, "upd", "Added.txt"), "added");
+        try
+        {
+            Assert.True(UpdateLib.UpdateFileProg(null));
+            Assert.Equal("new", File.ReadAllText(mine));
+            Assert.Equal("old", File.ReadAllText(Path.Combine(Dir, "#UpdateTest.txt")));
+            Assert.Equal("added", File.ReadAllText(added));
+
+            Assert.False(UpdateLib.UpdateFileProg(null));
+            Assert.False(File.Exists(Path.Combine(Dir, "#UpdateTest.txt")));
+        }
+        finally
+        {
+            Directory.Delete(current, true);
+            Directory.CreateDirectory(current);
+            File.Delete(mine);
+            File.Delete(Path.Combine(Dir, "#UpdateTest.txt"));
+            Directory.Delete(Path.Combine(Dir, "upd"), true);
+        }
+    }
+
+    [Fact]
+    public void TheRunningProgramIsSeenFromAnotherProcessAndASecondStartIsRefused()
+    {
+        // The program from this folder; without Key\key.reg it waits at the key prompt.
+        var program = Process.Start(new ProcessStartInfo("mono", "Lesenka.exe") { WorkingDirectory = Dir, UseShellExecute = false });
+        try
+        {
+            var until = DateTime.Now.AddSeconds(60);
+            while (!CheckOneInstance.IsInstExist(CheckOneInstance.MutexName) && DateTime.Now < until)
+                Thread.Sleep(200);
+            Assert.True(CheckOneInstance.IsInstanceExist(true));
+        }
+        finally
+        {
+            program.Kill();
+            program.WaitForExit();
+            File.Delete(Path.Combine(Path.GetTempPath(), CheckOneInstance.MutexName + "." + program.Id + ".lock"));
+        }
+        Assert.False(CheckOneInstance.IsInstExist(CheckOneInstance.MutexName));
+    }
+}
