@@ -31,6 +31,8 @@ public class ExchangeTests : IDisposable
         // The clients take the symbol filters from the exchange only when their file is absent.
         foreach (var file in new[] { "BinanceExchangeInfo.xml", "HitbtcExchangeInfo.xml" })
             File.Delete(Path.Combine(Application.StartupPath, file));
+        // A client BotCreate still keeps from another test would not read them again: a new one does, for all.
+        new BotBinance("", "").Dispose();
     }
 
     public void Dispose()

@@ -178,10 +178,10 @@ public class WorkerTests : IDisposable
         var order = Jobs("Level = -1").Single();
         Assert.Equal((int)OrderType.Market, Convert.ToInt32(order["Type"]));
         Assert.Equal(0.0004m, D(order, "QuantityFilled"));
-        // The worker sells the order back with the rest, and the pass UserBuySell starts ends without an error.
-        WaitFor(() => _trace.Any(l => l.Message.Contains("from UserBuySell")));
-        Assert.False(_trace.First(l => l.Message.Contains("from UserBuySell")).Error);
+        // The worker sells the order back with the rest, once, without an error.
+        WaitFor(() => Jobs("Side = 1").Any());
         Assert.Single(Jobs("Side = 1"));
+        Assert.DoesNotContain(_trace, l => l.Error);
     }
 
     [Fact]

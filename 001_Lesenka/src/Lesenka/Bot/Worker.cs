@@ -1662,7 +1662,7 @@ namespace Lesenka.Bot
 
         /// <summary>
         /// Places a user-sized market order on the normal side at level -1, outside the ladder
-        /// numbering, then always starts a pass.
+        /// numbering, then asks for a pass (the fill also does: one chain of passes takes both).
         /// </summary>
         public void UserBuySell()
         {
@@ -1681,7 +1681,7 @@ namespace Lesenka.Bot
                 MessageBox.Show(e.Message);
             }
 
-            Task.Run(() => StartWork(new IncomingData(waitError, "UserBuySell", true)));
+            StartRecicle(waitError, "UserBuySell");
         }
 
         private static bool Zapros(string valute, IBot bot, out decimal kol)
@@ -1760,7 +1760,7 @@ namespace Lesenka.Bot
                 MessageBox.Show(e.Message);
             }
 
-            Task.Run(() => StartWork(new IncomingData(waitError, "UserBuySell", true)));
+            StartRecicle(waitError, "UserBuySell");
         }
 
         public void UserReset()
