@@ -27,7 +27,7 @@ public class ChartTests : IDisposable
 
     public ChartTests()
     {
-        // The program runs in its users' culture (NOTES.md).
+        // The program runs in its users' culture (Russian: a decimal comma).
         Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
         _form.Controls.Add(_chart);
         _form.Controls.Add(_cmbTime);

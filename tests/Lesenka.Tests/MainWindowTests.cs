@@ -94,7 +94,9 @@ public class MainWindowTests : IDisposable
 
     private static string[] Texts(ListBox box) => box.Items.Cast<object>().Select(box.GetItemText).ToArray();
 
-    private static int Mode(Worker work) => MyProg.sqlBot.GetScalarInt($"Select Mode From [Work] Where keyWork = {work.KeyWork}");
+    private static Dictionary<string, object> Key(int keyWork) => new Dictionary<string, object> { { "@keyWork", keyWork } };
+
+    private static int Mode(Worker work) => MyProg.sqlBot.GetScalarInt("Select Mode From [Work] Where keyWork = @keyWork", Key(work.KeyWork));
 
     private Worker Running(int index = 0) => (Worker)Find<ListBox>("listBox_Running").Items[index];
 
@@ -192,7 +194,7 @@ public class MainWindowTests : IDisposable
             Find<TextBox>("profit", dialog).Text = profit;
             Find<Button>("btn_Store", dialog).PerformClick();
         }
-        decimal Stored(int key) => MyXml.XmlToObject<SettingWork>(MyProg.sqlBot.GetScalarString($"Select xmlCurrentSetting From [Work] Where keyWork = {key}")).profit;
+        decimal Stored(int key) => MyXml.XmlToObject<SettingWork>(MyProg.sqlBot.GetScalarString("Select xmlCurrentSetting From [Work] Where keyWork = @keyWork", Key(key))).profit;
 
         Apply("btnSettingJobRunning", "1,5");
         Assert.Equal(1.5m, Running().CurrentSetting.profit);

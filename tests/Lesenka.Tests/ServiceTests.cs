@@ -54,15 +54,6 @@ public class ServiceTests
     }
 
     [Fact]
-    public void TheLicenceServiceRefusesAKey()
-    {
-        var rp = new GetParam<Responce>("http://server.example:5123/XComBot/", "GetBot/1234567890");
-        Assert.True(rp.DownloadOk, rp.Error);
-        Assert.Equal(-1, rp.Data.Code);
-        Assert.Contains("1234567890", rp.Data.CodeDescr);
-    }
-
-    [Fact]
     public void AServiceThatDoesNotAnswerGivesItsError()
     {
         var rp = new GetParam<Responce>("http://127.0.0.1:5199/XComBot/", "GetBot/1");

@@ -8,7 +8,7 @@ public class SettingBotTests
 {
     public SettingBotTests()
     {
-        // The rounding trims with the comma of the users' culture (NOTES.md).
+        // The rounding (SettingSymbolExchange.GetCorrect*) trims with the comma of the users' Russian culture.
         Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ru-RU");
     }
 

@@ -19,7 +19,7 @@ public class SettingJobTests : IDisposable
 
     public SettingJobTests()
     {
-        // The rounding trims with the comma of the users' culture (NOTES.md); the refresh runs on a pool thread.
+        // The rounding (SettingSymbolExchange.GetCorrect*) trims with the comma of the users' Russian culture; the refresh runs on a pool thread.
         Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ru-RU");
         Market.Reset();
         Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.00001m, 9000m, 0.00001m, 0.01m, 1000000m, 0.01m, 10m);

@@ -76,11 +76,13 @@ public class WorkerTests : IDisposable
         WaitFor(() => _bot.GetCurrentKurs("BTCUSDT", out var a, out var b, false) && a == ask && b == bid);
     }
 
-    private DataRow[] Jobs(string where) => MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where keyWork = {_key} AND {where} Order By [Level]").Select();
+    private Dictionary<string, object> Key => new Dictionary<string, object> { { "@keyWork", _key } };
+
+    private DataRow[] Jobs(string where) => MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where keyWork = @keyWork AND {where} Order By [Level]", Key).Select();
 
     private static decimal D(DataRow row, string column) => Convert.ToDecimal(row[column]);
 
-    private int Work(string column) => MyProg.sqlBot.GetScalarInt($"Select {column} From [Work] Where keyWork = {_key}");
+    private int Work(string column) => MyProg.sqlBot.GetScalarInt($"Select {column} From [Work] Where keyWork = @keyWork", Key);
 
     /// <summary>The Work row CreateWorker inserts for the pair it offers (USDT grown on BTCUSDT), then Start and StartManual.</summary>
     private Worker StartWorker(decimal trailingProc = 0)

@@ -199,7 +199,7 @@ namespace Lesenka
         private void CreateWorker()
         {
             if (!Worker.CreateWorker(out int keyWork, _sql, _frm)) return;
-            var work = AddWorker(keyWork, _sql.GetScalarInt($"Select [Birga] From [Work] Where [keyWork] = {keyWork}"));
+            var work = AddWorker(keyWork, _sql.GetScalarInt("Select [Birga] From [Work] Where [keyWork] = @keyWork", new Dictionary<string, object> { { "@keyWork", keyWork } }));
             if (work == null) return;
             FillBoxes();
             _boxUnRunning.SelectedItem = work;
@@ -213,7 +213,7 @@ namespace Lesenka
         {
             foreach (var work in _works.ToArray())
             {
-                int mode = _sql.GetScalarInt($"Select [Mode] From [Work] Where [keyWork] = {work.KeyWork}");
+                int mode = _sql.GetScalarInt("Select [Mode] From [Work] Where [keyWork] = @keyWork", new Dictionary<string, object> { { "@keyWork", work.KeyWork } });
                 if (mode != 1 && mode != 2) continue;
                 work.Start();
                 work.StartManual();

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.ServiceModel;
 using System.Xml;
 using TelvoRaServiceUpdate;
@@ -56,12 +55,13 @@ namespace TypeLib.ServiceTelvoRa
         }
 
         /// <summary>
-        /// A setting the maker gives the client idKlient: the appSettings entry name of the exe's
-        /// config, which is that client's; def when there is none.
+        /// A setting the maker's server gives the client idKlient (its lock and unlock lists, its
+        /// update licence). That server can't be had here, so every name gets the default its caller
+        /// gives: the licence and lock checks stay in force, and no local setting passes them.
         /// </summary>
         public static string GetAdminSetting(string name, string def, long idKlient)
         {
-            return ConfigurationManager.AppSettings[name] ?? def;
+            return def;
         }
     }
 
