@@ -211,6 +211,29 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
+    public void TheSettingsOfANewBotPreviewItsLadderFromTheMarketPriceAndListItInTheLadderWindow()
+    {
+        Bots(("BTC", 0));
+        Open();
+        Find<ListBox>("listBox_UnRunning").SelectedIndex = 0;
+        Find<Button>("btnSettingJobUnRunning").PerformClick();
+        var dialog = Application.OpenForms.OfType<Frm_SettingJob>().Single();
+        WaitFor(() => Find<Button>("Btn_RefreshPrice", dialog).Enabled && Find<TextBox>("price1", dialog).Text != "");
+        // The bot sells BTC first: the bid moved up by the first step of 0,2 %.
+        Assert.Equal("50100", Find<TextBox>("price1", dialog).Text);
+        Assert.DoesNotContain("ОШИБКА ФИЛЬТРА", Find<TextBox>("textBox_Info", dialog).Text);
+
+        var work = (Worker)Find<ListBox>("listBox_UnRunning").Items[0];
+        var komsa = CalcLesenka.ConvertSettingKomsa(work.MyBot.GetSettingKomsa("BTCUSDT"), work.CurrentSetting.trailing);
+        CalcLesenka.CalcQuantity(work.CurrentSetting, komsa, 50000m, 1m, 50000m, work.MyBot, out var quantity);
+        CalcLesenka.CalcJob(work.CurrentSetting, komsa, quantity, 50000m, -1, null, 0m, out var jobs, out _);
+        Find<Button>("btn_Lesenka", dialog).PerformClick();
+        var grid = dialog.OwnedForms.OfType<global::Lesenka.Lesenka>().Single().Controls.OfType<DataGridView>().Single();
+        Assert.Equal(jobs.Select(j => j.price), grid.Rows.Cast<DataGridViewRow>().Select(r => (decimal)r.Cells["price"].Value));
+        dialog.Close();
+    }
+
+    [Fact]
     public void TheLogShowsTheWorkersLinesAndFiltersThemByTheSelectedBot()
     {
         Bots(("BTC", 1), ("ETH", 1));

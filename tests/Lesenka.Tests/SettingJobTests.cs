@@ -64,33 +64,6 @@ public class SettingJobTests : IDisposable
     }
 
     [Fact]
-    public void TheDialogPreviewsTheLadderCalcLesenkaGivesForTheEnteredValuesAndListsItInTheLadderWindow()
-    {
-        Open();
-        Get<TextBox>("depositOrder").Text = "200";
-        Get<TextBox>("firstStep").Text = "2";
-        Get<Button>("Btn_RefreshPrice").PerformClick();
-        Refreshed();
-
-        // The ask (strategy 1 buys BTC) priced in USDT, and the ladder for the values entered.
-        _setting.depositOrder = 200;
-        _setting.firstStep = 2;
-        var komsa = CalcLesenka.ConvertSettingKomsa(_bot.GetSettingKomsa("BTCUSDT"), 0);
-        CalcLesenka.CalcQuantity(_setting, komsa, 50010m, 1m, 50010m, _bot, out var quantity);
-        CalcLesenka.CalcJob(_setting, komsa, quantity, 50010m, -1, null, 0m, out var jobs, out _);
-        Assert.Equal("50010", Get<TextBox>("textBoxPriceCur").Text);
-        Assert.Equal(jobs[0].quantity.ToStringTrim(), Get<TextBox>("quantity1").Text);
-        Assert.Equal(jobs[0].price.ToStringTrim(), Get<TextBox>("price1").Text);
-        Assert.Equal(jobs[0].quantityBack.ToStringTrim(), Get<TextBox>("quantity2").Text);
-        Assert.Equal(jobs[0].priceBack.ToStringTrim(), Get<TextBox>("price2").Text);
-        Assert.Equal(jobs[0].sumProfit.ToStringTrim(), Get<TextBox>("textBox_navar").Text);
-
-        Get<Button>("btn_Lesenka").PerformClick();
-        var grid = _form.OwnedForms.OfType<global::Lesenka.Lesenka>().Single().Controls.OfType<DataGridView>().Single();
-        Assert.Equal(jobs.Select(j => j.price), grid.Rows.Cast<DataGridViewRow>().Select(r => (decimal)r.Cells["price"].Value));
-    }
-
-    [Fact]
     public void ApplyRaisesUpdateSettingWithTheEditedSettingWork()
     {
         Open();

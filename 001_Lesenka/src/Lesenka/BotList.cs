@@ -172,12 +172,13 @@ namespace Lesenka
 
         /// <summary>
         /// A running bot takes the settings through EditSetting; a stopped one, whose worker makes no
-        /// passes, just takes them for its next run. Either way they are stored in [Work].
+        /// passes, just takes them for its next run. Either way they are stored in [Work]. A bot
+        /// without orders hands no history, so the dialog previews its ladder from the current price.
         /// </summary>
         private void OpenSetting(Worker work)
         {
             if (work == null) return;
-            var frm = new Frm_SettingJob(_frm, work.CurrentSetting, work.ListJob, work.MyBot);
+            var frm = new Frm_SettingJob(_frm, work.CurrentSetting, work.ListJob.Count > 0 ? work.ListJob : null, work.MyBot);
             frm.UpdateSetting += (snd, arg) =>
             {
                 if (IsRunning(work))
