@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Binance.Net.Objects.Futures.FuturesData;
 using ExchangeStandIn;
 using Lesenka;
 using Lesenka.Bot;
@@ -252,5 +253,63 @@ public class MainWindowTests : IDisposable
         Find<ListBox>("listBox_Running").SelectedIndex = 0;
         Assert.Equal(new[] { 1 }, Keys());
         WaitFor(() => new BotBinance("k", "s").GetOpenOrders(out var open) && open.Count == 8);
+    }
+
+    private static readonly string OrderFolder = Path.Combine(Dir, "OrderFutures");
+
+    /// <summary>
+    /// The webhook panel, there with swc.txt beside the exe, its server on port 80 of the set local address: its
+    /// boxes filled in turn (each validated as the focus leaves it), the panel started, a buy signal posted.
+    /// </summary>
+    private void RunPanel(bool demo, Action<ListBox, ListBox, ListBox> check)
+    {
+        if (Directory.Exists(OrderFolder)) Directory.Delete(OrderFolder, true);
+        File.WriteAllText(Path.Combine(Dir, "swc.txt"), "");
+        try { Open(); }
+        finally { File.Delete(Path.Combine(Dir, "swc.txt")); }
+        Find<Button>("btn_VisSWC").PerformClick();
+        Find<CheckBox>("demoRegim").Checked = demo;
+        foreach (var (box, text) in new[] { ("swcVal01", "BTC"), ("swcSum01", "0,01"), ("swcEndBy01", "buy"), ("swcEndSell01", "sell"), ("swcLeverage", "5") })
+        {
+            Assert.True(Find<TextBox>(box).Focus());
+            Find<TextBox>(box).Text = text;
+        }
+        Assert.True(Find<Button>("btn_Start").Focus());
+        Assert.Equal(new[] { "BTC", "0,01", "5" }, new[] { "swcVal01", "swcSum01", "swcLeverage" }.Select(b => Find<TextBox>(b).Text));
+        Find<Button>("btn_Start").PerformClick();
+
+        WaitFor(() => Find<Label>("labelMyIp").Text == "127.0.0.1:80");
+        Assert.StartsWith("HTTP/1.1 200 OK\r\n", WebhookTests.Send(80, WebhookTests.Post("BTCUSDT сигнал BUY")));
+        WaitFor(() => Find<ListBox>("listBoxHTTPEvent").Items.Count == 1);
+        check(Find<ListBox>("listBoxEvent"), Find<ListBox>("listBoxHTTPEvent"), Find<ListBox>("listBox1"));
+    }
+
+    [Fact]
+    public void APostEndingInTheBuySuffixPlacesAFuturesMarketBuyOfTheCoinListedInThePanel()
+    {
+        RunPanel(false, (events, http, sent) =>
+        {
+            WaitFor(() => sent.Items.Count == 1 && Directory.Exists(OrderFolder) && Directory.GetFiles(OrderFolder).Length == 1);
+            Assert.EndsWith(" => BTCUSDT сигнал BUY", (string)http.Items[0]);
+            Assert.EndsWith(" - By", (string)events.Items[0]);
+            Assert.EndsWith(" PlaceOrder BTCUSDT Buy 0,01", (string)sent.Items[0]);
+            // What the exchange answered, as the program keeps it: filled at the book's ask.
+            var order = MyXml.ObjectFromFileXml<BinanceFuturesPlacedOrder>(Directory.GetFiles(OrderFolder)[0], out var ok);
+            Assert.True(ok);
+            Assert.Equal(("BTCUSDT", Binance.Net.Enums.OrderSide.Buy, Binance.Net.Enums.OrderStatus.Filled, 0.01m, 50010m), (order.Symbol, order.Side, order.Status, order.QuantityFilled, order.AvgPrice));
+        });
+    }
+
+    [Fact]
+    public void InDemoModeTheSignalIsListedButNoOrderIsPlaced()
+    {
+        RunPanel(true, (events, http, sent) =>
+        {
+            WaitFor(() => events.Items.Count == 1);
+            Thread.Sleep(1000);
+            Application.DoEvents();
+            Assert.Empty(sent.Items);
+            Assert.False(Directory.Exists(OrderFolder));
+        });
     }
 }

@@ -100,8 +100,8 @@ namespace Lesenka
             // Сохраняю данные 
             new MyForm.StoredControl(frm, _swcVal, _swcSum, _swcEndBy, _swcEndSell, swcLeverage, demoRegim);
 
-            // Проверка на правильный ввод только чисел
-            new DecimalValidating(new TextBox[] { _swcVal, _swcSum,swcLeverage}, false);
+            // Проверка на правильный ввод только чисел (монета - название, не число)
+            new DecimalValidating(new TextBox[] { _swcSum,swcLeverage}, false);
         }
         // Привязка событий к листам для обнуления
         private void AddPopUpClear(ListBox box)
