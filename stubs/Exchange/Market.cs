@@ -1,7 +1,8 @@
 // Stands in for the exchanges' servers (Binance spot and USDT futures, HitBTC), which can't be reached from here: one
 // in-process market, shared by every client object of the Binance.Net / HitBTC.Net stand-ins in this project. Whoever
 // runs the program sets the market in market.txt beside the exe (format at Load below); tests set it through the public
-// calls of Market (Reset, AddSymbol, SetBook, SetBalance, Fee).
+// calls of Market (Reset, AddSymbol, SetBook, SetBalance, Fee). As an exchange outlives the program, the accounts are kept
+// between runs in market-accounts.json beside the exe (AccountsFile).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using CryptoExchange.Net.Sockets;
+using Newtonsoft.Json;
 
 namespace ExchangeStandIn
 {
@@ -73,21 +75,80 @@ namespace ExchangeStandIn
 
     public static readonly string FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "market.txt");
 
+    /// <summary>
+    /// The accounts kept between runs: the balances, the orders (open and ended, with their fills), the last order
+    /// number and each symbol's futures position and leverage. Written when they change; deleting it starts afresh.
+    /// </summary>
+    public static readonly string AccountsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "market-accounts.json");
+
+    private sealed class Accounts
+    {
+      public long LastId;
+      public Dictionary<string, decimal[]> Balances;
+      public List<Ord> Orders;
+      /// <summary>symbol -> { position, leverage }</summary>
+      public Dictionary<string, decimal[]> Futures;
+    }
+
     /// <summary>Rate taken from the received asset on every spot fill (0.001 = 0.1 %).</summary>
     public static decimal Fee { get; set; } = 0.001m;
 
     static Market()
     {
-      if (!File.Exists(FileName)) return;
-      Load(false);
-      _fileWatch = new Timer(_ =>
-                             {
-                               try
+      if (File.Exists(FileName))
+      {
+        Load(false);
+        _fileWatch = new Timer(_ =>
                                {
-                                 if (File.GetLastWriteTimeUtc(FileName) != _fileTime) Load(true);
-                               }
-                               catch (Exception) { } // being written: read it on the next tick
-                             }, null, 1000, 1000);
+                                 try
+                                 {
+                                   if (File.GetLastWriteTimeUtc(FileName) != _fileTime) Load(true);
+                                 }
+                                 catch (Exception) { } // being written: read it on the next tick
+                               }, null, 1000, 1000);
+      }
+      try
+      {
+        ReadAccounts();
+      }
+      catch (Exception e)
+      {
+        Console.Error.WriteLine($"{AccountsFile}: {e.Message}");
+      }
+    }
+
+    /// <summary>
+    /// Reads the kept accounts in place of those in memory, as the market's first use in a run does (after market.txt,
+    /// whose balance lines count only while there is no kept state). Without the file nothing changes.
+    /// </summary>
+    public static void ReadAccounts()
+    {
+      lock (Gate)
+      {
+        if (!File.Exists(AccountsFile)) return;
+        var a = JsonConvert.DeserializeObject<Accounts>(File.ReadAllText(AccountsFile));
+        _lastId = a.LastId;
+        Balances.Clear();
+        foreach (var b in a.Balances) Balances[b.Key] = b.Value;
+        Orders.Clear();
+        Orders.AddRange(a.Orders);
+        foreach (var f in a.Futures)
+          if (Symbols.TryGetValue(f.Key, out var s))
+          {
+            s.Position = f.Value[0];
+            s.Leverage = (int)f.Value[1];
+          }
+      }
+    }
+
+    /// <summary>Writes the accounts to AccountsFile; called under the lock after each change to them.</summary>
+    private static void SaveAccounts()
+    {
+      File.WriteAllText(AccountsFile, JsonConvert.SerializeObject(new Accounts
+                                                                  {
+                                                                    LastId = _lastId, Balances = Balances, Orders = Orders,
+                                                                    Futures = Symbols.Values.ToDictionary(s => s.Name, s => new[] { s.Position, s.Leverage }),
+                                                                  }));
     }
 
     /*
@@ -97,7 +158,8 @@ namespace ExchangeStandIn
        book    NAME BID BIDQTY ASK ASKQTY         best bid and ask with the quantity at each (fills take from it)
        balance ASSET FREE
      Write steps and ticks with their scale (0.01000000, 1.00000000), as exchanges send them. The whole file is read
-     at start; when it changes later, only its book lines are read again (prices move, resting orders may fill).
+     at start; when it changes later, only its book lines are read again (prices move, resting orders may fill). The
+     balance lines count only while there is no AccountsFile: the kept balances then take their place.
      Example:
        fee 0.001
        symbol BTCUSDT BTC USDT 0.00000100 9000.00000000 0.00000100 0.01000000 1000000.00000000 0.01000000 10.00000000
@@ -136,7 +198,7 @@ namespace ExchangeStandIn
 
     #region Setting the market (file and tests)
 
-    /// <summary>Empties the market: no symbols, balances or orders; the fee back to 0.001. Open streams stay.</summary>
+    /// <summary>Empties the market: no symbols, balances or orders; the fee back to 0.001. Open streams and AccountsFile stay.</summary>
     public static void Reset()
     {
       lock (Gate)
@@ -166,12 +228,15 @@ namespace ExchangeStandIn
       {
         var s = Get(symbol);
         s.Bid = bid; s.BidQty = bidQty; s.Ask = ask; s.AskQty = askQty;
+        var filled = false;
         foreach (var o in Orders.Where(x => x.Open && x.Symbol == symbol).ToList())
-          Match(s, o);
+          filled |= Match(s, o);
+        if (filled) SaveAccounts();
         BookChanged(s);
       }
     }
 
+    /// <summary>Sets a free balance, as a balance line of market.txt does (not kept: AccountsFile is written on trades).</summary>
     public static void SetBalance(string asset, decimal free)
     {
       lock (Gate) Balance(asset)[0] = free;
@@ -218,6 +283,7 @@ namespace ExchangeStandIn
         if (o.Open && (market || o.Tif == Tif.Ioc || o.Tif == Tif.Fok))
           Close(s, o, OrdStatus.Expired, Exec.Expired, null);
         if (o.Filled > 0) BookChanged(s);
+        SaveAccounts();
         return o.Copy();
       }
     }
@@ -230,6 +296,7 @@ namespace ExchangeStandIn
         var o = Find(symbol, id, clientId, -2011, "Unknown order sent.");
         if (!o.Open) throw new MarketException(-2011, "Unknown order sent.");
         Close(Symbols[o.Symbol], o, OrdStatus.Canceled, Exec.Canceled, $"cancel{++_lastId}");
+        SaveAccounts();
         return o.Copy();
       }
     }
@@ -261,14 +328,14 @@ namespace ExchangeStandIn
 
     /// <summary>
     /// A buy fills while the ask is at or under its price, a sell while the bid is at or over it, at the order's own
-    /// price, for as much as the book holds; what it takes leaves the book.
+    /// price, for as much as the book holds; what it takes leaves the book. True when it filled.
     /// </summary>
-    private static void Match(Sym s, Ord o)
+    private static bool Match(Sym s, Ord o)
     {
       var top = o.Buy ? s.Ask : s.Bid;
-      if (top <= 0 || (o.Buy ? top > o.Price : top < o.Price)) return;
+      if (top <= 0 || (o.Buy ? top > o.Price : top < o.Price)) return false;
       var q = Math.Min(o.Qty - o.Filled, o.Buy ? s.AskQty : s.BidQty);
-      if (q <= 0) return;
+      if (q <= 0) return false;
       if (o.Buy) s.AskQty -= q; else s.BidQty -= q;
 
       o.Filled += q;
@@ -286,6 +353,7 @@ namespace ExchangeStandIn
         Balance(s.Quote)[0] += q * o.Price * (1 - Fee);
       }
       Post(o, Exec.Trade);
+      return true;
     }
 
     private static void Close(Sym s, Ord o, OrdStatus status, Exec exec, string cancelId)
@@ -317,6 +385,7 @@ namespace ExchangeStandIn
         var s = Get(symbol);
         if (leverage < 1 || leverage > 125) throw new MarketException(-4028, $"Leverage {leverage} is not valid.");
         s.Leverage = leverage;
+        SaveAccounts();
       }
     }
 
@@ -330,11 +399,13 @@ namespace ExchangeStandIn
         if (top <= 0) throw new MarketException(-2010, $"No {(buy ? "ask" : "bid")} on the book of {symbol} for a market order.");
         CheckLot(s, qty);
         s.Position += buy ? qty : -qty;
-        return new Ord
-               {
-                 Id = ++_lastId, ClientId = string.IsNullOrEmpty(clientId) ? $"standin{_lastId}" : clientId, Symbol = symbol, Buy = buy,
-                 IsMarket = true, Price = top, Qty = qty, Filled = qty, QuoteFilled = qty * top, Status = OrdStatus.Filled, Created = DateTime.UtcNow,
-               };
+        var o = new Ord
+                {
+                  Id = ++_lastId, ClientId = string.IsNullOrEmpty(clientId) ? $"standin{_lastId}" : clientId, Symbol = symbol, Buy = buy,
+                  IsMarket = true, Price = top, Qty = qty, Filled = qty, QuoteFilled = qty * top, Status = OrdStatus.Filled, Created = DateTime.UtcNow,
+                };
+        SaveAccounts();
+        return o;
       }
     }
 

@@ -23,6 +23,18 @@ public class MainWindowTests : IDisposable
     public MainWindowTests()
     {
         Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ru-RU");
+        SetMarket();
+        foreach (var file in new[] { "BinanceExchangeInfo.xml", "Order.mdb" })
+            File.Delete(Path.Combine(Dir, file));
+        // What the activation stores in key.xml, which the window's MyProg.Start reads.
+        TestKeys.Activate();
+        MyProg.SettingKey.Data.myId = 1234567890;
+        MyProg.SettingKey.Store();
+    }
+
+    /// <summary>The market as market.txt would set it.</summary>
+    private static void SetMarket()
+    {
         Market.Reset();
         Market.AddSymbol("BTCUSDT", "BTC", "USDT", 0.000001m, 9000m, 0.000001m, 0.01m, 1000000m, 0.01m, 10m);
         Market.AddSymbol("ETHUSDT", "ETH", "USDT", 0.0001m, 9000m, 0.0001m, 0.01m, 1000000m, 0.01m, 10m);
@@ -31,12 +43,6 @@ public class MainWindowTests : IDisposable
         Market.SetBalance("USDT", 1000m);
         Market.SetBalance("BTC", 0.05m);
         Market.SetBalance("ETH", 1m);
-        foreach (var file in new[] { "BinanceExchangeInfo.xml", "Order.mdb" })
-            File.Delete(Path.Combine(Dir, file));
-        // What the activation stores in key.xml, which the window's MyProg.Start reads.
-        TestKeys.Activate();
-        MyProg.SettingKey.Data.myId = 1234567890;
-        MyProg.SettingKey.Store();
     }
 
     public void Dispose()
@@ -209,6 +215,39 @@ public class MainWindowTests : IDisposable
         Thread.Sleep(500);
         Assert.True(new BotBinance("k", "s").GetOpenOrders(out var open));
         Assert.DoesNotContain(open, o => o.Symbol == "ETHUSDT");
+    }
+
+    [Fact]
+    public void ABotRunningWhenTheProgramExitsIsResumedAtTheNextStartWithItsOrdersStillOnTheExchange()
+    {
+        Bots(("ETH", 1));
+        Open();
+        WaitFor(() => Orders.Length == 4);
+        var placed = Running().ListJob.Select(x => x.OrderId).OrderBy(id => id).ToArray();
+        Assert.True(new BotBinance("k", "s").GetBalance(out var balances));
+        Find<Button>("btn_Close").PerformClick();
+        Assert.True(_form.IsDisposed);
+
+        // The next run: market.txt read again, then the kept accounts.
+        SetMarket();
+        Market.ReadAccounts();
+        Open();
+        WaitFor(() => Orders.Length == 4);
+        Assert.True(new BotBinance("k", "s").GetOpenOrders(out var open));
+        Assert.Equal(placed, open.Select(o => o.OrderId).OrderBy(id => id));
+        Assert.True(new BotBinance("k", "s").GetBalance(out var kept));
+        Assert.Equal(balances.OrderBy(b => b.Asset).Select(b => (b.Asset, b.Free, b.Locked)), kept.OrderBy(b => b.Asset).Select(b => (b.Asset, b.Free, b.Locked)));
+
+        var work = Running();
+        var first = work.ListJob.Single(x => x.Level == 0).Price;
+        Market.SetBook("ETHUSDT", first, 10m, first + 1, 10m);
+        WaitFor(() => work.ListJob.Any(x => x.Side == OrderSide.Buy));
+
+        // The bot stops at the end of this cycle, which the buy-back ends, so no pass outlives the test.
+        Find<Button>("btn_BotRunStop").PerformClick();
+        var back = work.ListJob.Single(x => x.Side == OrderSide.Buy).Price;
+        Market.SetBook("ETHUSDT", back - 1, 10m, back, 10m);
+        WaitFor(() => Find<ListBox>("listBox_UnRunning").Items.Count == 1);
     }
 
     [Fact]
