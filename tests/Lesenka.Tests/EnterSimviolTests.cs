@@ -61,4 +61,14 @@ public class EnterSimviolTests
         new EnterSimviol(text, EnterSimviol.ModeEnter.Text);
         Assert.Equal("ab 1.", text.Type("ab 1."));
     }
+
+    [Fact]
+    public void ABoxDividesWholeNumbersExactly()
+    {
+        var box = new KeyBox();
+        new DecimalValidating(box);
+        box.Type("7/2");
+        Assert.True(box.Validate());
+        Assert.Equal("3,5", box.Text);
+    }
 }

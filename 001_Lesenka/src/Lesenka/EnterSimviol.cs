@@ -220,8 +220,7 @@ public class EnterSimviol{
                     {
                     function = function.Replace(",",CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
                     function = function.Replace(".", CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                    double.TryParse(function, out result);
-                    return true;
+                    return double.TryParse(function, out result) || function == "";
                     }
                 catch (Exception)
                     {
@@ -245,7 +244,7 @@ public class EnterSimviol{
             sb.Append("namespace Eval { \n");
             sb.Append("  public class Evaluator { \n");
             sb.Append("       public double Function() {\n");
-            sb.Append("           return " + function + ";\n");
+            sb.Append("           return " + function.Replace("/", "/(double)") + ";\n");
             sb.Append("       }\n");            //- close Function
             sb.Append("   }\n");                //- close class Evaluator
             sb.Append("}\n");                //- close namespace Eval
