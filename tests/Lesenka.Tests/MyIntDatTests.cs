@@ -16,6 +16,8 @@ public class MyIntDatTests : IDisposable
         File.Delete(Path.Combine(Application.StartupPath, "Tmp", "MyIntDatSettingFrmIntDatTest.xml"));
         _form.Controls.Add(_intDat);
         _form.Show();
+        // The shift starts at 08:00.
+        MyIntDat.NormaStart = DateTime.Today.AddHours(8);
         _intDat.Start();
     }
 
@@ -61,5 +63,12 @@ public class MyIntDatTests : IDisposable
         Choose("Заморозить / разморозить интервал");
         start.Value = end.Value.AddDays(1);
         Assert.Equal(start.Value, end.Value);
+    }
+
+    [Fact]
+    public void TheShiftCorrectionMovesTheRangeAndKeepsItsLength()
+    {
+        var today = DateTime.Today;
+        Assert.Equal($"с {today:dd.MM.yyyy} 08:00:00 по {today.AddDays(1):dd.MM.yyyy} 08:00:00", Choose("Корректировать на начало смены"));
     }
 }

@@ -334,13 +334,13 @@ namespace MyLib
                     break;
                 case "Корректировать на начало смены":
                     _mySetting.Data.Lastkorr = ((ToolStripMenuItem)sender).Checked;
-                    // The start moves to the shift time on its own date. Unchecking moves no
-                    // dates; only later presets lose the shift.
+                    // The start moves to the shift time on its own date and the end keeps the
+                    // range's length. Unchecking moves no dates; only later presets lose the shift.
                     if (_mySetting.Data.Lastkorr)
                     {
                         DateTime d4 = _dateTimePicker2.Value;
                         TimeSpan ts = d4.Subtract(_dateTimePicker1.Value);
-                        SetSost(false, true, GetMyDt(_dateTimePicker1.Value, _korrTime), _dateTimePicker1.Value.Add(ts));
+                        SetSost(false, true, GetMyDt(_dateTimePicker1.Value, _korrTime), GetMyDt(_dateTimePicker1.Value, _korrTime).Add(ts));
                     }
                     // Recomputed after the item's Checked has already toggled, through
                     // CheckOnClick.
