@@ -298,9 +298,9 @@ public class MainWindowTests : IDisposable
 
     /// <summary>
     /// The webhook panel, there with swc.txt beside the exe, its server on port 80 of the set local address: its
-    /// boxes filled in turn (each validated as the focus leaves it), the panel started, a buy signal posted.
+    /// boxes filled in turn (each validated as the focus leaves it), the panel started, a signal (a buy) posted.
     /// </summary>
-    private void RunPanel(bool demo, Action<ListBox, ListBox, ListBox> check)
+    private void RunPanel(bool demo, Action<ListBox, ListBox, ListBox> check, string endBy = "buy", string signal = "BTCUSDT сигнал BUY")
     {
         if (Directory.Exists(OrderFolder)) Directory.Delete(OrderFolder, true);
         File.WriteAllText(Path.Combine(Dir, "swc.txt"), "");
@@ -308,7 +308,7 @@ public class MainWindowTests : IDisposable
         finally { File.Delete(Path.Combine(Dir, "swc.txt")); }
         Find<Button>("btn_VisSWC").PerformClick();
         Find<CheckBox>("demoRegim").Checked = demo;
-        foreach (var (box, text) in new[] { ("swcVal01", "BTC"), ("swcSum01", "0,01"), ("swcEndBy01", "buy"), ("swcEndSell01", "sell"), ("swcLeverage", "5") })
+        foreach (var (box, text) in new[] { ("swcVal01", "BTC"), ("swcSum01", "0,01"), ("swcEndBy01", endBy), ("swcEndSell01", "sell"), ("swcLeverage", "5") })
         {
             Assert.True(Find<TextBox>(box).Focus());
             Find<TextBox>(box).Text = text;
@@ -318,7 +318,7 @@ public class MainWindowTests : IDisposable
         Find<Button>("btn_Start").PerformClick();
 
         WaitFor(() => Find<Label>("labelMyIp").Text == "127.0.0.1:80");
-        Assert.StartsWith("HTTP/1.1 200 OK\r\n", WebhookTests.Send(80, WebhookTests.Post("BTCUSDT сигнал BUY")));
+        Assert.StartsWith("HTTP/1.1 200 OK\r\n", WebhookTests.Send(80, WebhookTests.Post(signal)));
         WaitFor(() => Find<ListBox>("listBoxHTTPEvent").Items.Count == 1);
         check(Find<ListBox>("listBoxEvent"), Find<ListBox>("listBoxHTTPEvent"), Find<ListBox>("listBox1"));
     }
@@ -350,5 +350,15 @@ public class MainWindowTests : IDisposable
             Assert.Empty(sent.Items);
             Assert.False(Directory.Exists(OrderFolder));
         });
+    }
+
+    [Fact]
+    public void WithNoBuySuffixASellSignalSells()
+    {
+        RunPanel(true, (events, http, sent) =>
+        {
+            WaitFor(() => events.Items.Count == 1);
+            Assert.EndsWith(" - Sell", (string)events.Items[0]);
+        }, "", "BTCUSDT сигнал SELL");
     }
 }

@@ -119,7 +119,7 @@ namespace Lesenka
               SQLConnectWait.InvokeEx(_listHTTPEvent, () =>
               {
                 _listHTTPEvent.Items.Insert(0, $"{DateTime.Now} => {arg}");
-                if (arg.ToUpper().EndsWith(_swcEndBy.Text.ToUpper())) _slav.RunCommand("BY"); else if (arg.ToUpper().EndsWith(_swcEndSell.Text.ToUpper())) _slav.RunCommand("SELL");
+                if (_swcEndBy.Text != "" && arg.ToUpper().EndsWith(_swcEndBy.Text.ToUpper())) _slav.RunCommand("BY"); else if (_swcEndSell.Text != "" && arg.ToUpper().EndsWith(_swcEndSell.Text.ToUpper())) _slav.RunCommand("SELL");
               });
             };
         }
