@@ -60,7 +60,7 @@ static class Program {
                 string exeName = new FileInfo(Application.ExecutablePath).Name;
                 if(exeName.ToUpper()!=ExeName.ToUpper())
                     {
-                    File.Move(exeName, System.Environment.CurrentDirectory+"\\Lesenka.exe");
+                    File.Move(Application.ExecutablePath, Application.StartupPath+"\\Lesenka.exe");
                     System.Threading.Thread.Sleep(500);
                     MyMess.ShowMessage("Check name. Please restart the program!",15,"");
                     Application.Exit();
@@ -215,7 +215,7 @@ static class Program {
                 }
             catch (Exception exp)
                 {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 dbg.SendLogExept(exp);
                 }
             }

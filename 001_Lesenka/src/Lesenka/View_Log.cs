@@ -27,14 +27,15 @@ namespace Lesenka
 				try
 				{
 					Dbg.StatLog.Trace(text);
-					if (text.StartsWith("Ссылка на объект не указывает на экземпляр объекта"))
-						System.Diagnostics.Debugger.Break();
-					else if (text.StartsWith("Timestamp for this request is outside of the recvWindow"))
-						System.Diagnostics.Debugger.Break();
-					else if (text.StartsWith("Precision is over the maximum defined for this asset"))
-						System.Diagnostics.Debugger.Break();
-					else if (text.StartsWith("API"))
-						System.Diagnostics.Debugger.Break();
+					if (System.Diagnostics.Debugger.IsAttached)
+						if (text.StartsWith("Ссылка на объект не указывает на экземпляр объекта"))
+							System.Diagnostics.Debugger.Break();
+						else if (text.StartsWith("Timestamp for this request is outside of the recvWindow"))
+							System.Diagnostics.Debugger.Break();
+						else if (text.StartsWith("Precision is over the maximum defined for this asset"))
+							System.Diagnostics.Debugger.Break();
+						else if (text.StartsWith("API"))
+							System.Diagnostics.Debugger.Break();
 
 					var tableLog = _loggerData;
 					var row = tableLog.NewRow();
