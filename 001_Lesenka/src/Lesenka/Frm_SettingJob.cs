@@ -360,7 +360,7 @@ namespace Lesenka
             {
                 info.AppendLine();
                 info.AppendLine(string.Format("В ордерах на покупку {0}", HelperType.ToStringTrim(b.WaitPlus)));
-                info.AppendLine(string.Format("В ордерах на продажу {0}", HelperType.ToStringTrim(b.WaitPlus)));
+                info.AppendLine(string.Format("В ордерах на продажу {0}", HelperType.ToStringTrim(b.WaitMinus)));
                 info.AppendLine("Всего + В ордерах на покупку:");
                 info.AppendLine(string.Format("{0} + {1} = {2}", HelperType.ToStringTrim(b.Total), HelperType.ToStringTrim(b.WaitPlus), HelperType.ToStringTrim(b.Total + b.WaitPlus)));
             }

@@ -414,7 +414,7 @@ namespace Lesenka
             // Events are detached and bots closed before the database is touched.
             btn_Close.Click+= (snd, arg) =>
             {
-                // Any exception in this handler is swallowed, which leaves the program running.
+                // An exception in this handler is logged and shown, and the program stays running.
                 try
                 {
                     if (oldWork != null)
@@ -450,7 +450,8 @@ namespace Lesenka
                 }
                 catch (Exception e)
                 {
-                    
+                    new Dbg(snd, arg).SendLogExept(e);
+                    MessageBox.Show(e.Message);
                 }
 		    };
 
@@ -519,7 +520,14 @@ namespace Lesenka
                         {
                             server.Stop();
                         };
-                    });
+                    }).ContinueWith(t =>
+                    {
+                        d.SendLogExept(t.Exception.InnerException);
+                        SQLConnectWait.InvokeEx(this, () =>
+                        {
+                            listBoxEvent.Items.Add($"{DateTime.Now.ToString103()} - {t.Exception.InnerException}");
+                        });
+                    }, TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception e)
                 {

@@ -76,7 +76,7 @@ namespace Lesenka
 
                 DataTable t2 = MyProg.sqlBot.GetDataTable($@"Select SUM([Profit]) as Prof, SUM(1) as CountSession 
 From [Work_Job] Where CreateTime > @Date AND [keyWork] = @keyWork AND [Profit] > 0 AND [Level] = 0 AND [Side] = @Side", new Dictionary<string, object>() { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() }, { "@keyWork", keyWork }, { "@Side", (int)setting.SideNormal } }, "myDataTable", false);
-                sb.AppendLine($"{Em(0x1F550)} Доход за 24 часа {Convert.ToDecimal(t2.Rows[0]["Prof"]).ToStringTrim()}");
+                sb.AppendLine($"{Em(0x1F550)} Доход за 24 часа {(t2.Rows[0]["Prof"] is DBNull ? 0 : Convert.ToDecimal(t2.Rows[0]["Prof"])).ToStringTrim()}");
 
             }
             catch (Exception e)

@@ -93,11 +93,12 @@ namespace Lesenka
         {
             Dbg _log = new Dbg(null);
             dt = new DataTable();
+            WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = null;
             try
             {
                 if (!this._srv.Connect) throw new Exception(ErrorConnectionText());
                 Responce data;
-                WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = GetChannel(openTime, closeTime, sendTime,
+                channelFactory = GetChannel(openTime, closeTime, sendTime,
                     receiveTime);
                 XBotSrv.xCoinBotContract proxyClient = channelFactory.CreateChannel();
                 using (proxyClient as IDisposable)
@@ -126,6 +127,7 @@ namespace Lesenka
             }
             catch (Exception e)
             {
+                channelFactory?.Abort();
                 _log.SendLogExept(e);
                 _srv.StartCheck(1000 * 60);
                 return false;
@@ -137,12 +139,13 @@ namespace Lesenka
             int closeTime = 5, int sendTime = 10, int receiveTime = 10)
         {
             Dbg _log = new Dbg(null);
+            WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = null;
             try
             {
                 if (!this._srv.Connect) throw new Exception(ErrorConnectionText());
                 XBotSrv.ApiKey data;
     
-                WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = GetChannel(openTime, closeTime, sendTime,
+                channelFactory = GetChannel(openTime, closeTime, sendTime,
                     receiveTime);
                 XBotSrv.xCoinBotContract proxyClient = channelFactory.CreateChannel();
                 using (proxyClient as IDisposable)
@@ -169,6 +172,7 @@ namespace Lesenka
             }
             catch (Exception e)
             {
+                channelFactory?.Abort();
                 _log.SendLogExept(e);
                 _srv.StartCheck(1000 * 60);
                 return -1;
@@ -180,12 +184,13 @@ namespace Lesenka
             int receiveTime = 10)
         {
             Dbg _log = new Dbg(null);
+            WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = null;
             try
             {
                 if (!this._srv.Connect) throw new Exception(ErrorConnectionText());
                 int data;
     
-                WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = GetChannel(openTime, closeTime, sendTime,
+                channelFactory = GetChannel(openTime, closeTime, sendTime,
                     receiveTime);
                 XBotSrv.xCoinBotContract proxyClient = channelFactory.CreateChannel();
                 using (proxyClient as IDisposable)
@@ -212,6 +217,7 @@ namespace Lesenka
             }
             catch (Exception e)
             {
+                channelFactory?.Abort();
                 _log.SendLogExept(e);
                 _srv.StartCheck(1000 * 60);
                 return -1;
@@ -223,11 +229,12 @@ namespace Lesenka
             int sendTime = 10, int receiveTime = 10)
         {
             Dbg _log = new Dbg(null);
+            WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = null;
             try
             {
                 if (!this._srv.Connect) throw new Exception(ErrorConnectionText());
     
-                WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = GetChannel(openTime, closeTime, sendTime,
+                channelFactory = GetChannel(openTime, closeTime, sendTime,
                     receiveTime);
                 XBotSrv.xCoinBotContract proxyClient = channelFactory.CreateChannel();
                 using (proxyClient as IDisposable)
@@ -253,6 +260,7 @@ namespace Lesenka
             }
             catch (Exception e)
             {
+                channelFactory?.Abort();
                 _log.SendLogExept(e);
                 _srv.StartCheck(1000 * 60);
             }
@@ -266,10 +274,11 @@ namespace Lesenka
         private void RunToServer(object obj)
         {
             Dbg _log = new Dbg(null);
+            WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = null;
             try
             {
                 if (!this._srv.Connect) throw new Exception(ErrorConnectionText());
-                WebChannelFactory<XBotSrv.xCoinBotContract> channelFactory = GetChannel(5, 5, 5, 5);
+                channelFactory = GetChannel(5, 5, 5, 5);
                 XBotSrv.xCoinBotContract proxyClient = channelFactory.CreateChannel();
                 using (proxyClient as IDisposable)
                 using (new OperationContextScope(proxyClient as IContextChannel))
@@ -293,6 +302,7 @@ namespace Lesenka
             }
             catch (Exception e)
             {
+                channelFactory?.Abort();
                 _log.SendLogExept(e);
                 _srv.StartCheck(1000 * 60);
             }
