@@ -201,9 +201,9 @@ namespace Lesenka
 						combo.SelectedValue = val;
 						if (combo.SelectedIndex != -1) return;
 					}
-					else if (((int) combo.SelectedValue == val))
+					else if (Equals(combo.SelectedValue, val))
 						return;
-					if (combo.SelectedIndex != -1 && ((int) combo.SelectedValue != val))
+					if (combo.SelectedIndex != -1 && !Equals(combo.SelectedValue, val))
 						combo.SelectedValue = val;
 					if (combo.SelectedIndex == -1)
 					{

@@ -500,12 +500,12 @@ namespace Lesenka
 									if (objControl is CheckBox) _mySetting.Data.StoreControls[i].Value = ((CheckBox)objControl).Checked.ToString();
 									if (objControl is DateTimePicker) _mySetting.Data.StoreControls[i].Value = ((DateTimePicker)objControl).Value.ToString();
 									if (objControl is SplitContainer) _mySetting.Data.StoreControls[i].Value = ((SplitContainer)objControl).SplitterDistance.ToString();
-									if (objControl is ListBox) if (((ListBox)objControl).Items.Count > 0) _mySetting.Data.StoreControls[i].Value = ((ListBox)objControl).SelectedValue.ToString();
+									if (objControl is ListBox) if (((ListBox)objControl).Items.Count > 0) _mySetting.Data.StoreControls[i].Value = (((ListBox)objControl).SelectedValue ?? ((ListBox)objControl).SelectedItem)?.ToString();
 									if (objControl is ComboBox)
 									{
 										if (((ComboBox)objControl).Items.Count > 0)
 											if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null)
-												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedItem.ToString();
+												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedItem?.ToString();
 											else if (((ComboBox)objControl).SelectedValue != null)
 												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedValue.ToString();
 									}
@@ -527,7 +527,9 @@ namespace Lesenka
 												((ListBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											else
 											{
-												((ListBox)objControl).SelectedValue = Convert.ToInt32(_mySetting.Data.StoreControls[i].Value);
+												// A number is tried as the key, and text items are found by their text.
+												if (int.TryParse(_mySetting.Data.StoreControls[i].Value, out int key)) ((ListBox)objControl).SelectedValue = key;
+												if (((ListBox)objControl).SelectedIndex == -1) ((ListBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											}
 
 											if (((ListBox)objControl).SelectedIndex == -1 && ((ListBox)objControl).Items.Count > 0) ((ListBox)objControl).SelectedIndex = 0;
@@ -537,7 +539,8 @@ namespace Lesenka
 											// A control tagged "SelectedItem", or one that already
 											// has a selected item, is restored by item text.
 											// Otherwise it is restored by SelectedValue, tried as
-											// an integer first and then as the raw string.
+											// an integer first and then as the raw string, and
+											// then by item text.
 											if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null)
 												((ComboBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											else
@@ -550,6 +553,7 @@ namespace Lesenka
 												{
 													((ComboBox)objControl).SelectedValue = _mySetting.Data.StoreControls[i].Value;
 												}
+												if (((ComboBox)objControl).SelectedIndex == -1) ((ComboBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											}
 
 											// When the stored value matches no item, the first
@@ -585,15 +589,15 @@ namespace Lesenka
 						if (objControl is ListBox)
 						{
 							if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ListBox)objControl).SelectedItem != null)
-								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedItem.ToString();
+								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedItem?.ToString();
 							else
-								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedValue.ToString();
+								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedValue?.ToString();
 						}
 						if (objControl is ComboBox)
 							_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value =
 								(objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null
-									? ((ComboBox)objControl).SelectedItem.ToString()
-									: ((ComboBox)objControl).SelectedValue.ToString();
+									? ((ComboBox)objControl).SelectedItem?.ToString()
+									: ((ComboBox)objControl).SelectedValue?.ToString();
 
 						if (objControl is SplitContainer) _mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((SplitContainer)objControl).SplitterDistance.ToString();
 						if (objControl is TextBox) _mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = objControl.Text;

@@ -402,9 +402,9 @@ namespace Lesenka
             combo.SelectedValue = val;
             if (combo.SelectedIndex != -1) return;
           }
-          // The cast assumes an int key column; another key type would throw here.
-          if (combo.SelectedIndex != -1 && (int)combo.SelectedValue == val) return;
-          if (combo.SelectedIndex != -1 && (int)combo.SelectedValue != val) combo.SelectedValue = val;
+          // Only an int key equals val; with another key type the previous index is kept.
+          if (combo.SelectedIndex != -1 && Equals(combo.SelectedValue, val)) return;
+          if (combo.SelectedIndex != -1 && !Equals(combo.SelectedValue, val)) combo.SelectedValue = val;
           if (combo.SelectedIndex == -1)
           {
             if (combo.Items.Count >= prev - 1) combo.SelectedIndex = prev;
