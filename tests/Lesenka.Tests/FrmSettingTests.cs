@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Lesenka;
@@ -28,6 +29,26 @@ public class FrmSettingTests
         Assert.NotEqual("binance-secret", read.Data.YOURSECRET_Binance);
         Assert.Equal("", read.Data.YOURSECRETCrypt_HitBtc);
         File.Delete(file);
+    }
+
+    [Fact]
+    public void OpeningTheSettingsAgainWhileTheyAreOpenShowsBackTheWindowItHid()
+    {
+        var setting = new MySetting<SettingKey>(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));
+        using (var parent = new Form())
+        using (var open = new FrmSetting(null, setting))
+        using (var answer = new System.Windows.Forms.Timer { Interval = 100 })
+        {
+            parent.Show();
+            open.Show();
+            var again = new FrmSetting(parent, setting);
+            // "Данная форма уже открыта" is answered.
+            answer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            answer.Start();
+            MyForm.ShowMy(again, false);
+            Assert.True(again.IsDisposed);
+            Assert.True(parent.Visible);
+        }
     }
 
     [Fact]

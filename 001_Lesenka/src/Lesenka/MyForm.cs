@@ -40,10 +40,12 @@ namespace Lesenka
 			if (OpenFrm.Count > 1)
 			{
 				// A second form with the same Name but a different instance means that window is
-				// already open. The new instance is disposed and never shown.
+				// already open. The new instance is disposed and never shown, and the window it hid
+				// is shown again.
 				if (OpenFrm.Any(t => t.Name == form.Name & !t.Equals(form)))
 				{
 					MessageBox.Show("Данная форма уже открыта");
+					if ((form as MyForm)?._oldForm != null) ((MyForm)form)._oldForm.Visible = true;
 					form.Dispose();
 					return;
 				}
