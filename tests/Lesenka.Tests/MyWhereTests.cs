@@ -36,6 +36,11 @@ public class MyWhereTests
         _where.CreateWhereAndParameters(out where, out par);
         Assert.Equal(" Name = @name AND Cnt > @cnt", where);
         Assert.Equal(new object[] { "ETH", 0 }, par.Select(p => p.Value));
+
+        // A text filter on a combo with nothing selected is sent as an empty text: SqlClient takes null for a missing parameter.
+        _where.AddWhereCtrl("Pair = @pair", MyWhere.CreateWhereCtrlSub(new object[] { new ComboBox() }, new[] { "@pair" }, null, new[] { "System.String" }), true);
+        _where.CreateWhereAndParameters(out where, out par);
+        Assert.Equal("", par[2].Value);
     }
 
     [Fact]
@@ -48,5 +53,14 @@ public class MyWhereTests
         _count.Tag = "NotEvent";
         _count.Text = "5";
         Assert.Equal(2, changes);
+
+        // The filter given again under its name with another box listens to that box alone.
+        var other = new CheckBox();
+        _where.AddWhereCtrl("Active = @act", MyWhere.CreateWhereCtrlSub(new object[] { other },
+            new[] { "@act" }, null, new[] { "System.Boolean" }), true, "active");
+        _active.Checked = true;
+        Assert.Equal(2, changes);
+        other.Checked = true;
+        Assert.Equal(3, changes);
     }
 }

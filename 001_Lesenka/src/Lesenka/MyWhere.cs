@@ -156,6 +156,15 @@ public class MyWhere{
                     {
                     if (CtrlWhere[i].WhereName == whereName)
                         {
+                        // The replaced controls are let go; the new ones are subscribed below.
+                        foreach (var t in CtrlWhere[i].Ctrl)
+                            {
+                            if (t.Ctrl is TextBox) (t.Ctrl as TextBox).TextChanged -= CtrlChanged;
+                            if (t.Ctrl is ComboBox) (t.Ctrl as ComboBox).SelectedValueChanged -= CtrlChanged;
+                            if (t.Ctrl is ListBox) (t.Ctrl as ListBox).SelectedValueChanged -= CtrlChanged;
+                            if (t.Ctrl is DateTimePicker) (t.Ctrl as DateTimePicker).ValueChanged -= CtrlChanged;
+                            if (t.Ctrl is CheckBox) (t.Ctrl as CheckBox).CheckedChanged -= CtrlChanged;
+                            }
                         CtrlWhere[i].Ctrl = ctrl;
                         CtrlWhere[i].AddWhere = addwhere;
                         replace = true;
@@ -171,21 +180,18 @@ public class MyWhere{
                 CtrlWhere[CtrlWhere.Length - 1].AddWhere = addwhere;
                 CtrlWhere[CtrlWhere.Length - 1].WhereName = whereName;
                 }
-            if (!replace)
+            foreach (var t in ctrl)
                 {
-                foreach (var t in ctrl)
-                    {
-                    if(t.Ctrl is TextBox)
-                        (t.Ctrl as TextBox).TextChanged += CtrlChanged;
-                    if (t.Ctrl is ComboBox)
-                        (t.Ctrl as ComboBox).SelectedValueChanged += CtrlChanged;
-                    if (t.Ctrl is ListBox)
-                        (t.Ctrl as ListBox).SelectedValueChanged += CtrlChanged;
-                    if (t.Ctrl is DateTimePicker)
-                        (t.Ctrl as DateTimePicker).ValueChanged += CtrlChanged;
-                    if(t.Ctrl is CheckBox)
-                        (t.Ctrl as CheckBox).CheckedChanged += CtrlChanged;
-                    }
+                if(t.Ctrl is TextBox)
+                    (t.Ctrl as TextBox).TextChanged += CtrlChanged;
+                if (t.Ctrl is ComboBox)
+                    (t.Ctrl as ComboBox).SelectedValueChanged += CtrlChanged;
+                if (t.Ctrl is ListBox)
+                    (t.Ctrl as ListBox).SelectedValueChanged += CtrlChanged;
+                if (t.Ctrl is DateTimePicker)
+                    (t.Ctrl as DateTimePicker).ValueChanged += CtrlChanged;
+                if(t.Ctrl is CheckBox)
+                    (t.Ctrl as CheckBox).CheckedChanged += CtrlChanged;
                 }
             }
         else
@@ -304,6 +310,9 @@ public class MyWhere{
             {
             case "System.Int32":
                 if (val==null || val.ToString()=="") val = 0;
+                break;
+            case "System.String":
+                if (val == null) val = "";
                 break;
             case "System.Decimal":
                 if (val == null || val.ToString() == "") val = 0;
