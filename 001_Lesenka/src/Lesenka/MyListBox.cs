@@ -443,11 +443,10 @@ namespace Lesenka
       SqlParameter[] par;
       Where.CreateWhereAndParameters(out where, out par);
 
-      // This overwrites the template with the filled query, so once replaced, later filter changes
-      // no longer reach this query.
-      _selectQuery = _selectQuery.Replace("~WHERE~", where);
+      // _selectQuery keeps the template, so later filter changes still reach the query.
+      string select = _selectQuery.Replace("~WHERE~", where);
 
-      DataSource = _connect.GetDataTable(_selectQuery, par);
+      DataSource = _connect.GetDataTable(select, par);
 
       // Если список не пустой, устанавливается последнее запомненное в _lastVal значение
       if (Items.Count > 0)
