@@ -293,12 +293,11 @@ namespace Lesenka
 					bool useBeautyWalls = false;
 
 					// With noStoreSize the form's designed size replaces the stored one in the
-					// settings. strForm is already a copy, so the clamping below still measures
-					// the stored size.
+					// settings and in the copy, so the clamping below measures the designed size.
 					if (noStoreSize)
 					{
-						_mySetting.Data.StoreForms[intNumFrm].SizeW = frm.Width;
-						_mySetting.Data.StoreForms[intNumFrm].SizeH = frm.Height;
+						_mySetting.Data.StoreForms[intNumFrm].SizeW = strForm.SizeW = frm.Width;
+						_mySetting.Data.StoreForms[intNumFrm].SizeH = strForm.SizeH = frm.Height;
 					}
 
 					// Clamping runs in order: size first, then left and right, then top and
