@@ -55,16 +55,15 @@ namespace Lesenka
 
                     if (columnOrder != null)
                     {
-                        // The loop leaves appendNumber at the matching list index, or at the last
-                        // list index when the name is absent. The grid-based start value survives
-                        // only for an empty list. With the eight names from OrdersDataGrid,
-                        // "Price" gets 2 and an unlisted column gets 7.
+                        // A listed column gets its list index and an unlisted one the grid's last
+                        // index, so it is appended. With the eight names from OrdersDataGrid,
+                        // "Price" gets 2.
                         int appendNumber = _grid.Columns.Count - 1;
                         for (int i = 0; i < columnOrder.Count; i++)
                         {
-                            appendNumber = i;
                             if (col.Name == columnOrder[i])
                             {
+                                appendNumber = i;
                                 break;
                             }
                         }
@@ -185,6 +184,7 @@ namespace Lesenka
                         fs.Close();
 
                     }
+                    saveFileDialog.Dispose();
                 }
                 catch (Exception e)
                 {

@@ -47,8 +47,9 @@ namespace Lesenka
                 0, 0, original.Width, original.Height,
                 GraphicsUnit.Pixel, attributes);
 
-            //dispose the Graphics object
+            //dispose the Graphics object and the attributes
             g.Dispose();
+            attributes.Dispose();
             return newBitmap;
         }
 
@@ -126,6 +127,8 @@ namespace Lesenka
             _oldFrm.SuspendLayout();
             foreach (var s in _myTabStructs)
             {
+                // A gray bitmap made here before is disposed as it is replaced.
+                if (s.But.BackgroundImage != s.Image1) s.But.BackgroundImage?.Dispose();
                 // Buttons are matched by reference, so a sender not in the array leaves every
                 // panel hidden and every button gray.
                 if (s.But.Equals(sender))
