@@ -40,10 +40,12 @@ namespace Lesenka
 			if (OpenFrm.Count > 1)
 			{
 				// A second form with the same Name but a different instance means that window is
-				// already open. The new instance is disposed and never shown.
+				// already open. The new instance is disposed and never shown, and the window it hid
+				// is shown again.
 				if (OpenFrm.Any(t => t.Name == form.Name & !t.Equals(form)))
 				{
 					MessageBox.Show("Данная форма уже открыта");
+					if ((form as MyForm)?._oldForm != null) ((MyForm)form)._oldForm.Visible = true;
 					form.Dispose();
 					return;
 				}
@@ -291,12 +293,11 @@ namespace Lesenka
 					bool useBeautyWalls = false;
 
 					// With noStoreSize the form's designed size replaces the stored one in the
-					// settings. strForm is already a copy, so the clamping below still measures
-					// the stored size.
+					// settings and in the copy, so the clamping below measures the designed size.
 					if (noStoreSize)
 					{
-						_mySetting.Data.StoreForms[intNumFrm].SizeW = frm.Width;
-						_mySetting.Data.StoreForms[intNumFrm].SizeH = frm.Height;
+						_mySetting.Data.StoreForms[intNumFrm].SizeW = strForm.SizeW = frm.Width;
+						_mySetting.Data.StoreForms[intNumFrm].SizeH = strForm.SizeH = frm.Height;
 					}
 
 					// Clamping runs in order: size first, then left and right, then top and
@@ -500,12 +501,12 @@ namespace Lesenka
 									if (objControl is CheckBox) _mySetting.Data.StoreControls[i].Value = ((CheckBox)objControl).Checked.ToString();
 									if (objControl is DateTimePicker) _mySetting.Data.StoreControls[i].Value = ((DateTimePicker)objControl).Value.ToString();
 									if (objControl is SplitContainer) _mySetting.Data.StoreControls[i].Value = ((SplitContainer)objControl).SplitterDistance.ToString();
-									if (objControl is ListBox) if (((ListBox)objControl).Items.Count > 0) _mySetting.Data.StoreControls[i].Value = ((ListBox)objControl).SelectedValue.ToString();
+									if (objControl is ListBox) if (((ListBox)objControl).Items.Count > 0) _mySetting.Data.StoreControls[i].Value = (((ListBox)objControl).SelectedValue ?? ((ListBox)objControl).SelectedItem)?.ToString();
 									if (objControl is ComboBox)
 									{
 										if (((ComboBox)objControl).Items.Count > 0)
 											if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null)
-												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedItem.ToString();
+												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedItem?.ToString();
 											else if (((ComboBox)objControl).SelectedValue != null)
 												_mySetting.Data.StoreControls[i].Value = ((ComboBox)objControl).SelectedValue.ToString();
 									}
@@ -527,7 +528,9 @@ namespace Lesenka
 												((ListBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											else
 											{
-												((ListBox)objControl).SelectedValue = Convert.ToInt32(_mySetting.Data.StoreControls[i].Value);
+												// A number is tried as the key, and text items are found by their text.
+												if (int.TryParse(_mySetting.Data.StoreControls[i].Value, out int key)) ((ListBox)objControl).SelectedValue = key;
+												if (((ListBox)objControl).SelectedIndex == -1) ((ListBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											}
 
 											if (((ListBox)objControl).SelectedIndex == -1 && ((ListBox)objControl).Items.Count > 0) ((ListBox)objControl).SelectedIndex = 0;
@@ -537,7 +540,8 @@ namespace Lesenka
 											// A control tagged "SelectedItem", or one that already
 											// has a selected item, is restored by item text.
 											// Otherwise it is restored by SelectedValue, tried as
-											// an integer first and then as the raw string.
+											// an integer first and then as the raw string, and
+											// then by item text.
 											if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null)
 												((ComboBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											else
@@ -550,6 +554,7 @@ namespace Lesenka
 												{
 													((ComboBox)objControl).SelectedValue = _mySetting.Data.StoreControls[i].Value;
 												}
+												if (((ComboBox)objControl).SelectedIndex == -1) ((ComboBox)objControl).SelectedItem = _mySetting.Data.StoreControls[i].Value;
 											}
 
 											// When the stored value matches no item, the first
@@ -585,15 +590,15 @@ namespace Lesenka
 						if (objControl is ListBox)
 						{
 							if ((objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ListBox)objControl).SelectedItem != null)
-								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedItem.ToString();
+								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedItem?.ToString();
 							else
-								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedValue.ToString();
+								_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((ListBox)objControl).SelectedValue?.ToString();
 						}
 						if (objControl is ComboBox)
 							_mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value =
 								(objControl.Tag != null && objControl.Tag.ToString() == "SelectedItem") | ((ComboBox)objControl).SelectedItem != null
-									? ((ComboBox)objControl).SelectedItem.ToString()
-									: ((ComboBox)objControl).SelectedValue.ToString();
+									? ((ComboBox)objControl).SelectedItem?.ToString()
+									: ((ComboBox)objControl).SelectedValue?.ToString();
 
 						if (objControl is SplitContainer) _mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = ((SplitContainer)objControl).SplitterDistance.ToString();
 						if (objControl is TextBox) _mySetting.Data.StoreControls[_mySetting.Data.StoreControls.Length - 1].Value = objControl.Text;

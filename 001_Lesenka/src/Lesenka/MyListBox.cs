@@ -402,9 +402,9 @@ namespace Lesenka
             combo.SelectedValue = val;
             if (combo.SelectedIndex != -1) return;
           }
-          // The cast assumes an int key column; another key type would throw here.
-          if (combo.SelectedIndex != -1 && (int)combo.SelectedValue == val) return;
-          if (combo.SelectedIndex != -1 && (int)combo.SelectedValue != val) combo.SelectedValue = val;
+          // Only an int key equals val; with another key type the previous index is kept.
+          if (combo.SelectedIndex != -1 && Equals(combo.SelectedValue, val)) return;
+          if (combo.SelectedIndex != -1 && !Equals(combo.SelectedValue, val)) combo.SelectedValue = val;
           if (combo.SelectedIndex == -1)
           {
             if (combo.Items.Count >= prev - 1) combo.SelectedIndex = prev;
@@ -443,11 +443,10 @@ namespace Lesenka
       SqlParameter[] par;
       Where.CreateWhereAndParameters(out where, out par);
 
-      // This overwrites the template with the filled query, so once replaced, later filter changes
-      // no longer reach this query.
-      _selectQuery = _selectQuery.Replace("~WHERE~", where);
+      // _selectQuery keeps the template, so later filter changes still reach the query.
+      string select = _selectQuery.Replace("~WHERE~", where);
 
-      DataSource = _connect.GetDataTable(_selectQuery, par);
+      DataSource = _connect.GetDataTable(select, par);
 
       // Если список не пустой, устанавливается последнее запомненное в _lastVal значение
       if (Items.Count > 0)
