@@ -91,6 +91,28 @@ public class ExchangeTests : IDisposable
     }
 
     [Fact]
+    public void PriceRequestsAtOnceSubscribeTheSymbolsBookOnce()
+    {
+        for (var round = 0; round < 5; round++)
+        {
+            var bot = Start(new BotBinance("k", "s"));
+            var ticks = 0;
+            bot.SubscribeBook("BTCUSDT", 1, "x", b => Interlocked.Increment(ref ticks));
+            // Several bots on the pair ask its price at the same time, as at a start.
+            var go = new ManualResetEventSlim();
+            var asking = Enumerable.Range(0, 8).Select(i => new Thread(() => { go.Wait(); bot.GetCurrentKurs("BTCUSDT", out _, out _, true); })).ToList();
+            asking.ForEach(t => t.Start());
+            go.Set();
+            asking.ForEach(t => t.Join());
+            Market.SetBook("BTCUSDT", 50000m, 1m, 50020m + round, 1m);
+            WaitFor(() => ticks > 0);
+            Thread.Sleep(200);
+            Assert.Equal(1, ticks);
+            bot.Dispose();
+        }
+    }
+
+    [Fact]
     public void ABinanceCancelAnswersWithTheFillSoFarAndTheStreamCarriesTheOrdersOwnId()
     {
         var bot = Start(BotCreate.CreateBot(0, _form));

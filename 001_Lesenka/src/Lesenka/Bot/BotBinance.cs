@@ -60,8 +60,8 @@ namespace Lesenka.Bot
     public event EventHandler<Order>     OrderUpdate;
 
     /// <summary>
-    /// Static lock shared by every instance, and it guards only _actionList. _bookPrices is read
-    /// and written without it, both from the user-stream task and from GetCurrentKurs callers.
+    /// Static lock shared by every instance, and it guards only _actionList. _bookPrices, which the
+    /// user-stream task and GetCurrentKurs callers both reach, is guarded by its own lock.
     /// </summary>
     public static object _lockDB = new object();
     private readonly List<BookPrice> _bookPrices = new List<BookPrice>();
@@ -166,7 +166,10 @@ namespace Lesenka.Bot
                      // Clearing the books forces GetCurrentKurs to subscribe again on the new
                      // socket client, because the old subscriptions are dropped on reconnect. This
                      // must happen before the new _socketClient is assigned.
-                     _bookPrices.Clear();
+                     lock (_bookPrices)
+                     {
+                       _bookPrices.Clear();
+                     }
                      startResult = Client.Spot.UserStream.StartUserStream();
                      // Throwing here faults the Task.Run task, which nobody observes, so the user
                      // stream silently stops for good.
@@ -237,7 +240,11 @@ namespace Lesenka.Bot
         // The feed only works once StartUserStream has created _socketClient. The check uses the
         // field, not the parameter.
         if (_socketClient == null) return;
-        var book = _bookPrices.Find(x => x.Symbol == symbol);
+        BookPrice book;
+        lock (_bookPrices)
+        {
+          book = _bookPrices.Find(x => x.Symbol == symbol);
+        }
         // At most one book per symbol, so a symbol is subscribed only once per socket client.
         if (book != null) return;
 
@@ -254,8 +261,13 @@ namespace Lesenka.Bot
                         Symbol            = currentRes.Data.Symbol,
                       };
         // The book is added before the subscribe call, so GetCurrentKurs polling for it can return
-        // the snapshot even while the subscription is still connecting.
-        _bookPrices.Add(current);
+        // the snapshot even while the subscription is still connecting. A caller that added the
+        // symbol meanwhile keeps it, so it is not subscribed twice.
+        lock (_bookPrices)
+        {
+          if (_bookPrices.Exists(x => x.Symbol == symbol)) return;
+          _bookPrices.Add(current);
+        }
         var result = socketClient.Spot.SubscribeToBookTickerUpdates(symbol,
                                                                     data =>
                                                                     {
@@ -294,7 +306,10 @@ namespace Lesenka.Bot
         if (!result.Success)
         {
           // Dropping the placeholder book lets a later call try to subscribe again.
-          _bookPrices.Remove(current);
+          lock (_bookPrices)
+          {
+            _bookPrices.Remove(current);
+          }
           throw new Exception(result.Error.Message);
         }
       }
@@ -409,7 +424,11 @@ namespace Lesenka.Bot
           bidPrice = currentRes.Data.BidPrice;
           return true;
         }
-        var book = _bookPrices.Find(x => x.Symbol == symbol);
+        BookPrice book;
+        lock (_bookPrices)
+        {
+          book = _bookPrices.Find(x => x.Symbol == symbol);
+        }
         if (book != null)
         {
           bidPrice = book.BestBidPrice;
@@ -418,14 +437,18 @@ namespace Lesenka.Bot
         }
         SubscribeBookPrice(_socketClient, symbol);
         // Waits until the book appears. SubscribeBookPrice either adds the book or throws, so in
-        // this thread the loop normally exits on its first pass. If another thread removes the
-        // book, or clears it on reconnect, this can spin.
+        // this thread the loop normally exits on its first pass. A book that a reconnect cleared,
+        // or another thread removed, meanwhile is subscribed again.
         while (true)
         {
-          book = _bookPrices.Find(x => x.Symbol == symbol);
+          lock (_bookPrices)
+          {
+            book = _bookPrices.Find(x => x.Symbol == symbol);
+          }
           if (book == null)
           {
             Thread.Sleep(50);
+            SubscribeBookPrice(_socketClient, symbol);
             continue;
           }
           bidPrice = book.BestBidPrice;
