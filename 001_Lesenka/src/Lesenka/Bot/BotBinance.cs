@@ -157,9 +157,8 @@ namespace Lesenka.Bot
                  // The timer is created inside the task before any stream exists. A second call to
                  // StartUserStream replaces it without disposing the old one.
                  _timerRefresh = new System.Threading.Timer(TimerRefreshCallback, null, TimeSpan.FromMinutes(2), TimeSpan.FromMinutes(5));
-                 // Runs for the life of the process. Nothing stops it, and Dispose does not end
-                 // it.
-                 while (true)
+                 // Runs until Dispose; a pass waiting out its delay ends when it wakes.
+                 while (!_disposed)
                  {
                    if (startResult == null)
                    {
@@ -181,9 +180,13 @@ namespace Lesenka.Bot
                      Reconnect?.Invoke(this, new EventArgs());
                    }
 
-                   // A new client with default options is built on every pass; it takes its
-                   // credentials from SetDefaultOptions in the constructor.
-                   var keepResult = new BinanceClient().Spot.UserStream.KeepAliveUserStream(startResult.Data);
+                   // A new client with default options is built on every pass and disposed after
+                   // its call; it takes its credentials from SetDefaultOptions in the constructor.
+                   WebCallResult<object> keepResult;
+                   using (var keepClient = new BinanceClient())
+                   {
+                     keepResult = keepClient.Spot.UserStream.KeepAliveUserStream(startResult.Data);
+                   }
                    if (!keepResult.Success)
                    {
                      // On error -1125 the listen key is treated as invalid: the sockets are
@@ -471,9 +474,16 @@ namespace Lesenka.Bot
       {
         _actionList.Clear();
       }
+      _disposed = true;
+      _socketClient?.Dispose();
       _timerRefresh?.Dispose();
       Client?.Dispose();
     }
+
+    /// <summary>
+    /// Set by Dispose; it ends the user-stream loop.
+    /// </summary>
+    private bool _disposed;
 
     #region Cash
 
