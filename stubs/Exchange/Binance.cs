@@ -72,7 +72,7 @@ namespace Binance.Net
       return new T
              {
                Symbol = o.Symbol, OrderId = o.Id, ClientOrderId = o.ClientId, Price = o.Price, Quantity = o.Qty, QuantityFilled = o.Filled,
-               Side = o.Buy ? OrderSide.Buy : OrderSide.Sell, Type = o.IsMarket ? OrderType.Market : OrderType.Limit,
+               Side = o.Buy ? OrderSide.Buy : OrderSide.Sell, Type = o.IsMarket ? OrderType.Market : o.Tif == Tif.PostOnly ? OrderType.LimitMaker : OrderType.Limit,
                TimeInForce = (TimeInForce)o.Tif, CreateTime = o.Created,
                Status = o.Status == OrdStatus.Expired ? OrderStatus.Expired : (OrderStatus)o.Status,
              };
@@ -214,17 +214,22 @@ namespace Binance.Net.Objects.Spot
     private readonly ClientOptions _options;
     internal BinanceSpotOrder(ClientOptions options) { _options = options; }
 
-    /// <summary>Limit (with price and time in force) and market orders; a market order answers with its average price.</summary>
+    /// <summary>
+    /// Limit (with price and time in force), limit maker (with price; refused when it would take) and market orders; a
+    /// market order answers with its average price.
+    /// </summary>
     public WebCallResult<BinancePlacedOrder> PlaceOrder(string symbol, OrderSide side, OrderType type, decimal? quantity = null,
                                                         string newClientOrderId = null, decimal? price = null, TimeInForce? timeInForce = null)
     {
       return Api.Run(_options, true, () =>
                                      {
-                                       if (type != OrderType.Limit && type != OrderType.Market) throw new MarketException(-1116, $"Order type {type} is not supported.");
-                                       if (quantity == null || type == OrderType.Limit && (price == null || timeInForce == null))
+                                       if (type != OrderType.Limit && type != OrderType.LimitMaker && type != OrderType.Market)
+                                         throw new MarketException(-1116, $"Order type {type} is not supported.");
+                                       if (quantity == null || type != OrderType.Market && price == null || type == OrderType.Limit && timeInForce == null)
                                          throw new MarketException(-1102, "A mandatory parameter (quantity, price or timeInForce) was not sent.");
+                                       var tif = type == OrderType.LimitMaker ? Tif.PostOnly : (Tif)(timeInForce ?? TimeInForce.GoodTillCancel);
                                        var o = ExchangeStandIn.Market.Place(symbol, side == OrderSide.Buy, type == OrderType.Market, quantity.Value,
-                                                                            price ?? 0, (Tif)(timeInForce ?? TimeInForce.GoodTillCancel), newClientOrderId);
+                                                                            price ?? 0, tif, newClientOrderId);
                                        var placed = BinanceMap.To<BinancePlacedOrder>(o);
                                        placed.AverageFillPrice = o.AvgPrice;
                                        if (o.IsMarket) placed.Price = o.AvgPrice;

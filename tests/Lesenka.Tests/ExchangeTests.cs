@@ -88,6 +88,16 @@ public class ExchangeTests : IDisposable
         Assert.Equal(510m, usdt.Free);
         Assert.Equal(0m, usdt.Locked);
         Assert.Equal(0.1m + 0.01m * 0.999m, Balance(bot, "BTC").Free);
+        // Each stream update (new, part, fill) reached the listeners once.
+        Assert.Equal(3, _updates.Count(u => u.ClientOrderId == "ladder1"));
+    }
+
+    [Fact]
+    public void ABinanceLimitMakerOrderRestsAtItsPrice()
+    {
+        IBot bot = BotCreate.CreateBot(0, _form);
+        var order = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.LimitMaker, 0.01m, "maker1", 49000m, TimeInForce.GoodTillCancel);
+        Assert.Equal((OrderType.LimitMaker, OrderStatus.New, 49000m), (order.Type, order.Status, order.Price));
     }
 
     [Fact]

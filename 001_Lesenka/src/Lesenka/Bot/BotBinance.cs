@@ -589,10 +589,10 @@ namespace Lesenka.Bot
             }
             else
             {
-              // A change in filled quantity found through this path raises OrderUpdate
-              // asynchronously. It passes the old cached object, which is not updated here, not
-              // the new order.
-              if (find.QuantityFilled != order.QuantityFilled)
+              // A cached fill ahead of the one handed in (a fill the worker's orders lack) raises
+              // OrderUpdate asynchronously with the cached object. A newer fill handed in through
+              // CashReload raises nothing here: its caller raises it with the new order.
+              if (find.QuantityFilled > order.QuantityFilled)
                 Task.Run(() => { OrderUpdate?.Invoke(this, find); });
               find.DateCash = DateTime.Now;
             }
@@ -1075,14 +1075,14 @@ namespace Lesenka.Bot
     public Order PlaceOrderSpot(string symbol, OrderSide side, OrderType type, decimal quantity, string clientOrderId, decimal price, TimeInForce timeInForce)
     {
       WebCallResult<BinancePlacedOrder> placeResult;
-      // Price and time-in-force are sent only for Limit. Other types, LimitMaker included, go out
-      // without a price.
+      // Price and time-in-force are sent only for Limit, and the price alone for LimitMaker. Other
+      // types go out without a price.
       if(type == OrderType.Limit)
         placeResult = Client.Spot.Order.PlaceOrder(symbol, ToBinanceOrderSide(side), ToBinanceOrderType(type),
                                                    quantity, newClientOrderId: clientOrderId, price: price, timeInForce: ToBinanceTimeInForce(timeInForce));
       else
         placeResult = Client.Spot.Order.PlaceOrder(symbol, ToBinanceOrderSide(side), ToBinanceOrderType(type),
-                                                   quantity, newClientOrderId: clientOrderId);
+                                                   quantity, newClientOrderId: clientOrderId, price: type == OrderType.LimitMaker ? price : (decimal?)null);
       if (placeResult.Error != null)
         throw new Exception($"PlaceOrder Error {symbol} {side} price={price} quantity={quantity} ErrorNum: {placeResult.Error.Code} ErrorText: {placeResult.Error.Message}");
 
