@@ -101,6 +101,17 @@ public class ExchangeTests : IDisposable
     }
 
     [Fact]
+    public void AClientTwoFormsGotStaysWhileOneOfThemIsOpen()
+    {
+        var first = new Form();
+        first.Show();
+        var bot = BotCreate.CreateBot(0, first);
+        Assert.Same(bot, BotCreate.CreateBot(0, _form));
+        first.Close();
+        Assert.Same(bot, BotCreate.CreateBot(0, _form));
+    }
+
+    [Fact]
     public void PriceRequestsAtOnceSubscribeTheSymbolsBookOnce()
     {
         for (var round = 0; round < 5; round++)

@@ -13,6 +13,11 @@ namespace Lesenka.Bot
         static readonly Dictionary<int, IBot> ListBot = new Dictionary<int, IBot>();
 
         /// <summary>
+        /// The forms that got each cached client; it is disposed when the last of them closes.
+        /// </summary>
+        static readonly Dictionary<int, List<Form>> Holders = new Dictionary<int, List<Form>>();
+
+        /// <summary>
         /// Id 0 builds a Binance client and id 1 a HitBTC client. Any exception is logged and the
         /// method returns null.
         /// </summary>
@@ -26,12 +31,11 @@ namespace Lesenka.Bot
                            where x.Key == idBirga
                            select x;
 
-                // A cached client is returned as is, so the form passed in does not get a second
-                // Closing handler for it.
+                // A cached client is shared: the form passed in holds it too (below).
                 if (Conn.ToList().Count == 1)
                 {
                     var con = Conn.ToList()[0];
-                    return con.Value;
+                    objBot = con.Value;
                 }
                 else
                 {
@@ -47,28 +51,33 @@ namespace Lesenka.Bot
                             objBot = new Hitbtc.BotHitbtc(rsa.DecsryptionString(MyProg.SettingKey.Data.keyApiCryptRSAHitBtc), MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc, false);
                     }
 
-                    if (objBot != null)
-                    {
-                        frm.Closing += (snd, arg) =>
-                       {
-                           // The keys are copied first because removing from a dictionary while
-                           // enumerating it throws.
-                           foreach (int key in ListBot.Keys.ToList())
-                           {
-                               if ((ListBot[key] is BotBinance && idBirga == 0) ||
-                                    (ListBot[key] is Hitbtc.BotHitbtc && idBirga == 1))
-                               {
-                                   ListBot[key].Dispose();
-                                   ListBot.Remove(key);
-                               }
-
-                           }
-                       };
-                    }
-
                     // Add throws if the id is already present, which sends that exception to the
                     // log.
                     ListBot.Add(idBirga, objBot);
+                    Holders[idBirga] = new List<Form>();
+                }
+
+                // Each form that gets the client, made or cached, holds it until it closes.
+                if (objBot != null && !Holders[idBirga].Contains(frm))
+                {
+                    Holders[idBirga].Add(frm);
+                    frm.Closing += (snd, arg) =>
+                   {
+                       Holders[idBirga].Remove(frm);
+                       if (Holders[idBirga].Count > 0) return;
+                       // The keys are copied first because removing from a dictionary while
+                       // enumerating it throws.
+                       foreach (int key in ListBot.Keys.ToList())
+                       {
+                           if ((ListBot[key] is BotBinance && idBirga == 0) ||
+                                (ListBot[key] is Hitbtc.BotHitbtc && idBirga == 1))
+                           {
+                               ListBot[key].Dispose();
+                               ListBot.Remove(key);
+                           }
+
+                       }
+                   };
                 }
 
             }
