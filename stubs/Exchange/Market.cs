@@ -69,6 +69,8 @@ namespace ExchangeStandIn
     private static readonly List<Ord> Orders = new List<Ord>();
     private static readonly List<UpdateSubscription> Streams = new List<UpdateSubscription>();
     private static readonly HashSet<string> ListenKeys = new HashSet<string>();
+    /// <summary>The client ids of the futures orders placed in this run: the exchange refuses one it has had.</summary>
+    private static readonly HashSet<string> FuturesIds = new HashSet<string>();
     private static long _lastId = 1000;
     private static DateTime _fileTime;
     private static Timer _fileWatch;
@@ -206,6 +208,7 @@ namespace ExchangeStandIn
         Symbols.Clear();
         Balances.Clear();
         Orders.Clear();
+        FuturesIds.Clear();
         Fee = 0.001m;
       }
     }
@@ -398,6 +401,7 @@ namespace ExchangeStandIn
         var top = buy ? s.Ask : s.Bid;
         if (top <= 0) throw new MarketException(-2010, $"No {(buy ? "ask" : "bid")} on the book of {symbol} for a market order.");
         CheckLot(s, qty);
+        if (!string.IsNullOrEmpty(clientId) && !FuturesIds.Add(clientId)) throw new MarketException(-4116, "ClientOrderId is duplicated.");
         s.Position += buy ? qty : -qty;
         var o = new Ord
                 {

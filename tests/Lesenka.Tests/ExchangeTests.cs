@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using ExchangeStandIn;
+using Lesenka;
 using Lesenka.Bot;
 using Xunit;
 
@@ -109,6 +110,21 @@ public class ExchangeTests : IDisposable
         Assert.Same(bot, BotCreate.CreateBot(0, _form));
         first.Close();
         Assert.Same(bot, BotCreate.CreateBot(0, _form));
+    }
+
+    [Fact]
+    public void ASecondFuturesSignalClosesThePositionAndOpensTheOtherWay()
+    {
+        var folder = Path.Combine(Application.StartupPath, "OrderFutures");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        var futures = new Futures(_form);
+        var errors = new ConcurrentQueue<string>();
+        futures.ErrorSWC += (s, e) => errors.Enqueue(e);
+        futures.MyPlace("BTCUSDT", 0.01m, OrderSide.Buy, 5);
+        WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1);
+        futures.MyPlace("BTCUSDT", 0.01m, OrderSide.Sell, 5);
+        WaitFor(() => Directory.GetFiles(folder).Length == 3);
+        Assert.Empty(errors);
     }
 
     [Fact]

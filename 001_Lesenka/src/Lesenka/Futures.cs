@@ -74,7 +74,7 @@ namespace Lesenka
                             BotBinance.ToBinanceOrderType(OrderType.Market),
                             quantity, Binance.Net.Enums.PositionSide.Both,
                             null, null, null,
-                            sid,
+                            sid + "c", // an id of its own: the exchange refuses one it has had
                             null, null, null, null, null,
                             Binance.Net.Enums.OrderResponseType.Result
                         );
@@ -84,7 +84,8 @@ namespace Lesenka
                             Dbg.StatLog.Error(message);
                             ErrorSWC?.Invoke(this,message);
                         }
-                        MyXml.ObjectToFileXml(System.Windows.Forms.Application.StartupPath + $@"\OrderFutures\PlaceOrder{resultMarketFirst.Data.OrderId}.xml", resultMarketFirst.Data);
+                        else
+                            MyXml.ObjectToFileXml(System.Windows.Forms.Application.StartupPath + $@"\OrderFutures\PlaceOrder{resultMarketFirst.Data.OrderId}.xml", resultMarketFirst.Data);
                     }
 
                     StartSendOrder?.Invoke(this, $"PlaceOrder {symbol} {side} {quantity}");
@@ -103,6 +104,7 @@ namespace Lesenka
                         var message = $"PlaceError {side}: {resultMarket.Error.Message}";
                         Dbg.StatLog.Error(message);
                         ErrorSWC?.Invoke(this, message);
+                        return;
                     }
                     MyXml.ObjectToFileXml(System.Windows.Forms.Application.StartupPath + $@"\OrderFutures\PlaceOrder{resultMarket.Data.OrderId}.xml", resultMarket.Data);
                     _place = true;
