@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ExchangeStandIn;
 using Lesenka;
 using Lesenka.Bot;
+using Lesenka.Bot.Hitbtc;
 using Xunit;
 
 /// <summary>The exchange clients, through IBot, on the stand-in exchange (stubs/Exchange).</summary>
@@ -214,7 +215,8 @@ public class ExchangeTests : IDisposable
         bot.SubscribeBook("BTCUSD", 7, "wait", b => books.Enqueue(new BookPrice { BestAskPrice = b.BestAskPrice }));
 
         var buy = bot.PlaceOrderSpot("BTCUSD", OrderSide.Buy, OrderType.Limit, 0.01m, "hit1", 49000m, TimeInForce.GoodTillCancel);
-        var sell = bot.PlaceOrderSpot("BTCUSD", OrderSide.Sell, OrderType.Limit, 0.01m, "hit2", 52000m, TimeInForce.GoodTillCancel);
+        var sell = bot.PlaceOrderSpot("BTCUSD", OrderSide.Sell, OrderType.Limit, 0.01m, "hit2", 52000m, TimeInForce.GoodTillExpiredOrCanceled);
+        Assert.Equal(TimeInForce.GoodTillExpiredOrCanceled, sell.TimeInForce);
         Assert.Equal("hit2", bot.GetOrderSpot("BTCUSD", sell.OrderId, "hit2").ClientOrderId);
         Market.SetBook("BTCUSD", 48980m, 1m, 48990m, 1m);
         WaitFor(() => books.Any(b => b.BestAskPrice == 48990m));
@@ -233,5 +235,20 @@ public class ExchangeTests : IDisposable
         Market.SetBook("BTCUSD", 48000m, 1m, 48010m, 1m);
         Thread.Sleep(300);
         Assert.DoesNotContain(books, b => b.BestAskPrice == 48010m);
+    }
+
+    [Fact]
+    public void AHitbtcStreamWhoseTickersStoppedIsBuiltAgainEveryTwoSeconds()
+    {
+        // The reference pair's last ticker came a minute ago, and the market no longer has the pair.
+        BotHitbtc.BookPrices.RemoveAll(b => b.Symbol == "BTCUSD");
+        BotHitbtc.BookPrices.Add(new BookPrice { Symbol = "BTCUSD", TimeUpdate = DateTime.Now.AddMinutes(-1) });
+        Market.Reset();
+        IBot bot = BotCreate.CreateBot(1, _form);
+        var builds = 0;
+        bot.Reconnect += (s, e) => Interlocked.Increment(ref builds);
+        Start(bot);
+        Thread.Sleep(3000);
+        Assert.Equal(2, builds);
     }
 }

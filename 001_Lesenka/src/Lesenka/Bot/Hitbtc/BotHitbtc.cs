@@ -401,6 +401,8 @@ namespace Lesenka.Bot.Hitbtc
                     return Lesenka.Bot.TimeInForce.ImmediateOrCancel;
                 case HitBTC.Net.Enum.HitBTCTimeInForce.FOK:
                     return Lesenka.Bot.TimeInForce.FillOrKill;
+                case HitBTC.Net.Enum.HitBTCTimeInForce.GTD:
+                    return Lesenka.Bot.TimeInForce.GoodTillExpiredOrCanceled;
                 default:
                     throw new NotImplementedException("TimeInForce fromHitBTCTimeInForce");
             }
@@ -579,8 +581,9 @@ namespace Lesenka.Bot.Hitbtc
                     }
 
                     var book = BotHitbtc.BookPrices.Find(x => x.Symbol == "BTCUSD");
-                    // Timestamps are compared as whole Unix seconds with a ten second margin.
-                    if (book != null && book.TimeUpdate.AddSeconds(10).ToUnixTimeStamp() < DateTime.Now.ToUnixTimeStamp())
+                    // Live while the pair's last ticker came within ten seconds; timestamps are
+                    // compared as whole Unix seconds.
+                    if (book != null && book.TimeUpdate.AddSeconds(10).ToUnixTimeStamp() >= DateTime.Now.ToUnixTimeStamp())
                     {
                         need_restart = false;
                         // вот такой не убиваемый монстр :).
@@ -590,7 +593,8 @@ namespace Lesenka.Bot.Hitbtc
                     else
                     {
                         need_restart = true;
-
+                        // The streams are rebuilt on the next pass, after their tickers have had time to come.
+                        await Task.Delay(TimeSpan.FromSeconds(2));
                     }
                 }
             });
@@ -613,6 +617,7 @@ namespace Lesenka.Bot.Hitbtc
                  var book = r != null ? r : new BookPrice();
                  book.BestAskPrice = data.Ask.Value;
                  book.BestBidPrice = data.Bid.Value;
+                 book.TimeUpdate = DateTime.Now;
                  // A new entry gets its symbol and joins the list only on the first message, so
                  // readers never see an entry without a symbol.
                  if (r == null)
