@@ -90,8 +90,20 @@ public class ExchangeTests : IDisposable
         Assert.Equal(510m, usdt.Free);
         Assert.Equal(0m, usdt.Locked);
         Assert.Equal(0.1m + 0.01m * 0.999m, Balance(bot, "BTC").Free);
-        // Each stream update (new, part, fill) reached the listeners once.
-        Assert.Equal(3, _updates.Count(u => u.ClientOrderId == "ladder1"));
+    }
+
+    [Fact]
+    public void AFillReachesTheListenersOnceWithTheOrdersNewState()
+    {
+        // A client of its own: its user stream alone feeds the listeners.
+        var bot = Start(new BotBinance("k", "s"));
+        bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.01m, "once1", 49000m, TimeInForce.GoodTillCancel);
+        WaitFor(() => Updated("once1", u => u.Status == OrderStatus.New));
+        Market.SetBook("BTCUSDT", 48980m, 1m, 48990m, 1m);
+        WaitFor(() => Updated("once1", u => u.Status == OrderStatus.Filled));
+        Thread.Sleep(200);
+        Assert.Equal(new[] { OrderStatus.New, OrderStatus.Filled }, _updates.Where(u => u.ClientOrderId == "once1").Select(u => u.Status).ToArray());
+        bot.Dispose();
     }
 
     [Fact]
@@ -107,10 +119,10 @@ public class ExchangeTests : IDisposable
     {
         var first = new Form();
         first.Show();
-        var bot = BotCreate.CreateBot(0, first);
-        Assert.Same(bot, BotCreate.CreateBot(0, _form));
+        var bot = BotCreate.CreateBot(1, first);
+        Assert.Same(bot, BotCreate.CreateBot(1, _form));
         first.Close();
-        Assert.Same(bot, BotCreate.CreateBot(0, _form));
+        Assert.Same(bot, BotCreate.CreateBot(1, _form));
     }
 
     [Fact]
