@@ -6,7 +6,9 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using ExchangeStandIn;
+using Lesenka;
 using Lesenka.Bot;
+using Lesenka.Bot.Hitbtc;
 using Xunit;
 
 /// <summary>The exchange clients, through IBot, on the stand-in exchange (stubs/Exchange).</summary>
@@ -91,6 +93,76 @@ public class ExchangeTests : IDisposable
     }
 
     [Fact]
+    public void AFillReachesTheListenersOnceWithTheOrdersNewState()
+    {
+        // A client of its own: its user stream alone feeds the listeners.
+        var bot = Start(new BotBinance("k", "s"));
+        bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.Limit, 0.01m, "once1", 49000m, TimeInForce.GoodTillCancel);
+        WaitFor(() => Updated("once1", u => u.Status == OrderStatus.New));
+        Market.SetBook("BTCUSDT", 48980m, 1m, 48990m, 1m);
+        WaitFor(() => Updated("once1", u => u.Status == OrderStatus.Filled));
+        Thread.Sleep(200);
+        Assert.Equal(new[] { OrderStatus.New, OrderStatus.Filled }, _updates.Where(u => u.ClientOrderId == "once1").Select(u => u.Status).ToArray());
+        bot.Dispose();
+    }
+
+    [Fact]
+    public void ABinanceLimitMakerOrderRestsAtItsPrice()
+    {
+        IBot bot = BotCreate.CreateBot(0, _form);
+        var order = bot.PlaceOrderSpot("BTCUSDT", OrderSide.Buy, OrderType.LimitMaker, 0.01m, "maker1", 49000m, TimeInForce.GoodTillCancel);
+        Assert.Equal((OrderType.LimitMaker, OrderStatus.New, 49000m), (order.Type, order.Status, order.Price));
+    }
+
+    [Fact]
+    public void AClientTwoFormsGotStaysWhileOneOfThemIsOpen()
+    {
+        var first = new Form();
+        first.Show();
+        var bot = BotCreate.CreateBot(1, first);
+        Assert.Same(bot, BotCreate.CreateBot(1, _form));
+        first.Close();
+        Assert.Same(bot, BotCreate.CreateBot(1, _form));
+    }
+
+    [Fact]
+    public void ASecondFuturesSignalClosesThePositionAndOpensTheOtherWay()
+    {
+        var folder = Path.Combine(Application.StartupPath, "OrderFutures");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        var futures = new Futures(_form);
+        var errors = new ConcurrentQueue<string>();
+        futures.ErrorSWC += (s, e) => errors.Enqueue(e);
+        futures.MyPlace("BTCUSDT", 0.01m, OrderSide.Buy, 5);
+        WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1);
+        futures.MyPlace("BTCUSDT", 0.01m, OrderSide.Sell, 5);
+        WaitFor(() => Directory.GetFiles(folder).Length == 3);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void PriceRequestsAtOnceSubscribeTheSymbolsBookOnce()
+    {
+        for (var round = 0; round < 5; round++)
+        {
+            var bot = Start(new BotBinance("k", "s"));
+            var ticks = 0;
+            bot.SubscribeBook("BTCUSDT", 1, "x", b => Interlocked.Increment(ref ticks));
+            // Several bots on the pair ask its price at the same time, as at a start.
+            var go = new ManualResetEventSlim();
+            var asking = Enumerable.Range(0, 8).Select(i => new Thread(() => { go.Wait(); bot.GetCurrentKurs("BTCUSDT", out _, out _, true); })).ToList();
+            asking.ForEach(t => t.Start());
+            go.Set();
+            asking.ForEach(t => t.Join());
+            Market.SetBook("BTCUSDT", 50000m, 1m, 50020m + round, 1m);
+            WaitFor(() => ticks > 0);
+            Thread.Sleep(200);
+            Assert.Equal(1, ticks);
+            bot.Dispose();
+        }
+    }
+
+    [Fact]
     public void ABinanceCancelAnswersWithTheFillSoFarAndTheStreamCarriesTheOrdersOwnId()
     {
         var bot = Start(BotCreate.CreateBot(0, _form));
@@ -155,7 +227,8 @@ public class ExchangeTests : IDisposable
         bot.SubscribeBook("BTCUSD", 7, "wait", b => books.Enqueue(new BookPrice { BestAskPrice = b.BestAskPrice }));
 
         var buy = bot.PlaceOrderSpot("BTCUSD", OrderSide.Buy, OrderType.Limit, 0.01m, "hit1", 49000m, TimeInForce.GoodTillCancel);
-        var sell = bot.PlaceOrderSpot("BTCUSD", OrderSide.Sell, OrderType.Limit, 0.01m, "hit2", 52000m, TimeInForce.GoodTillCancel);
+        var sell = bot.PlaceOrderSpot("BTCUSD", OrderSide.Sell, OrderType.Limit, 0.01m, "hit2", 52000m, TimeInForce.GoodTillExpiredOrCanceled);
+        Assert.Equal(TimeInForce.GoodTillExpiredOrCanceled, sell.TimeInForce);
         Assert.Equal("hit2", bot.GetOrderSpot("BTCUSD", sell.OrderId, "hit2").ClientOrderId);
         Market.SetBook("BTCUSD", 48980m, 1m, 48990m, 1m);
         WaitFor(() => books.Any(b => b.BestAskPrice == 48990m));
@@ -174,5 +247,20 @@ public class ExchangeTests : IDisposable
         Market.SetBook("BTCUSD", 48000m, 1m, 48010m, 1m);
         Thread.Sleep(300);
         Assert.DoesNotContain(books, b => b.BestAskPrice == 48010m);
+    }
+
+    [Fact]
+    public void AHitbtcStreamWhoseTickersStoppedIsBuiltAgainEveryTwoSeconds()
+    {
+        // The reference pair's last ticker came a minute ago, and the market no longer has the pair.
+        BotHitbtc.BookPrices.RemoveAll(b => b.Symbol == "BTCUSD");
+        BotHitbtc.BookPrices.Add(new BookPrice { Symbol = "BTCUSD", TimeUpdate = DateTime.Now.AddMinutes(-1) });
+        Market.Reset();
+        IBot bot = BotCreate.CreateBot(1, _form);
+        var builds = 0;
+        bot.Reconnect += (s, e) => Interlocked.Increment(ref builds);
+        Start(bot);
+        Thread.Sleep(3000);
+        Assert.Equal(2, builds);
     }
 }

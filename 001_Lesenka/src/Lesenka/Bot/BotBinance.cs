@@ -60,8 +60,8 @@ namespace Lesenka.Bot
     public event EventHandler<Order>     OrderUpdate;
 
     /// <summary>
-    /// Static lock shared by every instance, and it guards only _actionList. _bookPrices is read
-    /// and written without it, both from the user-stream task and from GetCurrentKurs callers.
+    /// Static lock shared by every instance, and it guards only _actionList. _bookPrices, which the
+    /// user-stream task and GetCurrentKurs callers both reach, is guarded by its own lock.
     /// </summary>
     public static object _lockDB = new object();
     private readonly List<BookPrice> _bookPrices = new List<BookPrice>();
@@ -157,16 +157,18 @@ namespace Lesenka.Bot
                  // The timer is created inside the task before any stream exists. A second call to
                  // StartUserStream replaces it without disposing the old one.
                  _timerRefresh = new System.Threading.Timer(TimerRefreshCallback, null, TimeSpan.FromMinutes(2), TimeSpan.FromMinutes(5));
-                 // Runs for the life of the process. Nothing stops it, and Dispose does not end
-                 // it.
-                 while (true)
+                 // Runs until Dispose; a pass waiting out its delay ends when it wakes.
+                 while (!_disposed)
                  {
                    if (startResult == null)
                    {
                      // Clearing the books forces GetCurrentKurs to subscribe again on the new
                      // socket client, because the old subscriptions are dropped on reconnect. This
                      // must happen before the new _socketClient is assigned.
-                     _bookPrices.Clear();
+                     lock (_bookPrices)
+                     {
+                       _bookPrices.Clear();
+                     }
                      startResult = Client.Spot.UserStream.StartUserStream();
                      // Throwing here faults the Task.Run task, which nobody observes, so the user
                      // stream silently stops for good.
@@ -178,9 +180,13 @@ namespace Lesenka.Bot
                      Reconnect?.Invoke(this, new EventArgs());
                    }
 
-                   // A new client with default options is built on every pass; it takes its
-                   // credentials from SetDefaultOptions in the constructor.
-                   var keepResult = new BinanceClient().Spot.UserStream.KeepAliveUserStream(startResult.Data);
+                   // A new client with default options is built on every pass and disposed after
+                   // its call; it takes its credentials from SetDefaultOptions in the constructor.
+                   WebCallResult<object> keepResult;
+                   using (var keepClient = new BinanceClient())
+                   {
+                     keepResult = keepClient.Spot.UserStream.KeepAliveUserStream(startResult.Data);
+                   }
                    if (!keepResult.Success)
                    {
                      // On error -1125 the listen key is treated as invalid: the sockets are
@@ -237,7 +243,11 @@ namespace Lesenka.Bot
         // The feed only works once StartUserStream has created _socketClient. The check uses the
         // field, not the parameter.
         if (_socketClient == null) return;
-        var book = _bookPrices.Find(x => x.Symbol == symbol);
+        BookPrice book;
+        lock (_bookPrices)
+        {
+          book = _bookPrices.Find(x => x.Symbol == symbol);
+        }
         // At most one book per symbol, so a symbol is subscribed only once per socket client.
         if (book != null) return;
 
@@ -254,8 +264,13 @@ namespace Lesenka.Bot
                         Symbol            = currentRes.Data.Symbol,
                       };
         // The book is added before the subscribe call, so GetCurrentKurs polling for it can return
-        // the snapshot even while the subscription is still connecting.
-        _bookPrices.Add(current);
+        // the snapshot even while the subscription is still connecting. A caller that added the
+        // symbol meanwhile keeps it, so it is not subscribed twice.
+        lock (_bookPrices)
+        {
+          if (_bookPrices.Exists(x => x.Symbol == symbol)) return;
+          _bookPrices.Add(current);
+        }
         var result = socketClient.Spot.SubscribeToBookTickerUpdates(symbol,
                                                                     data =>
                                                                     {
@@ -294,7 +309,10 @@ namespace Lesenka.Bot
         if (!result.Success)
         {
           // Dropping the placeholder book lets a later call try to subscribe again.
-          _bookPrices.Remove(current);
+          lock (_bookPrices)
+          {
+            _bookPrices.Remove(current);
+          }
           throw new Exception(result.Error.Message);
         }
       }
@@ -409,7 +427,11 @@ namespace Lesenka.Bot
           bidPrice = currentRes.Data.BidPrice;
           return true;
         }
-        var book = _bookPrices.Find(x => x.Symbol == symbol);
+        BookPrice book;
+        lock (_bookPrices)
+        {
+          book = _bookPrices.Find(x => x.Symbol == symbol);
+        }
         if (book != null)
         {
           bidPrice = book.BestBidPrice;
@@ -418,14 +440,18 @@ namespace Lesenka.Bot
         }
         SubscribeBookPrice(_socketClient, symbol);
         // Waits until the book appears. SubscribeBookPrice either adds the book or throws, so in
-        // this thread the loop normally exits on its first pass. If another thread removes the
-        // book, or clears it on reconnect, this can spin.
+        // this thread the loop normally exits on its first pass. A book that a reconnect cleared,
+        // or another thread removed, meanwhile is subscribed again.
         while (true)
         {
-          book = _bookPrices.Find(x => x.Symbol == symbol);
+          lock (_bookPrices)
+          {
+            book = _bookPrices.Find(x => x.Symbol == symbol);
+          }
           if (book == null)
           {
             Thread.Sleep(50);
+            SubscribeBookPrice(_socketClient, symbol);
             continue;
           }
           bidPrice = book.BestBidPrice;
@@ -448,9 +474,16 @@ namespace Lesenka.Bot
       {
         _actionList.Clear();
       }
+      _disposed = true;
+      _socketClient?.Dispose();
       _timerRefresh?.Dispose();
       Client?.Dispose();
     }
+
+    /// <summary>
+    /// Set by Dispose; it ends the user-stream loop.
+    /// </summary>
+    private bool _disposed;
 
     #region Cash
 
@@ -556,10 +589,10 @@ namespace Lesenka.Bot
             }
             else
             {
-              // A change in filled quantity found through this path raises OrderUpdate
-              // asynchronously. It passes the old cached object, which is not updated here, not
-              // the new order.
-              if (find.QuantityFilled != order.QuantityFilled)
+              // A cached fill ahead of the one handed in (a fill the worker's orders lack) raises
+              // OrderUpdate asynchronously with the cached object. A newer fill handed in through
+              // CashReload raises nothing here: its caller raises it with the new order.
+              if (find.QuantityFilled > order.QuantityFilled)
                 Task.Run(() => { OrderUpdate?.Invoke(this, find); });
               find.DateCash = DateTime.Now;
             }
@@ -1042,14 +1075,14 @@ namespace Lesenka.Bot
     public Order PlaceOrderSpot(string symbol, OrderSide side, OrderType type, decimal quantity, string clientOrderId, decimal price, TimeInForce timeInForce)
     {
       WebCallResult<BinancePlacedOrder> placeResult;
-      // Price and time-in-force are sent only for Limit. Other types, LimitMaker included, go out
-      // without a price.
+      // Price and time-in-force are sent only for Limit, and the price alone for LimitMaker. Other
+      // types go out without a price.
       if(type == OrderType.Limit)
         placeResult = Client.Spot.Order.PlaceOrder(symbol, ToBinanceOrderSide(side), ToBinanceOrderType(type),
                                                    quantity, newClientOrderId: clientOrderId, price: price, timeInForce: ToBinanceTimeInForce(timeInForce));
       else
         placeResult = Client.Spot.Order.PlaceOrder(symbol, ToBinanceOrderSide(side), ToBinanceOrderType(type),
-                                                   quantity, newClientOrderId: clientOrderId);
+                                                   quantity, newClientOrderId: clientOrderId, price: type == OrderType.LimitMaker ? price : (decimal?)null);
       if (placeResult.Error != null)
         throw new Exception($"PlaceOrder Error {symbol} {side} price={price} quantity={quantity} ErrorNum: {placeResult.Error.Code} ErrorText: {placeResult.Error.Message}");
 
