@@ -39,6 +39,20 @@ public class CalcLesenkaTests
     }
 
     [Fact]
+    public void ALadderResumedFromItsFilledLevelsCountsTheirSellFeesAsTheFreshLadderDoes()
+    {
+        var s = Setting();
+        s.strateg = 0;
+        var sk = new SettingKomsa { Sell1 = 0.1m };
+        CalcLesenka.CalcJob(s, sk, 1, 100, 3, null, 0, out var fresh, out _);
+        // The worker hands the filled levels, the highest first.
+        var filled = fresh.Take(2).Reverse().Select(j => new Worker.JobCalc { Level = j.id, Price = j.price, Quantity = j.quantity }).ToList();
+        CalcLesenka.CalcJob(s, sk, 0, 0, 3, filled, 0, out var resumed, out _);
+        Assert.Equal(fresh.Skip(1).Select(j => j.sumVal1), resumed.Select(j => j.sumVal1));
+        Assert.Equal(fresh[1].quantityBack, resumed[0].quantityBack);
+    }
+
+    [Fact]
     public void ALadderWhoseFirstOrderIsOverTheLimitIsRefused()
     {
         var s = Setting();

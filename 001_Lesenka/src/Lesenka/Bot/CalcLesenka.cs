@@ -169,7 +169,7 @@ namespace Lesenka.Bot
                         job.coms1Txt = string.Format("{0} / {1}", HelperType.ToStringTrim(job.comission1Left), HelperType.ToStringTrim(job.comission1Right));
                         // Totals over all filled levels, so the counter order covers the whole
                         // position, net of sell fees.
-                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity + GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
+                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
                         job.sumVal2 = historyJob.Select(x => x).Sum(x => x.Quantity * x.Price - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, false));
                         job.quantityOther = job.quantity * job.price - job.comission1Right;
                         decimal quantityBack;
@@ -199,8 +199,8 @@ namespace Lesenka.Bot
                         job.priceBack = priceBack;
                         job.quantityBack = quantityBack;
                         job.sumRoundVal = job.sumVal1 - job.quantityBack;
-                        job.comission2Left = GetComission(job.quantityBack, 0, OrderSide.Sell, sk, true);
-                        job.comission2Right = GetComission(job.quantityBack, 0, OrderSide.Sell, sk, false);
+                        job.comission2Left = GetComission(job.quantityBack, job.priceBack, OrderSide.Sell, sk, true);
+                        job.comission2Right = GetComission(job.quantityBack, job.priceBack, OrderSide.Sell, sk, false);
                         job.sumProfit = job.priceBack * job.quantityBack - job.comission2Right - job.sumVal2;
                     }
                     job.id = historyJob[0].Level;
