@@ -38,6 +38,14 @@ public class SettingBotTests
     }
 
     [Fact]
+    public void SettingsAreCopiedFromAnotherSettingWithTheirComputedNames()
+    {
+        var copy = SettingWork.FromObject(new SettingWork { Val1 = "ETH", Val2 = "BTC", profit = 1.5m });
+        Assert.Equal("ETHBTC up ETH", copy.Description);
+        Assert.Equal(1.5m, copy.profit);
+    }
+
+    [Fact]
     public void AStepThatIsNotAPowerOfTenIsRefused()
     {
         Assert.Throws<Exception>(() => SettingSymbolExchange.GetCorrect(1.23m, 0.05m));

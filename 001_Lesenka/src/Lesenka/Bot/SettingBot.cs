@@ -119,8 +119,8 @@ namespace Lesenka.Bot
             trailingProcUp = 0;
         }
         /// <summary>
-        /// Copies every public property whose name also exists on obj, so it works on any object
-        /// with matching names. Properties missing on obj keep the constructor defaults. A
+        /// Copies every writable public property whose name also exists on obj, so it works on any
+        /// object with matching names. Properties missing on obj keep the constructor defaults. A
         /// same-named property of another type makes InvokeMember throw.
         /// </summary>
         public static SettingWork FromObject(object obj)
@@ -128,7 +128,7 @@ namespace Lesenka.Bot
             SettingWork setting = new SettingWork();
             foreach (PropertyInfo modelProperty in setting.GetType().GetProperties())
             {
-                if (obj.GetType().GetProperty(modelProperty.Name) == null)
+                if (!modelProperty.CanWrite || obj.GetType().GetProperty(modelProperty.Name) == null)
                     continue;
                 object val = obj.GetType().InvokeMember(modelProperty.Name, BindingFlags.GetProperty, null, obj, null);
                 setting.GetType().InvokeMember(modelProperty.Name,
