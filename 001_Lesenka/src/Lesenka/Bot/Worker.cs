@@ -38,7 +38,7 @@ namespace Lesenka.Bot
 
         /// <summary>
         /// Static queue of worker keys waiting to place or cancel; only the key at index 0 may
-        /// proceed in LockPlace. Access is not synchronised.
+        /// proceed in LockPlace. It is changed only under a lock on itself.
         /// </summary>
         private static readonly List<int> OrderPlace = new List<int>();
 
@@ -1324,8 +1324,11 @@ namespace Lesenka.Bot
         /// </summary>
         public static void LockPlace(int key)
         {
-            if (!LastPlaced.IsRunning) LastPlaced.Restart();
-            if (!OrderPlace.Contains(key)) OrderPlace.Add(key);
+            lock (OrderPlace)
+            {
+                if (!LastPlaced.IsRunning) LastPlaced.Restart();
+                if (!OrderPlace.Contains(key)) OrderPlace.Add(key);
+            }
             while ((LastPlaced.IsRunning & LastPlaced.Elapsed.TotalMilliseconds < 100) || OrderPlace[0] != key)
             {
                 Thread.Sleep(25);
@@ -1337,8 +1340,11 @@ namespace Lesenka.Bot
         /// </summary>
         public static void UnLockPlace(int key)
         {
-            LastPlaced.Restart();
-            if (OrderPlace.Contains(key)) OrderPlace.Remove(key);
+            lock (OrderPlace)
+            {
+                LastPlaced.Restart();
+                if (OrderPlace.Contains(key)) OrderPlace.Remove(key);
+            }
         }
 
         public void Dispose()
