@@ -148,6 +148,26 @@ public class WorkerTests : IDisposable
     }
 
     [Fact]
+    public void ABotIsMadeOnTheOnlyExchangeWhoseKeysTheActivationGave()
+    {
+        // The activation stores an exchange given no keys with an empty secret.
+        MyProg.SettingKey.Data.YOURSECRETCrypt_Binance = "";
+        // Were both offered, the choice is cancelled.
+        var cancel = new System.Windows.Forms.Timer { Interval = 100 };
+        cancel.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
+        cancel.Start();
+        try
+        {
+            Assert.Equal((int)KeyBirga.Hitbtc, Worker.QuestionGetBirga());
+        }
+        finally
+        {
+            cancel.Dispose();
+            MyProg.SettingKey.Data.YOURSECRETCrypt_Binance = "api-secret";
+        }
+    }
+
+    [Fact]
     public void ManualReloadRestartsTheFirstOrderAtTheNewPrice()
     {
         var worker = StartWorker();

@@ -1406,7 +1406,8 @@ namespace Lesenka.Bot
             dt.Columns.Add("id", typeof(int));
             dt.Columns.Add("birga", typeof(string));
 
-            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
+            // A secret saved empty is stored encrypted, so it is the decrypted one that is empty.
+            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
             if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, 1, KeyBirga.Hitbtc.ToString());
 
             switch (dt.Rows.Count)
