@@ -136,7 +136,7 @@ public class WorkerTests : IDisposable
     }
 
     [Fact]
-    public void StartStopWithNoFillsCancelsTheOrdersAndStopsTheWorker()
+    public void StartStopWithNoFillsCancelsTheOrdersAndStopsTheWorkerWhichRunsAgainWhenStarted()
     {
         var worker = StartWorker();
         worker.StartStop();
@@ -145,6 +145,37 @@ public class WorkerTests : IDisposable
         Assert.All(Jobs("1 = 1"), r => Assert.Equal(20, Convert.ToInt32(r["mode"])));
         Assert.True(_bot.GetOpenOrders(out var open));
         Assert.Empty(open);
+
+        worker.Start();
+        worker.StartManual();
+        WaitFor(() => Jobs("CurrentWorkID = 1 AND mode = 0").Length == 4);
+    }
+
+    [Fact]
+    public void AnOrderCancelledOutsideTheBotStopsTheWorkerWhichRunsAgainWhenStarted()
+    {
+        var worker = StartWorker();
+        var first = Jobs("Level = 0").Single();
+        new BotBinance("k", "s").CancelOrderSpot("BTCUSDT", Convert.ToInt64(first["OrderId"]), first["ClientOrderId"].ToString());
+        WaitFor(() => worker.Status == Worker.BotStatus.Stop);
+        Assert.Empty(Jobs("mode < 10"));
+
+        worker.Start();
+        worker.StartManual();
+        WaitFor(() => Jobs("CurrentWorkID = 1 AND mode = 0").Length == 4);
+    }
+
+    [Fact]
+    public void AChangedFeeRecountsTheFeesOfTheFilledOrders()
+    {
+        var worker = StartWorker();
+        Book(49900m, 49909.98m);
+        WaitFor(() => Jobs("Side = 1").Length == 1);
+        var setting = SettingWork.FromObject(worker.CurrentSetting);
+        setting.trailing = 0.2m;
+        worker.EditSetting(setting);
+        // 0.2 % of the 0.00024 BTC the first order bought.
+        Assert.Equal(0.00000048m, D(Jobs("Level = 0 AND Side = 0").Single(), "Comission1"));
     }
 
     [Fact]
