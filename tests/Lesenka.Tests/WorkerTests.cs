@@ -166,6 +166,24 @@ public class WorkerTests : IDisposable
     }
 
     [Fact]
+    public void AnOrderCancelledOutsideTheBotStopsItsTrailingStopToo()
+    {
+        var worker = StartWorker(0.1m);
+        var trailing = Worker.WorkerTrailing.TState.cancel;
+        worker.TrailingUpdate += (s, a) => trailing = a.Mode;
+        Book(49900m, 49909.98m);
+        WaitFor(() => trailing == Worker.WorkerTrailing.TState.waitStart);
+        var order = Jobs("Level = 1").Single();
+        new BotBinance("k", "s").CancelOrderSpot("BTCUSDT", Convert.ToInt64(order["OrderId"]), order["ClientOrderId"].ToString());
+        WaitFor(() => worker.Status == Worker.BotStatus.Stop);
+        // The bid passes the sell-back price and turns back: the stopped worker sells nothing.
+        Book(50600m, 50610m);
+        Book(50500m, 50510m);
+        Thread.Sleep(2000);
+        Assert.Empty(Jobs("Side = 1"));
+    }
+
+    [Fact]
     public void AChangedFeeRecountsTheFeesOfTheFilledOrders()
     {
         var worker = StartWorker();

@@ -139,7 +139,8 @@ namespace Lesenka.Bot
                     #region а это почему ?
                     // A working order cancelled outside the bot: every row of this worker is
                     // hidden by adding 10 to mode, the cycle counter is advanced without profit,
-                    // and the worker is stopped. No next pass is scheduled.
+                    // and the worker is stopped with its reload watcher and trailing stop. No next
+                    // pass is scheduled.
                     if (result.Status == OrderStatus.Canceled & job.Mode == 0)
                     {
                         sb.AppendLine("if (result.Data.Status == Binance.Net.Enums.OrderStatus.Canceled & job.Mode == 0)");
@@ -150,6 +151,10 @@ namespace Lesenka.Bot
                         OnErrorLog("Обнаружено вмешательство! Останавливаю работу!");
                         ResetWorkId(false);
                         SetStatus(BotStatus.Stop);
+                        _wait?.StopWait();
+                        _wait = null;
+                        _trailing?.StopTrailing();
+                        _trailing = null;
                         _myWorkRunning = false;
                         return;
                     }
@@ -1776,6 +1781,10 @@ namespace Lesenka.Bot
                 return;
             ResetWorkId(false);
             SetStatus(BotStatus.Stop);
+            _wait?.StopWait();
+            _wait = null;
+            _trailing?.StopTrailing();
+            _trailing = null;
         }
 
         public event EventHandler<LogTrace> TraceLog;
