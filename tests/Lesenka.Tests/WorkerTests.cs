@@ -136,7 +136,7 @@ public class WorkerTests : IDisposable
     }
 
     [Fact]
-    public void StartStopWithNoFillsCancelsTheOrdersAndStopsTheWorker()
+    public void StartStopWithNoFillsCancelsTheOrdersAndStopsTheWorkerWhichRunsAgainWhenStarted()
     {
         var worker = StartWorker();
         worker.StartStop();
@@ -145,6 +145,75 @@ public class WorkerTests : IDisposable
         Assert.All(Jobs("1 = 1"), r => Assert.Equal(20, Convert.ToInt32(r["mode"])));
         Assert.True(_bot.GetOpenOrders(out var open));
         Assert.Empty(open);
+
+        worker.Start();
+        worker.StartManual();
+        WaitFor(() => Jobs("CurrentWorkID = 1 AND mode = 0").Length == 4);
+    }
+
+    [Fact]
+    public void AnOrderCancelledOutsideTheBotStopsTheWorkerWhichRunsAgainWhenStarted()
+    {
+        var worker = StartWorker();
+        var first = Jobs("Level = 0").Single();
+        new BotBinance("k", "s").CancelOrderSpot("BTCUSDT", Convert.ToInt64(first["OrderId"]), first["ClientOrderId"].ToString());
+        WaitFor(() => worker.Status == Worker.BotStatus.Stop);
+        Assert.Empty(Jobs("mode < 10"));
+
+        worker.Start();
+        worker.StartManual();
+        WaitFor(() => Jobs("CurrentWorkID = 1 AND mode = 0").Length == 4);
+    }
+
+    [Fact]
+    public void AnOrderCancelledOutsideTheBotStopsItsTrailingStopToo()
+    {
+        var worker = StartWorker(0.1m);
+        var trailing = Worker.WorkerTrailing.TState.cancel;
+        worker.TrailingUpdate += (s, a) => trailing = a.Mode;
+        Book(49900m, 49909.98m);
+        WaitFor(() => trailing == Worker.WorkerTrailing.TState.waitStart);
+        var order = Jobs("Level = 1").Single();
+        new BotBinance("k", "s").CancelOrderSpot("BTCUSDT", Convert.ToInt64(order["OrderId"]), order["ClientOrderId"].ToString());
+        WaitFor(() => worker.Status == Worker.BotStatus.Stop);
+        // The bid passes the sell-back price and turns back: the stopped worker sells nothing.
+        Book(50600m, 50610m);
+        Book(50500m, 50510m);
+        Thread.Sleep(2000);
+        Assert.Empty(Jobs("Side = 1"));
+    }
+
+    [Fact]
+    public void AChangedFeeRecountsTheFeesOfTheFilledOrders()
+    {
+        var worker = StartWorker();
+        Book(49900m, 49909.98m);
+        WaitFor(() => Jobs("Side = 1").Length == 1);
+        var setting = SettingWork.FromObject(worker.CurrentSetting);
+        setting.trailing = 0.2m;
+        worker.EditSetting(setting);
+        // 0.2 % of the 0.00024 BTC the first order bought.
+        Assert.Equal(0.00000048m, D(Jobs("Level = 0 AND Side = 0").Single(), "Comission1"));
+    }
+
+    [Fact]
+    public void ABotIsMadeOnTheOnlyExchangeWhoseKeysTheActivationGave()
+    {
+        // The activation stores an exchange given no keys with an empty secret.
+        MyProg.SettingKey.Data.YOURSECRETCrypt_Binance = "";
+        // Were both offered, the choice is cancelled.
+        var cancel = new System.Windows.Forms.Timer { Interval = 100 };
+        cancel.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
+        cancel.Start();
+        try
+        {
+            Assert.Equal((int)KeyBirga.Hitbtc, Worker.QuestionGetBirga());
+        }
+        finally
+        {
+            cancel.Dispose();
+            MyProg.SettingKey.Data.YOURSECRETCrypt_Binance = "api-secret";
+        }
     }
 
     [Fact]

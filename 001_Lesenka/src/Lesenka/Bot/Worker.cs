@@ -38,7 +38,7 @@ namespace Lesenka.Bot
 
         /// <summary>
         /// Static queue of worker keys waiting to place or cancel; only the key at index 0 may
-        /// proceed in LockPlace. Access is not synchronised.
+        /// proceed in LockPlace. It is changed only under a lock on itself.
         /// </summary>
         private static readonly List<int> OrderPlace = new List<int>();
 
@@ -139,7 +139,8 @@ namespace Lesenka.Bot
                     #region а это почему ?
                     // A working order cancelled outside the bot: every row of this worker is
                     // hidden by adding 10 to mode, the cycle counter is advanced without profit,
-                    // and the worker is stopped. No next pass is scheduled.
+                    // and the worker is stopped with its reload watcher and trailing stop. No next
+                    // pass is scheduled.
                     if (result.Status == OrderStatus.Canceled & job.Mode == 0)
                     {
                         sb.AppendLine("if (result.Data.Status == Binance.Net.Enums.OrderStatus.Canceled & job.Mode == 0)");
@@ -150,6 +151,10 @@ namespace Lesenka.Bot
                         OnErrorLog("Обнаружено вмешательство! Останавливаю работу!");
                         ResetWorkId(false);
                         SetStatus(BotStatus.Stop);
+                        _wait?.StopWait();
+                        _wait = null;
+                        _trailing?.StopTrailing();
+                        _trailing = null;
                         _myWorkRunning = false;
                         return;
                     }
@@ -1324,8 +1329,11 @@ namespace Lesenka.Bot
         /// </summary>
         public static void LockPlace(int key)
         {
-            if (!LastPlaced.IsRunning) LastPlaced.Restart();
-            if (!OrderPlace.Contains(key)) OrderPlace.Add(key);
+            lock (OrderPlace)
+            {
+                if (!LastPlaced.IsRunning) LastPlaced.Restart();
+                if (!OrderPlace.Contains(key)) OrderPlace.Add(key);
+            }
             while ((LastPlaced.IsRunning & LastPlaced.Elapsed.TotalMilliseconds < 100) || OrderPlace[0] != key)
             {
                 Thread.Sleep(25);
@@ -1337,8 +1345,11 @@ namespace Lesenka.Bot
         /// </summary>
         public static void UnLockPlace(int key)
         {
-            LastPlaced.Restart();
-            if (OrderPlace.Contains(key)) OrderPlace.Remove(key);
+            lock (OrderPlace)
+            {
+                LastPlaced.Restart();
+                if (OrderPlace.Contains(key)) OrderPlace.Remove(key);
+            }
         }
 
         public void Dispose()
@@ -1400,7 +1411,8 @@ namespace Lesenka.Bot
             dt.Columns.Add("id", typeof(int));
             dt.Columns.Add("birga", typeof(string));
 
-            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
+            // A secret saved empty is stored encrypted, so it is the decrypted one that is empty.
+            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
             if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, 1, KeyBirga.Hitbtc.ToString());
 
             switch (dt.Rows.Count)
@@ -1769,6 +1781,10 @@ namespace Lesenka.Bot
                 return;
             ResetWorkId(false);
             SetStatus(BotStatus.Stop);
+            _wait?.StopWait();
+            _wait = null;
+            _trailing?.StopTrailing();
+            _trailing = null;
         }
 
         public event EventHandler<LogTrace> TraceLog;
