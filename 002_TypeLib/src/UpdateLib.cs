@@ -391,9 +391,11 @@ using TelvoRaServiceUpdate;
                         message("LogStartNewVersionProgramm", "Запуск обновленной версии программы...", 1);
                         var inf = new ProcessStartInfo(str) {CreateNoWindow = true, UseShellExecute = false, Arguments = "\"\\update\""};
                         if (MyComputer.IsAdmin(false)) inf.Verb = "runas";
-                        Process.Start(inf);
+                        var proc = Process.Start(inf);
                         while (!CheckOneInstance.IsInstExist(CheckOneInstance.MutexName))
                         {
+                            // A new copy that has ended without taking its lock never will
+                            if (proc.HasExited) throw new Exception("The new copy ended at its start, exit code " + proc.ExitCode);
                             Application.DoEvents();
                         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using TypeLib;
 using Xunit;
@@ -40,6 +41,15 @@ public class UpdateTests
             File.Delete(Path.Combine(Dir, "#UpdateTest.txt"));
             Directory.Delete(Path.Combine(Dir, "upd"), true);
         }
+    }
+
+    [Fact]
+    public void ARestartWhoseNewCopyEndsAtItsStartFails()
+    {
+        // The copy restarted here is xunit.console, which ends at once on "\update" without the program's lock.
+        var restart = Task.Run(() => UpdateLib.UpdateTelvoRa.RestartProgramm((m, d, v) => { }));
+        Assert.True(restart.Wait(TimeSpan.FromSeconds(30)));
+        Assert.False(restart.Result);
     }
 
     [Fact]
