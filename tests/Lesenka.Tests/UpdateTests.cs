@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -41,6 +42,37 @@ public class UpdateTests
             File.Delete(Path.Combine(Dir, "#UpdateTest.txt"));
             Directory.Delete(Path.Combine(Dir, "upd"), true);
         }
+    }
+
+    private static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+    [Fact]
+    public void RestoringPutsEachMarkedFileBackUnderItsName()
+    {
+        string dir = NewFolder();
+        var names = new[] { "a", "b", "c", "d", "e", "f", "g", "h" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            if (i % 2 == 0) File.WriteAllText(Path.Combine(dir, names[i] + ".txt"), "new");
+            File.WriteAllText(Path.Combine(dir, (i < 4 ? "#" : "~") + names[i] + ".txt"), names[i]);
+        }
+        Assert.True(MyFiles.RestoreTmpFiles(dir));
+        foreach (var n in names) Assert.Equal(n, File.ReadAllText(Path.Combine(dir, n + ".txt")));
+        Assert.Equal(names.Length, Directory.GetFiles(dir).Length);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void TheFileListTakesBigFilesAndAStartFolderGivenWithItsSeparator()
+    {
+        string dir = NewFolder();
+        File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+        Directory.CreateDirectory(Path.Combine(dir, "upd"));
+        using (var big = File.Create(Path.Combine(dir, "upd", "big.bin"))) big.SetLength(3L << 30);
+        var list = new MyFiles.MyListFiles(dir + Path.DirectorySeparatorChar).ListFiles;
+        Assert.Equal("", list.Single(f => f.FileName == "a.txt").FileDir);
+        Assert.Equal(3L << 30, list.Single(f => f.FileName == "big.bin").FileLength);
+        Directory.Delete(dir, true);
     }
 
     [Fact]

@@ -94,20 +94,22 @@ namespace TypeLib
 
             //тмп-файлы
             DirectoryInfo inf = new DirectoryInfo(dir);
-            for (int i = inf.GetFiles().Length - 1; i >= 0; i--)
+            // The listing is read once: each delete and rename below reorders the folder's.
+            FileInfo[] files = inf.GetFiles();
+            for (int i = files.Length - 1; i >= 0; i--)
             {
-                FileInfo fInf = new FileInfo(inf.GetFiles()[i].FullName);
+                FileInfo fInf = new FileInfo(files[i].FullName);
                 if (fInf.Name.StartsWith("#") | fInf.Name.StartsWith("~"))
                 {
                     try
                     {
                         // The target name drops the first character, so "#a.txt" or "~a.txt"
                         // becomes "a.txt" in the same folder.
-                        string newFileName = inf.GetFiles()[i].Directory + @"\" + inf.GetFiles()[i].Name.Substring(1);
+                        string newFileName = files[i].Directory + @"\" + files[i].Name.Substring(1);
                         File.Delete(newFileName);
                         // The existing target is deleted first because File.Move throws when the
                         // destination file already exists.
-                        File.Move(inf.GetFiles()[i].FullName, newFileName);
+                        File.Move(files[i].FullName, newFileName);
                     }
                     catch
                     {
@@ -191,7 +193,7 @@ namespace TypeLib
                     {
                         FileDate = fInf.Info.LastWriteTime,
                         FileDir = fInf.Info.DirectoryName.Substring(_startDir.Length),
-                        FileLength = Convert.ToInt32(fInf.Info.Length),
+                        FileLength = fInf.Info.Length,
                         FileName = fInf.Info.Name,
                         FullFileName = fInf.Info.FullName
                     };
@@ -219,7 +221,9 @@ namespace TypeLib
             /// </summary>
             public MyListFiles(string dir, String[] notDir = null, String[] onlyExt = null, String[] notExt = null, bool notSubDir = false)
             {
-                _startDir = dir;
+                // The folder as DirectoryName gives it for a file right in it: full, with no closing
+                // separator (but at a drive root), so FileDir is cut at the same place.
+                _startDir = new FileInfo(Path.Combine(dir, "_")).DirectoryName;
                 _notDir = notDir;
                 _onlyExt = onlyExt;
                 _notExt = notExt;
