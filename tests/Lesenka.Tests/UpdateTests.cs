@@ -76,12 +76,12 @@ public class UpdateTests
     }
 
     [Fact]
-    public void ARestartWhoseNewCopyEndsAtItsStartFails()
+    public async Task ARestartWhoseNewCopyEndsAtItsStartFails()
     {
         // The copy restarted here is xunit.console, which ends at once on "\update" without the program's lock.
         var restart = Task.Run(() => UpdateLib.UpdateTelvoRa.RestartProgramm((m, d, v) => { }));
-        Assert.True(restart.Wait(TimeSpan.FromSeconds(30)));
-        Assert.False(restart.Result);
+        Assert.Same(restart, await Task.WhenAny(restart, Task.Delay(TimeSpan.FromSeconds(30))));
+        Assert.False(await restart);
     }
 
     [Fact]
