@@ -23,6 +23,14 @@ public class MyMessageTests
     }
 
     [Fact]
+    public void TheAnswerIsTheCallersOwnValue()
+    {
+        var msg = new MyMessage("Куда?", MyMessage.StatusWarning.Question, null, new[] { "Binance", "HitBTC" }, new object[] { "binance", "hitbtc" }, 1, 0);
+        msg.Shown += (s, e) => Buttons(msg)[1].PerformClick();
+        Assert.Equal("hitbtc", msg.GetObject());
+    }
+
+    [Fact]
     public void WithATimeTheDefaultButtonCountsDownAndAnswers()
     {
         var msg = Ask(1);

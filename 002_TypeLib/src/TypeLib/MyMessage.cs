@@ -192,13 +192,13 @@ namespace TypeLib
     }
 
     /// <summary>
-    /// Values that cannot unbox to DialogResult fall back to the button's 1-based Tag.
+    /// The return value of the button pressed; a button without one falls back to its 1-based Tag.
     /// </summary>
     public object GetObject()
     {
       ShowDialog();
       try {
-        return (DialogResult)_returnValue[_pressCurrent - 1];
+        return _returnValue[_pressCurrent - 1];
       }
       catch (Exception) {
         return panel_button.Controls[_pressCurrent - 1].Tag;
