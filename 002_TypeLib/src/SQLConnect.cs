@@ -134,6 +134,8 @@ public class SqlConnect
                         {
                             // Добавить параметры
                             if (parameters != null) myCmd.Parameters.AddRange(parameters);
+                            // A retry adds the same parameters to its own new command
+                            myCmd.Disposed += delegate { myCmd.Parameters.Clear(); };
                             if (_myCnn.State != ConnectionState.Open)
                                 _myCnn.Open();
 
@@ -196,6 +198,7 @@ public class SqlConnect
                             {
                                 // Добавить параметры
                                 if (parameters != null) myCmd.Parameters.AddRange(parameters);
+                                myCmd.Disposed += delegate { myCmd.Parameters.Clear(); };
 
                                 myCnn.Open();
 
@@ -208,7 +211,13 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait)) break;
+                    // A try given up on fails the query; one retried after the wait may still succeed
+                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
+                    {
+                        _lastTextError = ex.Message;
+                        _lastError = true;
+                        break;
+                    }
                 }
             }
             return val;
@@ -374,6 +383,7 @@ public class SqlConnect
                             {
                                 // Добавить параметры
                                 if (parameters != null) myCmd.Parameters.AddRange(parameters);
+                                myCmd.Disposed += delegate { myCmd.Parameters.Clear(); };
 
                                 myCnn.Open();
 
@@ -386,7 +396,13 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait)) break;
+                    // A try given up on fails the query; one retried after the wait may still succeed
+                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
+                    {
+                        _lastTextError = ex.Message;
+                        _lastError = true;
+                        break;
+                    }
                 }
             }
 
@@ -420,6 +436,7 @@ public class SqlConnect
                             {
                                 // Добавить параметры
                                 if (parameters != null) myCmd.Parameters.AddRange(parameters);
+                                myCmd.Disposed += delegate { myCmd.Parameters.Clear(); };
 
                                 myCnn.Open();
 
@@ -439,7 +456,13 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait)) break;
+                    // A try given up on fails the query; one retried after the wait may still succeed
+                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
+                    {
+                        _lastTextError = ex.Message;
+                        _lastError = true;
+                        break;
+                    }
                 }
             }
 
