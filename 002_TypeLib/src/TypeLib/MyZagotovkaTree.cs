@@ -95,9 +95,12 @@ namespace TypeLib
         private void _btnStore_Click(object sender, EventArgs e)
         {
             TreeNode tn = _treeView.SelectedNode;
-            if (tn.Tag == null) return;
+            // A rebuilt tree has no selection
+            if (tn == null || tn.Tag == null) return;
             string tag = (string)tn.Tag;
             string[] tags = tag.Split(Sep);
+            // The keyboard can move the selection off the phrase clicked, onto a group or an entry
+            if (tags[0] != "InIsert") return;
             // Tags are five fields joined by Sep: action, phrase key, group, shared flag and
             // filter. For example, "InIsert", 12, "Адрес", False, "" gives
             // InIsert·12·Адрес·False·, where · is Sep. Index 1 is always the key.
@@ -120,9 +123,10 @@ namespace TypeLib
                 string[] tags = tag.Split(Sep);
                 int key = Convert.ToInt32(tags[1]);
 
-                // Saving is possible only for a real phrase. Group nodes, "add" entries and rows
-                // from the extra queries have key 0.
-                if (key != 0)
+                // Saving is possible only for a real phrase. "Add" entries and rows from the extra
+                // queries have key 0; a group node borrows its first phrase's key, so its action
+                // tells it apart.
+                if (key != 0 & tags[0] == "InIsert")
                 {
                     if (_btnStore != null) _btnStore.Enabled = true;
                 }
@@ -146,7 +150,8 @@ namespace TypeLib
                 string[] tags = tag.Split(Sep);
                 int key = Convert.ToInt32(tags[1]);
 
-                if (key != 0)
+                // A group node carries its first phrase's key but is handled by its own action
+                if (key != 0 & tags[0] == "InIsert")
                 {
                     string zag = _connect.GetScalarStr("Select ZagText From MyZagotovka Where KeyMyZag = " + key, null, "");
                     // Replaces the current selection in the phrase editor with the stored text, so
@@ -432,10 +437,12 @@ namespace TypeLib
 
                     try
                     {
-                        // Only the selected node is removed. The tree is not reloaded, so a group
-                        // whose last phrase is deleted stays until the next rebuild.
-                        if (_treeView.SelectedNode.Parent == null) _treeView.Nodes.Remove(_treeView.SelectedNode);
-                        else _treeView.SelectedNode.Parent.Nodes.Remove(_treeView.SelectedNode);
+                        // Only the phrase's node is removed (the menu's node, which need not be the
+                        // selected one). The tree is not reloaded, so a group whose last phrase is
+                        // deleted stays until the next rebuild.
+                        TreeNode node = FindNode("Z" + key, _treeView);
+                        if (node.Parent == null) _treeView.Nodes.Remove(node);
+                        else node.Parent.Nodes.Remove(node);
                     }
                     catch (Exception ex)
                     {
@@ -450,7 +457,8 @@ namespace TypeLib
                     SqlParameter param = new SqlParameter("@text", newZag);
                     if (_connect.RunSql("UPDATE MyZagotovka SET ZagText = @text WHERE KeyMyZag = " + key, param))
                     {
-                        _treeView.SelectedNode.Text = newZag;
+                        // The phrase's node, not the selected one: a context menu leaves the selection
+                        FindNode("Z" + key, _treeView).Text = newZag;
                     }
                 }
             }
