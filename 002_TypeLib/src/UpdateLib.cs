@@ -21,6 +21,7 @@ using TelvoRaServiceUpdate;
         {
             var d = new Dbg();
             if(message == null) message = LogMessage;
+            ChannelFactory<TelvoRaUpdateContract> cf = null;
             try
             {
                 if (File.Exists(Application.StartupPath + "\\noupdate.txt")) throw new Exception("find noupdate.txt");
@@ -33,7 +34,7 @@ using TelvoRaServiceUpdate;
 
                 MyFiles.MyListFiles myFiles = new MyFiles.MyListFiles(Application.StartupPath);
 
-                var cf = Update.GetChannelVCF(5, 5, 60, 600);
+                cf = Update.GetChannelVCF(5, 5, 60, 600);
                 TelvoRaUpdateContract server = cf.CreateChannel();
                 InfoFile[] unLoad;   // Массив файлов для удаления без переименования
                 InfoFile[] forLoad;  // Массив файлов для загрузки
@@ -176,6 +177,7 @@ using TelvoRaServiceUpdate;
             }
             catch (Exception ex)
             {
+                cf?.Abort();
                 message("LogFilesUpdateFailed", "Обновление файлов потерпело неудачу ...", 1);
                 d.SendLogExept(ex);
             }
