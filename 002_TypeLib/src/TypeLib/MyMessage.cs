@@ -299,13 +299,13 @@ namespace TypeLib
         else {
           var itRect = new Rectangle(new Point(_mySetting.Data.StoreForms[index].X, _mySetting.Data.StoreForms[index].Y), new Size(_mySetting.Data.StoreForms[index].SizeW, _mySetting.Data.StoreForms[index].SizeH));
           var currentScreen = Screen.FromRectangle(itRect);
-          // StructStoreForm is a struct, so this copy keeps the stored size from before the
-          // overwrite below.
+          // With noStoreSize the form's designed size replaces the stored one in the settings
+          // and in this copy, so the clamping below measures the designed size.
           SettingValues.StructStoreForm itStrFrm = _mySetting.Data.StoreForms[index];
           bool izmFl = false;
           if (noStoreSize) {
-            _mySetting.Data.StoreForms[index].SizeW = frm.Width;
-            _mySetting.Data.StoreForms[index].SizeH = frm.Height;
+            _mySetting.Data.StoreForms[index].SizeW = itStrFrm.SizeW = frm.Width;
+            _mySetting.Data.StoreForms[index].SizeH = itStrFrm.SizeH = frm.Height;
           }
 
           if ( itStrFrm.SizeH > currentScreen.Bounds.Height ) {
