@@ -67,7 +67,7 @@ using TelvoRaServiceUpdate;
                     cf.Close();  // закрыть канал
 
                     // Перекидать в буфер
-                    if (2147483647 < sumLen) throw new Exception("int.MaxValue < sumLen");
+                    if (int.MaxValue < sumLen) throw new Exception("int.MaxValue < sumLen");
                     byte[] btmp;
                     MyCompress.ReadAllBytesFromStream(stMd5.File, Convert.ToInt32(sumLen), out btmp);
 
@@ -149,8 +149,8 @@ using TelvoRaServiceUpdate;
                         // запись файла
                         using (FileStream fstr = new FileStream(fn, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
-                            if (2147483647 < len) throw new Exception("int.MaxValue < len");
-                            if (2147483647 < forLoad[i].FileLength) throw new Exception("int.MaxValue < forLoad[i].FileLength");
+                            if (int.MaxValue < len) throw new Exception("int.MaxValue < len");
+                            if (int.MaxValue < forLoad[i].FileLength) throw new Exception("int.MaxValue < forLoad[i].FileLength");
                             fstr.Write(bUnp, Convert.ToInt32(len), Convert.ToInt32(forLoad[i].FileLength));
                             fstr.Close();
                             // Проверка записываемого файла
