@@ -223,8 +223,8 @@ namespace TypeLib
 
     private void MyMessageKeyDown(object sender, KeyEventArgs e)
     {
-      // 27 is Escape; KeyPreview lets the form see it before the focused button.
-      if (e.KeyValue == 27) ButtonClick(panel_button.Controls[_buttonCancel - 1], new EventArgs());
+      // KeyPreview lets the form see Escape before the focused button.
+      if (e.KeyValue == (int)Keys.Escape) ButtonClick(panel_button.Controls[_buttonCancel - 1], new EventArgs());
     }
 
 
