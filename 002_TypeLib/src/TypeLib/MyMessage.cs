@@ -373,14 +373,14 @@ namespace TypeLib
     public class ButtonTimer : IDisposable
     {
       private readonly Button _button;
-      private readonly string _textForLabel;
+      private readonly string _text;
       private int _timeShow;
       private readonly Timer _timer;
 
-      public ButtonTimer(Button button, string textForLabel, int timeShow)
+      public ButtonTimer(Button button, string text, int timeShow)
       {
         _button = button;
-        _textForLabel = textForLabel;
+        _text = text;
         // One extra because the constructor's immediate tick decrements first, so the button shows
         // timeShow at once.
         _timeShow = timeShow + 1;
@@ -392,7 +392,7 @@ namespace TypeLib
       private void TimerTick(object sender, EventArgs e)
       {
         _timeShow--;
-        _button.Text = _textForLabel.Replace("XXX", _timeShow.ToString(CultureInfo.InvariantCulture));
+        _button.Text = _text.Replace("XXX", _timeShow.ToString(CultureInfo.InvariantCulture));
         if (_timeShow == 0) {
           _timer.Enabled = false;
           _button.PerformClick();
