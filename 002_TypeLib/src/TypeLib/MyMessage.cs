@@ -33,9 +33,9 @@ namespace TypeLib
 
       // The message box keeps its designer height and only grows, to the preferred height of a
       // long text.
-      var size1 = textBox_UpMessage.Height;
-      var sise2 = textBox_UpMessage.GetPreferredSize(textBox_UpMessage.Size).Height;
-      textBox_UpMessage.Height = size1 > sise2 ? size1 : sise2;
+      var designHeight = textBox_UpMessage.Height;
+      var preferredHeight = textBox_UpMessage.GetPreferredSize(textBox_UpMessage.Size).Height;
+      textBox_UpMessage.Height = designHeight > preferredHeight ? designHeight : preferredHeight;
       // Sizes the form so the technical panel and the button panel, both docked at the bottom, sit
       // under the grown message box.
       ClientSize = new Size(Width, panel1.Height + panel_button.Height + textBox_UpMessage.Location.Y + textBox_UpMessage.Height);
