@@ -108,8 +108,7 @@ namespace TypeLib
       // switch left the details empty.
       if ( ex != null && textBox_DownTechInf.Text == "" ) {
         object resultEx = ex.GetType().InvokeMember("Message", BindingFlags.GetProperty, null, ex, new object[] { });
-        var messageTech = resultEx.ToString();
-        textBox_DownTechInf.Text = messageTech;
+        textBox_DownTechInf.Text = resultEx.ToString();
       }
       // The double-click toggle is wired only when there is technical text to reveal.
       if ( textBox_DownTechInf.Text != "" ) picture_telvoRa.MouseDoubleClick += PictureTelvoRaMouseDoubleClick;
