@@ -176,26 +176,23 @@ namespace TypeLib
                 DirectoryInfo inf = new DirectoryInfo(dir);
                 for (int i = 0; i < inf.GetFiles().Length; i++)
                 {
-                    var fInf = new
-                    {
-                        Info = new FileInfo(inf.GetFiles()[i].FullName)
-                    };
+                    var info = new FileInfo(inf.GetFiles()[i].FullName);
 
                     // Extensions are compared without the dot and case-sensitively, so "txt"
                     // matches "a.txt" but not "a.TXT".
-                    if (_onlyExt != null && !_onlyExt.Contains(fInf.Info.Extension.Replace(".", "")))
+                    if (_onlyExt != null && !_onlyExt.Contains(info.Extension.Replace(".", "")))
                         continue;
 
-                    if (_notExt != null && _notExt.Contains(fInf.Info.Extension.Replace(".", "")))
+                    if (_notExt != null && _notExt.Contains(info.Extension.Replace(".", "")))
                         continue;
 
                     InfoFile newInfo = new InfoFile
                     {
-                        FileDate = fInf.Info.LastWriteTime,
-                        FileDir = fInf.Info.DirectoryName.Substring(_startDir.Length),
-                        FileLength = fInf.Info.Length,
-                        FileName = fInf.Info.Name,
-                        FullFileName = fInf.Info.FullName
+                        FileDate = info.LastWriteTime,
+                        FileDir = info.DirectoryName.Substring(_startDir.Length),
+                        FileLength = info.Length,
+                        FileName = info.Name,
+                        FullFileName = info.FullName
                     };
                     _listFiles.Add(newInfo);
                 }
