@@ -113,7 +113,7 @@ namespace TypeLib
 		/// "0", "+NewGroup+", "True" and an empty last field, each separated by Sep. bool prints as
 		/// "True"/"False", which Convert.ToBoolean reads back.
 		/// </summary>
-		string MySplit(string tag, int key, string group, bool global, string filtr)
+		string JoinTag(string tag, int key, string group, bool global, string filtr)
 		{
 			return tag + Sep + key + Sep + group + Sep + global + Sep + filtr;
 		}
@@ -175,7 +175,7 @@ namespace TypeLib
                         _popUp.Items.Add(subMenu);
 						for (int j = 0; j < dtzag.Rows.Count; j++)
 							subMenu.DropDownItems.Add(new ToolStripMenuItem(dtzag.Rows[j][0].ToString(), null,
-							                                                ClickZagotovka){Tag = MySplit("Insert", 0, "", false, "")});
+							                                                ClickZagotovka){Tag = JoinTag("Insert", 0, "", false, "")});
 					}
 				}
 			}
@@ -209,14 +209,14 @@ namespace TypeLib
 			{
 				//добавляем кнопки "Добавить новую""Создать в новую группу"	
 				((ToolStripMenuItem) popUp).DropDownItems.Add(new ToolStripMenuItem("Добавить новую", Properties.Resources.list_add,
-                                                     ClickZagotovka) { Tag = MySplit("Add", 0, "", global, filtr) });
-				((ToolStripMenuItem)popUp).DropDownItems.Add(new ToolStripMenuItem("Создать в новую группу", Properties.Resources.add_dir, ClickZagotovka) { Tag = MySplit("Add", 0, "+NewGroup+", global, filtr) });
+                                                     ClickZagotovka) { Tag = JoinTag("Add", 0, "", global, filtr) });
+				((ToolStripMenuItem)popUp).DropDownItems.Add(new ToolStripMenuItem("Создать в новую группу", Properties.Resources.add_dir, ClickZagotovka) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
 			}
 			else
 			{//добавляем кнопки "Добавить новую""Создать в новую группу"	
 				((ContextMenuStrip)popUp).Items.Add(new ToolStripMenuItem("Добавить новую", Properties.Resources.list_add,
-												 ClickZagotovka) { Tag = MySplit("Add", 0, "", global, filtr) });
-				((ContextMenuStrip)popUp).Items.Add(new ToolStripMenuItem("Создать в новую группу", Properties.Resources.add_dir, ClickZagotovka) { Tag = MySplit("Add", 0, "+NewGroup+", global, filtr) });
+												 ClickZagotovka) { Tag = JoinTag("Add", 0, "", global, filtr) });
+				((ContextMenuStrip)popUp).Items.Add(new ToolStripMenuItem("Создать в новую группу", Properties.Resources.add_dir, ClickZagotovka) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
 			}
 
 			SqlParameter[] param = new SqlParameter[2];
@@ -253,7 +253,7 @@ namespace TypeLib
 
 					//добавленяем кнопки "Добавить новую"
 					gr.DropDownItems.Add(new ToolStripMenuItem("Добавить новую", Properties.Resources.list_add,
-															   ClickZagotovka) { Tag = MySplit("Add", 0, (string)dtGroup.Rows[i]["ZagGroup"], global, filtr) });
+															   ClickZagotovka) { Tag = JoinTag("Add", 0, (string)dtGroup.Rows[i]["ZagGroup"], global, filtr) });
 					//разделитель
 					gr.DropDownItems.Add("-");
 					
@@ -306,11 +306,11 @@ namespace TypeLib
 
 		ToolStripMenuItem NewZagotovka(int key, string text, string group, bool global, string filtr)
 		{
-			var main = new ToolStripMenuItem(text, Properties.Resources.kedit, ClickZagotovka) {Tag = MySplit("Insert", key, group, global, filtr)};
-            main.DropDownItems.Add(new ToolStripMenuItem("Вставить", Properties.Resources.kedit, ClickZagotovka) { Tag = MySplit("Insert", key, group, global, filtr) });
+			var main = new ToolStripMenuItem(text, Properties.Resources.kedit, ClickZagotovka) {Tag = JoinTag("Insert", key, group, global, filtr)};
+            main.DropDownItems.Add(new ToolStripMenuItem("Вставить", Properties.Resources.kedit, ClickZagotovka) { Tag = JoinTag("Insert", key, group, global, filtr) });
 			main.DropDownItems.Add("-");
-			main.DropDownItems.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = MySplit("Edit", key, group, global, filtr) });
-			main.DropDownItems.Add(new ToolStripMenuItem("Удалить", Properties.Resources.deletered, ClickZagotovka) { Tag = MySplit("Delete", key, group, global, filtr)});
+			main.DropDownItems.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = JoinTag("Edit", key, group, global, filtr) });
+			main.DropDownItems.Add(new ToolStripMenuItem("Удалить", Properties.Resources.deletered, ClickZagotovka) { Tag = JoinTag("Delete", key, group, global, filtr)});
 			return main;
 		}
 

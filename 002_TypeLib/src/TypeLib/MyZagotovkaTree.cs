@@ -195,7 +195,7 @@ namespace TypeLib
         /// reads back when the tag is split. A group or filter that contains Sep would shift the
         /// later fields.
         /// </summary>
-        private string MySplit(string tag, int key, string group, bool global, string filtr)
+        private string JoinTag(string tag, int key, string group, bool global, string filtr)
         {
             return tag + Sep + key + Sep + group + Sep + global + Sep + filtr;
         }
@@ -254,7 +254,7 @@ namespace TypeLib
                         {
                             // Only the first column is shown. These nodes have key 0, so
                             // double-clicking them does not insert anything.
-                            tree.Nodes.Add(new TreeNode(tbl.Rows[i][0].ToString()) { Tag = MySplit("Insert", 0, "", false, "") });
+                            tree.Nodes.Add(new TreeNode(tbl.Rows[i][0].ToString()) { Tag = JoinTag("Insert", 0, "", false, "") });
                         }
                     }
                 }
@@ -306,7 +306,7 @@ namespace TypeLib
                     SqlParameter[] sqlP3 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
                     DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", sqlP3);
                     //insert
-                    node.Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = MySplit("Add", 0, (string)tblGroup.Rows[i]["ZagGroup"], global, filtr) });
+                    node.Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, (string)tblGroup.Rows[i]["ZagGroup"], global, filtr) });
 
                     for (int j = 0; j < tblZag.Rows.Count; j++)
                     {
@@ -317,13 +317,13 @@ namespace TypeLib
 
             if (popUp is TreeView)
             {
-                (popUp as TreeView).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = MySplit("Add", 0, "", global, filtr) });
-                (popUp as TreeView).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = MySplit("Add", 0, "+NewGroup+", global, filtr) });
+                (popUp as TreeView).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
+                (popUp as TreeView).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
             }
             else
             {
-                (popUp as TreeNode).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = MySplit("Add", 0, "", global, filtr) });
-                (popUp as TreeNode).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = MySplit("Add", 0, "+NewGroup+", global, filtr) });
+                (popUp as TreeNode).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
+                (popUp as TreeNode).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
             }
 
             SqlParameter[] sqlP1 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
@@ -355,12 +355,12 @@ namespace TypeLib
             // Node names "Z"+key and "G"+key let FindNode locate phrases and groups after a
             // rebuild. The tag action "InIsert" does not contain "Insert", so choosing the node
             // itself does not match the insert branch.
-            TreeNode node = new TreeNode(text, 2, 2) { Tag = MySplit("InIsert", key, group, global, filtr), Name = "Z" + key };
+            TreeNode node = new TreeNode(text, 2, 2) { Tag = JoinTag("InIsert", key, group, global, filtr), Name = "Z" + key };
             ContextMenuStrip mySubMenu = new ContextMenuStrip();
-            mySubMenu.Items.Add(new ToolStripMenuItem("Вставить", Properties.Resources.kedit, ClickZagotovka) { Tag = MySplit("Insert", key, group, global, filtr) });
+            mySubMenu.Items.Add(new ToolStripMenuItem("Вставить", Properties.Resources.kedit, ClickZagotovka) { Tag = JoinTag("Insert", key, group, global, filtr) });
             mySubMenu.Items.Add("-");
-            mySubMenu.Items.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = MySplit("Edit", key, group, global, filtr) });
-            mySubMenu.Items.Add(new ToolStripMenuItem("Удалить", Properties.Resources.deletered, ClickZagotovka) { Tag = MySplit("Delete", key, group, global, filtr) });
+            mySubMenu.Items.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = JoinTag("Edit", key, group, global, filtr) });
+            mySubMenu.Items.Add(new ToolStripMenuItem("Удалить", Properties.Resources.deletered, ClickZagotovka) { Tag = JoinTag("Delete", key, group, global, filtr) });
             node.ContextMenuStrip = mySubMenu;
             return node;
         }
@@ -370,9 +370,9 @@ namespace TypeLib
         {
             // The group node's tag reuses the borrowed phrase key, which lets Rename read the
             // group's scope from that row.
-            TreeNode node = new TreeNode(text, 3, 3) { Tag = MySplit("Rename", keyUp, group, global, filtr), Name = "G" + keyUp };
+            TreeNode node = new TreeNode(text, 3, 3) { Tag = JoinTag("Rename", keyUp, group, global, filtr), Name = "G" + keyUp };
             ContextMenuStrip mySubMenu = new ContextMenuStrip();
-            mySubMenu.Items.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = MySplit("Rename", keyUp, group, global, filtr) });
+            mySubMenu.Items.Add(new ToolStripMenuItem("Редактировать", Properties.Resources.edit, ClickZagotovka) { Tag = JoinTag("Rename", keyUp, group, global, filtr) });
             node.ContextMenuStrip = mySubMenu;
             return node;
         }
