@@ -341,12 +341,12 @@ namespace TypeLib
 				// The inserted text replaces the current selection, and the caret is placed right
 				// after it. For example, with "ab|cd" and "XY" the result is "abXYcd" with the
 				// caret at 4.
-				string tab0 = _textBox.Text.Substring(0, _textBox.SelectionStart);
-				string tab1 = _textBox.Text.Substring(_textBox.SelectionStart + _textBox.SelectionLength);
-				_textBox.Text = tab0 + text + tab1;
+				string before = _textBox.Text.Substring(0, _textBox.SelectionStart);
+				string after = _textBox.Text.Substring(_textBox.SelectionStart + _textBox.SelectionLength);
+				_textBox.Text = before + text + after;
 
 				_textBox.Focus();
-				_textBox.SelectionStart = (tab0 + text).Length;
+				_textBox.SelectionStart = (before + text).Length;
 				_textBox.SelectionLength = 0;
 			}
 
