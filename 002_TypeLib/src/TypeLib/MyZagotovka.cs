@@ -181,9 +181,9 @@ namespace TypeLib
 			}
 
 			//добавляем общие заготовки из БД
-			var pomfod = new ToolStripMenuItem("Общие заготовки");
-			AddKatalog(pomfod, true, "");
-            _popUp.Items.Add(pomfod);
+			var sharedMenu = new ToolStripMenuItem("Общие заготовки");
+			AddKatalog(sharedMenu, true, "");
+            _popUp.Items.Add(sharedMenu);
 
             _popUp.Items.Add("-");
 
