@@ -248,25 +248,25 @@ namespace TypeLib
                     // An extra query that returns no rows adds no caption node at all.
                     if (tbl.Rows.Count > 0)
                     {
-                        TreeNode tree = new TreeNode(_addSql[j].Caption);
-                        _treeView.Nodes.Add(tree);
+                        TreeNode captionNode = new TreeNode(_addSql[j].Caption);
+                        _treeView.Nodes.Add(captionNode);
                         for (int i = 0; i < tbl.Rows.Count; i++)
                         {
                             // Only the first column is shown. These nodes have key 0, so
                             // double-clicking them does not insert anything.
-                            tree.Nodes.Add(new TreeNode(tbl.Rows[i][0].ToString()) { Tag = JoinTag("Insert", 0, "", false, "") });
+                            captionNode.Nodes.Add(new TreeNode(tbl.Rows[i][0].ToString()) { Tag = JoinTag("Insert", 0, "", false, "") });
                         }
                     }
                 }
             }
             //==========================================
-            TreeNode popUp = new TreeNode("Общие заготовки", 3, 3);
+            TreeNode sharedRoot = new TreeNode("Общие заготовки", 3, 3);
 
             // Shared phrases go under their own root and always use an empty filter.
             // Context-specific ones sit at the top level and use the current filter string.
-            AddKatalog(popUp, true, "");
+            AddKatalog(sharedRoot, true, "");
 
-            _treeView.Nodes.Add(popUp);
+            _treeView.Nodes.Add(sharedRoot);
 
             // The filter is stored as text and compared for equality, so phrases appear only when
             // the control names and values give exactly the same string.
@@ -275,7 +275,7 @@ namespace TypeLib
 
 
         //каталоги
-        private void AddKatalog(object popUp, bool global, string filtr)
+        private void AddKatalog(object parent, bool global, string filtr)
         {
             // Shared phrases ignore the filter, so they are visible whatever the context controls
             // hold.
@@ -298,10 +298,10 @@ namespace TypeLib
                     // the same ZagGroup.
                     TreeNode node = NewGroup(key, (string)tblGroup.Rows[i]["ZagGroup"], (string)tblGroup.Rows[i]["ZagGroup"], global, filtr);
 
-                    if (popUp is TreeView)
-                        (popUp as TreeView).Nodes.Add(node);
+                    if (parent is TreeView)
+                        (parent as TreeView).Nodes.Add(node);
                     else
-                        (popUp as TreeNode).Nodes.Add(node);
+                        (parent as TreeNode).Nodes.Add(node);
 
                     SqlParameter[] sqlP3 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
                     DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", sqlP3);
@@ -315,15 +315,15 @@ namespace TypeLib
                 }
             }
 
-            if (popUp is TreeView)
+            if (parent is TreeView)
             {
-                (popUp as TreeView).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
-                (popUp as TreeView).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
+                (parent as TreeView).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
+                (parent as TreeView).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
             }
             else
             {
-                (popUp as TreeNode).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
-                (popUp as TreeNode).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
+                (parent as TreeNode).Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, "", global, filtr) });
+                (parent as TreeNode).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
             }
 
             SqlParameter[] sqlP1 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
@@ -340,10 +340,10 @@ namespace TypeLib
 
                     for (int j = 0; j < tblZag.Rows.Count; j++)
                     {
-                        if (popUp is TreeView)
-                            (popUp as TreeView).Nodes.Add(NewZagotovka((int)tblZag.Rows[j]["KeyMyZag"], (string)tblZag.Rows[j]["ZagText"], "", global, filtr));
+                        if (parent is TreeView)
+                            (parent as TreeView).Nodes.Add(NewZagotovka((int)tblZag.Rows[j]["KeyMyZag"], (string)tblZag.Rows[j]["ZagText"], "", global, filtr));
                         else
-                            (popUp as TreeNode).Nodes.Add(NewZagotovka((int)tblZag.Rows[j]["KeyMyZag"], (string)tblZag.Rows[j]["ZagText"], "", global, filtr));
+                            (parent as TreeNode).Nodes.Add(NewZagotovka((int)tblZag.Rows[j]["KeyMyZag"], (string)tblZag.Rows[j]["ZagText"], "", global, filtr));
                     }
                 }
             }
