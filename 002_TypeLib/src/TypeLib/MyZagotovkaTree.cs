@@ -281,18 +281,18 @@ namespace TypeLib
             // hold.
             if (global) filtr = "";
 
-            SqlParameter[] sqlP = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr) };
-            DataTable tblGroup = _connect.GetDataTable("SELECT DISTINCT ZagGroup FROM MyZagotovka WHERE ZagGroup <> '' AND ForAll = @ForAll AND KeyVid = " + _keyVid + " AND @Filtr = Filtr ORDER BY ZagGroup", sqlP);
+            SqlParameter[] groupsParams = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr) };
+            DataTable tblGroup = _connect.GetDataTable("SELECT DISTINCT ZagGroup FROM MyZagotovka WHERE ZagGroup <> '' AND ForAll = @ForAll AND KeyVid = " + _keyVid + " AND @Filtr = Filtr ORDER BY ZagGroup", groupsParams);
 
             if (tblGroup.Rows.Count > 0)
             {
                 for (int i = 0; i < tblGroup.Rows.Count; i++)
                 {
-                    SqlParameter[] sqlP2 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
+                    SqlParameter[] firstKeyParams = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
                     // A group has no key of its own. It borrows the key of its first phrase by
                     // ZagText order, and Rename later recomputes the key the same way to find the
                     // node again.
-                    int key = _connect.GetScalarInt("Select Top 1 KeyMyZag From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", sqlP2);
+                    int key = _connect.GetScalarInt("Select Top 1 KeyMyZag From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", firstKeyParams);
 
                     // The group name also serves as the tag group, so Add under this node writes
                     // the same ZagGroup.
@@ -303,8 +303,8 @@ namespace TypeLib
                     else
                         (parent as TreeNode).Nodes.Add(node);
 
-                    SqlParameter[] sqlP3 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
-                    DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", sqlP3);
+                    SqlParameter[] phrasesParams = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", tblGroup.Rows[i]["ZagGroup"]) };
+                    DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", phrasesParams);
                     //insert
                     node.Nodes.Add(new TreeNode("Добавить новую", 0, 0) { Tag = JoinTag("Add", 0, (string)tblGroup.Rows[i]["ZagGroup"], global, filtr) });
 
@@ -326,17 +326,17 @@ namespace TypeLib
                 (parent as TreeNode).Nodes.Add(new TreeNode("Создать в новую группу", 1, 1) { Tag = JoinTag("Add", 0, "+NewGroup+", global, filtr) });
             }
 
-            SqlParameter[] sqlP1 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
+            SqlParameter[] looseGroupParams = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
             // Phrases with an empty group are listed loose after the "add" entries. DISTINCT with
             // an equality filter yields at most one row, so this loop runs once or not at all.
-            tblGroup = _connect.GetDataTable("SELECT DISTINCT ZagGroup FROM MyZagotovka WHERE ZagGroup = @Group AND ForAll = @ForAll AND KeyVid = " + _keyVid + " AND @Filtr = Filtr ORDER BY ZagGroup", sqlP1);
+            tblGroup = _connect.GetDataTable("SELECT DISTINCT ZagGroup FROM MyZagotovka WHERE ZagGroup = @Group AND ForAll = @ForAll AND KeyVid = " + _keyVid + " AND @Filtr = Filtr ORDER BY ZagGroup", looseGroupParams);
 
             if (tblGroup.Rows.Count > 0)
             {
                 for (int i = 0; i < tblGroup.Rows.Count; i++)
                 {
-                    SqlParameter[] sqlP3 = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
-                    DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", sqlP3);
+                    SqlParameter[] phrasesParams = { new SqlParameter("@ForAll", global), new SqlParameter("@Filtr", filtr), new SqlParameter("@Group", "") };
+                    DataTable tblZag = _connect.GetDataTable("Select * From MyZagotovka Where KeyVid = " + _keyVid + " AND ZagGroup = @Group AND ForAll = @ForAll AND @Filtr = Filtr Order By ZagText", phrasesParams);
 
                     for (int j = 0; j < tblZag.Rows.Count; j++)
                     {
