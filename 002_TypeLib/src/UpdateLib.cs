@@ -68,21 +68,21 @@ using TelvoRaServiceUpdate;
 
                     // Перекидать в буфер
                     if (int.MaxValue < sumLen) throw new Exception("int.MaxValue < sumLen");
-                    byte[] btmp;
-                    MyCompress.ReadAllBytesFromStream(stMd5.File, Convert.ToInt32(sumLen), out btmp);
+                    byte[] packed;
+                    MyCompress.ReadAllBytesFromStream(stMd5.File, Convert.ToInt32(sumLen), out packed);
 
                     // Закрыть поток 
                     stMd5.File.Close();
 
                     // Проверка MD5 ХЭШа
-                    var hash = MyFiles.GetMD5HashFromBytes(btmp);
+                    var hash = MyFiles.GetMD5HashFromBytes(packed);
                     if (hash != stMd5.MD5HashCompress) return false;
 
                     message("LogStartUnPackData", "Загрузка завершена, начало распаковки ...", 1);
 
                     // Распаковка буфера
-                    byte[] bUnp;
-                    if (!MyCompress.ZipDeCompress(btmp, Convert.ToInt32(sumLen), out bUnp))
+                    byte[] unpacked;
+                    if (!MyCompress.ZipDeCompress(packed, Convert.ToInt32(sumLen), out unpacked))
                     {
                         cf.Close(); //закрыть канал
                         message("ErrUnpackData", "Ошибка распаковки файлов !!!", 3);
@@ -90,7 +90,7 @@ using TelvoRaServiceUpdate;
                     }
 
                     // Проверка MD5 ХЭШа
-                    hash = MyFiles.GetMD5HashFromBytes(bUnp);
+                    hash = MyFiles.GetMD5HashFromBytes(unpacked);
                     if (hash != stMd5.MD5Hash) return false;
 
                     if (unLoad.Length != 0)
@@ -151,7 +151,7 @@ using TelvoRaServiceUpdate;
                         {
                             if (int.MaxValue < len) throw new Exception("int.MaxValue < len");
                             if (int.MaxValue < forLoad[i].FileLength) throw new Exception("int.MaxValue < forLoad[i].FileLength");
-                            fstr.Write(bUnp, Convert.ToInt32(len), Convert.ToInt32(forLoad[i].FileLength));
+                            fstr.Write(unpacked, Convert.ToInt32(len), Convert.ToInt32(forLoad[i].FileLength));
                             fstr.Close();
                             // Проверка записываемого файла
                             var str = MyFiles.GetMD5HashFromFile(fn);
