@@ -299,11 +299,11 @@ using TelvoRaServiceUpdate;
                     while (true)
                     {
 
-                    ScryptUpdate ss = new ScryptUpdate();
-                    byte[] bbb;
+                    ScryptUpdate script;
+                    byte[] scriptBytes;
                     var cf = Update.GetChannelVCF(60, 60, 60, 600);
                     TelvoRaUpdateContract server;
-                    String str;
+                    String scriptText;
                     bool updateForError;
                     string idUpdateForError;
                     try
@@ -312,10 +312,10 @@ using TelvoRaServiceUpdate;
                         server = cf.CreateChannel();
 
                         server.TestConnected();
-                        ss = server.GetScriptUpdateNew(new ParamInfo {Ver = MySender.DBVer, IdKlient = _idKlient, Prog = MySender.IdProg});
+                        script = server.GetScriptUpdateNew(new ParamInfo {Ver = MySender.DBVer, IdKlient = _idKlient, Prog = MySender.IdProg});
 
                         // Перекачка данных в буфер
-                        MyCompress.ReadAllBytesFromStream(ss.ByteStream, ss.Len, out bbb);
+                        MyCompress.ReadAllBytesFromStream(script.ByteStream, script.Len, out scriptBytes);
 
                         cf.Close();
                         _MessageDisplay("LogDownloadUpdateSuccess", "Обновления успешно загружены", 1);
@@ -328,7 +328,7 @@ using TelvoRaServiceUpdate;
                         break;  // выход в главное сообщение
                     }
 
-                    str = MyOther.GetString(bbb);
+                    scriptText = MyOther.GetString(scriptBytes);
 
                     _MessageDisplay("LogStartUpdateToLastVersion", "Начало преобразования до последней версии ...", 1);
 
@@ -339,13 +339,13 @@ using TelvoRaServiceUpdate;
                     {
                         // Begin update
                         _connect.RunSql(@"BEGIN TRANSACTION", null, cnn);
-                        var updtl = System.Text.RegularExpressions.Regex.Split(str, "\nGO\n");
+                        var batches = System.Text.RegularExpressions.Regex.Split(scriptText, "\nGO\n");
 
-                        for (var i = 0; i < updtl.Length; i++)
+                        for (var i = 0; i < batches.Length; i++)
                         {
-                            var sc = updtl[i].Trim();
-                            if (sc.Length > 3 && sc.Substring(0, 3) == "GO\n") sc = sc.Substring(3);
-                            if (sc != "" && sc != "GO" && !_connect.RunSql(sc, null, cnn))
+                            var batch = batches[i].Trim();
+                            if (batch.Length > 3 && batch.Substring(0, 3) == "GO\n") batch = batch.Substring(3);
+                            if (batch != "" && batch != "GO" && !_connect.RunSql(batch, null, cnn))
                             {
                                 // Если выполнение с ошибкой запроса разрешено для конкретного заведения, то
                                 if (updateForError & (idUpdateForError == "" | idUpdateForError.IndexOf("~" + _idKlient + "~") != -1)) continue;
@@ -353,7 +353,7 @@ using TelvoRaServiceUpdate;
                                 // Иначе - откатить и выдать ошибку
                                 _connect.RunSql(@"ROLLBACK TRANSACTION", null, cnn);
 
-                                throw new Exception(string.Format("Обновление базы потерпело неудачу на запросе /{0}/", sc));
+                                throw new Exception(string.Format("Обновление базы потерпело неудачу на запросе /{0}/", batch));
                             }
                         }
                         _connect.RunSql(@"COMMIT TRANSACTION", null, cnn);
