@@ -34,7 +34,7 @@ using TelvoRaServiceUpdate;
 
                 MyFiles.MyListFiles myFiles = new MyFiles.MyListFiles(Application.StartupPath);
 
-                cf = Update.GetChannelVCF(5, 5, 60, 600);
+                cf = Update.GetChannelWCF(5, 5, 60, 600);
                 TelvoRaUpdateContract server = cf.CreateChannel();
                 InfoFile[] unLoad;   // Массив файлов для удаления без переименования
                 InfoFile[] forLoad;  // Массив файлов для загрузки
@@ -301,7 +301,7 @@ using TelvoRaServiceUpdate;
 
                     ScryptUpdate script;
                     byte[] scriptBytes;
-                    var cf = Update.GetChannelVCF(60, 60, 60, 600);
+                    var cf = Update.GetChannelWCF(60, 60, 60, 600);
                     TelvoRaUpdateContract server;
                     String scriptText;
                     bool updateForError;

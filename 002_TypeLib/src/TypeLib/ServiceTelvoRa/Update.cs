@@ -19,7 +19,7 @@ namespace TypeLib.ServiceTelvoRa
         /// A channel factory of the update service; the times are in seconds. The answers carry
         /// whole files, so their size is not limited.
         /// </summary>
-        public static ChannelFactory<TelvoRaUpdateContract> GetChannelVCF(int openTime, int closeTime, int sendTime, int receiveTime)
+        public static ChannelFactory<TelvoRaUpdateContract> GetChannelWCF(int openTime, int closeTime, int sendTime, int receiveTime)
         {
             var binding = new BasicHttpBinding
             {
@@ -39,7 +39,7 @@ namespace TypeLib.ServiceTelvoRa
         /// </summary>
         public static bool LastConnect()
         {
-            var cf = GetChannelVCF(5, 5, 5, 5);
+            var cf = GetChannelWCF(5, 5, 5, 5);
             try
             {
                 cf.CreateChannel().TestConnected();
