@@ -586,7 +586,7 @@ public class SqlConnect
         /// </summary>
         /// <param name="sql"></param>
         /// <param name="sqlPar"></param>
-        public static string GqlToManager(string sql, SqlParameter[] sqlPar)
+        public static string SqlToManager(string sql, SqlParameter[] sqlPar)
         {
 
             var sb = new StringBuilder();
