@@ -41,7 +41,7 @@ public class SqlConnect
         public SqlConnect(string nameServer,string nameData, bool autenfications = true, string login = "",
                           string password = "", int connectTimeout = -1)
         {
-            _cntString = CreateSqlConnect(nameServer, nameData, autenfications, login, password, connectTimeout);
+            _cntString = CreateConnectionString(nameServer, nameData, autenfications, login, password, connectTimeout);
         }
 
         public bool IsConfig
@@ -564,7 +564,7 @@ public class SqlConnect
         /// <param name="password">пороль используется при автозапуске программы в зависимости от условий авторизации 
         ///Определить с правами соединени к серверу возможно или нет</param>
         /// <param name="connectTimeout">-1 не использовать параметр ConnectTimeout</param>
-        public static string CreateSqlConnect(string nameServer, string nameData, bool autenfications = true, string login = "", string password = "",
+        public static string CreateConnectionString(string nameServer, string nameData, bool autenfications = true, string login = "", string password = "",
                                int connectTimeout = -1)
         {
             var strCnn = new SqlConnectionStringBuilder();
