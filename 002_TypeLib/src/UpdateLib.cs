@@ -385,7 +385,7 @@ using TelvoRaServiceUpdate;
                     message("LogPrepareForRestart", "Подготовка к перезагрузке...", 1);
 
                     bool createdNew;
-                    CheckOneInstance._mutex = new Mutex(false, CheckOneInstance.MutexNameTmp, out createdNew);
+                    CheckOneInstance.RestartMutex = new Mutex(false, CheckOneInstance.MutexNameTmp, out createdNew);
                     string str = Application.ExecutablePath;
 
                     if (File.Exists(str))

@@ -26,7 +26,7 @@ namespace TypeLib
         public static string MutexNameTmp => MutexName + "_tmp";
 
         /// <summary>The restart mutex (RestartProgramm); while this copy has it, it holds MutexNameTmp.</summary>
-        public static Mutex _mutex
+        public static Mutex RestartMutex
         {
             get { return _restart; }
             set
