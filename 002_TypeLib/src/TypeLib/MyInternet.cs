@@ -18,13 +18,13 @@ namespace TypeLib
             var ip = ConfigurationManager.AppSettings["LocalIp"];
             if (!string.IsNullOrWhiteSpace(ip)) return ip.Trim();
 
-            var cards = NetworkInterface.GetAllNetworkInterfaces()
+            var addresses = NetworkInterface.GetAllNetworkInterfaces()
                 .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 .Select(n => n.GetIPProperties())
                 .OrderByDescending(p => p.GatewayAddresses.Any(g => !g.Address.Equals(IPAddress.Any)))
                 .SelectMany(p => p.UnicastAddresses.Select(u => u.Address))
                 .Where(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
-            return (cards.FirstOrDefault() ?? IPAddress.Loopback).ToString();
+            return (addresses.FirstOrDefault() ?? IPAddress.Loopback).ToString();
         }
     }
 }
