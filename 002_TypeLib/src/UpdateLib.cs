@@ -185,7 +185,7 @@ using TelvoRaServiceUpdate;
             return false;
         }
 
-        private static void LogMessage(string message, string messageDefault, int ver = 1)
+        private static void LogMessage(string marker, string messageDefault, int level = 1)
         {
         }
 
@@ -198,7 +198,7 @@ using TelvoRaServiceUpdate;
         /// <summary>
         /// Процедура передачи сообщений отладчику
         /// </summary>
-        public delegate void MessageDebug(string message, string messageDefault, int ver = 1);
+        public delegate void MessageDebug(string marker, string messageDefault, int level = 1);
 
         public class UpdateTelvoRa
         {

@@ -225,9 +225,9 @@ static class Program {
             return;
             }
         }
-    private static void MessageDisplay(string marker, string messageDefault, int var = 1)
+    private static void MessageDisplay(string marker, string messageDefault, int level = 1)
         {
-        switch (var)
+        switch (level)
             {
             case 1:
                 _label.Show(messageDefault + " XXX", 0, Color.Green);
