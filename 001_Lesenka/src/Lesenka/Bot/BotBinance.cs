@@ -1000,11 +1000,10 @@ namespace Lesenka.Bot
           ExchangeInfo = sumb;
         return;
       }
-      ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(fileName, out var error);
-      // The result is treated as a failure when error is false, as the code reads it. In that case
-      // the bad file is deleted so the next start downloads it again, but ExchangeInfo keeps
-      // whatever was returned.
-      if (!error)
+      ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(fileName, out var ok);
+      // ok is false when the file was not loaded. In that case the bad file is deleted so the next
+      // start downloads it again, but ExchangeInfo keeps whatever was returned (null).
+      if (!ok)
       {
         MessageBox.Show($@"Ошибка загрузки справочника {fileName}", @"Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         File.Delete(fileName);
