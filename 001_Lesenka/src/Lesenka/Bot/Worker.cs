@@ -1750,22 +1750,22 @@ namespace Lesenka.Bot
             {
                 kol1 = CurrentSetting.SVal.GetCorrectQuantity(kol1);
                 kol2 = CurrentSetting.SVal.GetCorrectQuantity(kol2);
-                decimal sumprod, proda;
+                decimal quantityBack, priceBack;
                 bool testMinNotional;
                 if (CurrentSetting.strateg == 0)
                 {
-                    decimal allPrice = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled + x.Comission1) + kol1;
-                    decimal allAmount = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price - x.Comission2) + kol2;
-                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, allPrice, allAmount, out sumprod, out proda, out testMinNotional);
+                    decimal sumVal1 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled + x.Comission1) + kol1;
+                    decimal sumVal2 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price - x.Comission2) + kol2;
+                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, sumVal1, sumVal2, out quantityBack, out priceBack, out testMinNotional);
                 }
                 else
                 {
-                    decimal allPrice = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled - x.Comission1) + kol2;
-                    decimal allAmount = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price + x.Comission2) + kol1;
-                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, allPrice, allAmount, out sumprod, out proda, out testMinNotional);
+                    decimal sumVal1 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled - x.Comission1) + kol2;
+                    decimal sumVal2 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price + x.Comission2) + kol1;
+                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, sumVal1, sumVal2, out quantityBack, out priceBack, out testMinNotional);
                 }
 
-                MessageBox.Show($"Параметры нового откупного ордера q={sumprod} p={proda}");
+                MessageBox.Show($"Параметры нового откупного ордера q={quantityBack} p={priceBack}");
             }
             catch (Exception e)
             {
