@@ -1971,14 +1971,14 @@ namespace Lesenka.Bot
 
                     if (!_activate) return; // если не активирован ждем дальше
 
-                    var priceCurrent = PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp);
+                    var priceStop = PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp);
 
                     // The price turned back past the stop level, so _send is set before the event
                     // so later ticks are ignored.
-                    if ((_strateg == 0 & bestPrice >= priceCurrent) || (_strateg == 1 & bestPrice <= priceCurrent))
+                    if ((_strateg == 0 & bestPrice >= priceStop) || (_strateg == 1 & bestPrice <= priceStop))
                     {
-                        TrailingUpdate?.Invoke(this, new TrailingArg(TState.finish, bestPrice, priceCurrent, bestPrice));
-                        OnTraceLog($"Цена хуже - откупаемся priceCurrent={bestPrice}/priceStop={priceCurrent}/priceStart={_priceStart}/priceMinMax{_priceActivation}/%UP={Lesenka.Raznica(_priceStart, _priceActivation)}");
+                        TrailingUpdate?.Invoke(this, new TrailingArg(TState.finish, bestPrice, priceStop, bestPrice));
+                        OnTraceLog($"Цена хуже - откупаемся priceCurrent={bestPrice}/priceStop={priceStop}/priceStart={_priceStart}/priceMinMax{_priceActivation}/%UP={Lesenka.Raznica(_priceStart, _priceActivation)}");
                         if (_send)
                         {
                             return;
