@@ -47,28 +47,28 @@ namespace Lesenka.Bot
             quantity = 0;
             try
             {
-                decimal priceBTC = 0, priceUSD = 0;
+                decimal depositBtc = 0, depositUsd = 0;
                 decimal depositOrder = setting.depositOrder;
                 if ((setting.depositOrderVal == "BTC") | (setting.depositOrderVal == bot.GetNameUSD()))
                 {
                     if (setting.depositOrderVal == "BTC")
                     {
-                        priceBTC = depositOrder;
-                        priceUSD = priceBTC * priceBtcUsdt;
+                        depositBtc = depositOrder;
+                        depositUsd = depositBtc * priceBtcUsdt;
                     }
                     else
                     {
-                        priceUSD = depositOrder;
-                        priceBTC = priceUSD / priceBtcUsdt;
+                        depositUsd = depositOrder;
+                        depositBtc = depositUsd / priceBtcUsdt;
                     }
 
                     if (setting.Val1 == bot.GetNameUSD())
-                        quantity = priceUSD;
+                        quantity = depositUsd;
                     else
                     if (setting.Val1 == "BTC")
-                        quantity = priceBTC;
+                        quantity = depositBtc;
                     else
-                        quantity = priceBTC / priceVal1Btc;
+                        quantity = depositBtc / priceVal1Btc;
                 }
                 else
                 {
