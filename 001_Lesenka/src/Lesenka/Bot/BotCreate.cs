@@ -45,9 +45,9 @@ namespace Lesenka.Bot
                         // passed still encrypted.
                         rsa.LoadPublicFromXml(MyProg.SettingKey.Data.Key_Public);
 
-                        if (idBirga == 0)
+                        if (idBirga == (int)KeyBirga.Binance)
                             objBot = new BotBinance(rsa.DecsryptionString(MyProg.SettingKey.Data.keyApiCryptRSABinance), MyProg.SettingKey.Data.YOURSECRETCrypt_Binance);
-                        else if (idBirga == 1)
+                        else if (idBirga == (int)KeyBirga.Hitbtc)
                             objBot = new Hitbtc.BotHitbtc(rsa.DecsryptionString(MyProg.SettingKey.Data.keyApiCryptRSAHitBtc), MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc, false);
                     }
 
@@ -69,8 +69,8 @@ namespace Lesenka.Bot
                        // enumerating it throws.
                        foreach (int key in ListBot.Keys.ToList())
                        {
-                           if ((ListBot[key] is BotBinance && idBirga == 0) ||
-                                (ListBot[key] is Hitbtc.BotHitbtc && idBirga == 1))
+                           if ((ListBot[key] is BotBinance && idBirga == (int)KeyBirga.Binance) ||
+                                (ListBot[key] is Hitbtc.BotHitbtc && idBirga == (int)KeyBirga.Hitbtc))
                            {
                                ListBot[key].Dispose();
                                ListBot.Remove(key);

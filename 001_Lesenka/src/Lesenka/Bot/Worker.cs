@@ -1412,8 +1412,8 @@ namespace Lesenka.Bot
             dt.Columns.Add("birga", typeof(string));
 
             // A secret saved empty is stored encrypted, so it is the decrypted one that is empty.
-            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
-            if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, 1, KeyBirga.Hitbtc.ToString());
+            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, (int)KeyBirga.Binance, KeyBirga.Binance.ToString());
+            if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, (int)KeyBirga.Hitbtc, KeyBirga.Hitbtc.ToString());
 
             switch (dt.Rows.Count)
             {
