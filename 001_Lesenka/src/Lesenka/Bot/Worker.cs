@@ -51,7 +51,7 @@ namespace Lesenka.Bot
         /// <summary>
         /// Delay in milliseconds before every self-scheduled rerun of StartWork.
         /// </summary>
-        public const int waitError = 2000;
+        public const int RerunDelay = 2000;
 
         /// <summary>
         /// OnChangeOrderInfo fires ChangeOrderInfo only after this many milliseconds pass with no
@@ -534,20 +534,20 @@ namespace Lesenka.Bot
                         sb.AppendLine("Restart StartWorkReInitOrder");
 
                         OnTraceLog(sb.ToString());
-                        Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkReInitOrder", true)));
+                        Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkReInitOrder", true)));
                         return;
                     }
 
                     _wait?.StopWait();
                     _wait = null;
                     // Everything was bought back while running, so the next cycle starts after
-                    // waitError.
+                    // RerunDelay.
                     if (otkupFill & Status == BotStatus.Runned)
                     {
                         sb.AppendLine("Restart StartWorkAllFill");
 
                         OnTraceLog(sb.ToString());
-                        Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkAllFill", true)));
+                        Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkAllFill", true)));
                         return;
                     }
                     // Значит поступало предложение остановить бота
@@ -591,7 +591,7 @@ namespace Lesenka.Bot
                 OnTraceLog(sb.ToString());
                 // RunMyWork false: the rerun goes on only if something called StartRecicle since
                 // this pass began; otherwise the chain ends until the next trigger.
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkFullCicle", false)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkFullCicle", false)));
 
             }
             catch (AggregateException err)
@@ -610,7 +610,7 @@ namespace Lesenka.Bot
                 OnErrorLog(sb.ToString());
                 // The pass is always rescheduled. A missing-funds message makes the rerun depend
                 // on a restart request, as in the Exception handler.
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkException", rerun)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkException", rerun)));
                 return;
             }
             catch (Exception e)
@@ -636,7 +636,7 @@ namespace Lesenka.Bot
                 if (_lastError == err) _stopwatch.Restart();
                 _lastError = err;
 
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkException", rerun)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkException", rerun)));
             }
         }
 
@@ -1693,7 +1693,7 @@ namespace Lesenka.Bot
                 MessageBox.Show(e.Message);
             }
 
-            StartRecicle(waitError, "UserBuySell");
+            StartRecicle(RerunDelay, "UserBuySell");
         }
 
         private static bool Zapros(string valute, IBot bot, out decimal kol)
@@ -1772,7 +1772,7 @@ namespace Lesenka.Bot
                 MessageBox.Show(e.Message);
             }
 
-            StartRecicle(waitError, "UserBuySell");
+            StartRecicle(RerunDelay, "UserBuySell");
         }
 
         public void UserReset()
