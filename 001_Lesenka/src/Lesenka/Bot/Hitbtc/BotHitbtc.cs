@@ -286,7 +286,7 @@ namespace Lesenka.Bot.Hitbtc
                 var r = _socketClient.GetActiveOrders();
                 foreach (var ord in r.Data)
                 {
-                    orders.Add(this.Order_fromHitBTCOrder(ord));
+                    orders.Add(this.FromHitbtcOrder(ord));
                 }
 
                 return true;
@@ -372,7 +372,7 @@ namespace Lesenka.Bot.Hitbtc
             return "USD";
         }
 
-        private HitBTC.Net.Enum.HitBTCTimeInForce fromTimeInForce(Lesenka.Bot.TimeInForce timeInForce)
+        private HitBTC.Net.Enum.HitBTCTimeInForce ToHitbtcTimeInForce(Lesenka.Bot.TimeInForce timeInForce)
         {
             switch (timeInForce)
             {
@@ -409,7 +409,7 @@ namespace Lesenka.Bot.Hitbtc
 
         }
 
-        private HitBTC.Net.Enum.HitBTCSide fromSide(Lesenka.Bot.OrderSide side)
+        private HitBTC.Net.Enum.HitBTCSide ToHitbtcSide(Lesenka.Bot.OrderSide side)
         {
             switch (side)
             {
@@ -435,7 +435,7 @@ namespace Lesenka.Bot.Hitbtc
             }
         }
 
-        private HitBTC.Net.Enum.HitBTCOrderType fromType(Lesenka.Bot.OrderType type)
+        private HitBTC.Net.Enum.HitBTCOrderType ToHitbtcOrderType(Lesenka.Bot.OrderType type)
         {
             switch (type)
             {
@@ -468,7 +468,7 @@ namespace Lesenka.Bot.Hitbtc
         {
             // Stop price is sent as zero. The conversion helpers throw for GoodTillCrossing and
             // for any unlisted side or type before anything is sent.
-            var r = _socketClient.PlaceOrder(clientOrderId, symbol, fromSide(side), fromType(type), price, quantity, 0, fromTimeInForce(timeInForce));
+            var r = _socketClient.PlaceOrder(clientOrderId, symbol, ToHitbtcSide(side), ToHitbtcOrderType(type), price, quantity, 0, ToHitbtcTimeInForce(timeInForce));
             if (r.Error != null)
                 throw new Exception(string.Format("PlaceOrder Error {0} {1} price={2} quantity={3} ErrorNum: {4} ErrorText: {5}",
                     symbol, side, price, quantity, r.Error.Code, r.Error.Message));
@@ -772,7 +772,7 @@ namespace Lesenka.Bot.Hitbtc
         /// <summary>
         /// Unlike ToOrderUpdate this leaves QuantityFilled and ExecutionType unset.
         /// </summary>
-        private Lesenka.Bot.Order Order_fromHitBTCOrder(HitBTC.Net.Objects.HitBTCOrder hitBTCOrder)
+        private Lesenka.Bot.Order FromHitbtcOrder(HitBTC.Net.Objects.HitBTCOrder hitBTCOrder)
         {
             var order = new Lesenka.Bot.Order();
             order.ClientOrderId = hitBTCOrder.ClientOrderId;
