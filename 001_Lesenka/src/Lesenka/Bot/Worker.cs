@@ -1560,10 +1560,10 @@ namespace Lesenka.Bot
             Dbg dbg = new Dbg(job, setMode);
             try
             {
-                var q0 = job.QuantityFilled;
+                var filledBefore = job.QuantityFilled;
                 var result = MyBot.CancelOrderSpot(job.Symbol, job.OrderId, job.ClientOrderId);
-                var flagInsert = result.QuantityFilled != q0;
-                if (flagInsert) setMode = 1;
+                var filledMeanwhile = result.QuantityFilled != filledBefore;
+                if (filledMeanwhile) setMode = 1;
                 job.QuantityFilled = result.QuantityFilled;
                 job.Comission1 = CalcLesenka.GetComission(result.QuantityFilled, result.Price, result.Side, SK, true);
                 job.Comission2 = CalcLesenka.GetComission(result.QuantityFilled, result.Price, result.Side, SK, false);
@@ -1580,7 +1580,7 @@ namespace Lesenka.Bot
                               $"[mode] = @mode, [Level] = {job.Level} " +
                               $"Where [keyWork] = {KeyWork} AND [ClientOrderId] = @ClientOrderId", paramGrid)) Debugger.Break();
                 OnChangeOrderInfo("OrderCancel");
-                if (flagInsert) throw new Exception($"Order canceled QuantityFilled > 0 ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price} quantity={result.Quantity} CHANGE QuantityFilled={result.QuantityFilled} ManagedThreadId = {Thread.CurrentThread.ManagedThreadId}");
+                if (filledMeanwhile) throw new Exception($"Order canceled QuantityFilled > 0 ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price} quantity={result.Quantity} CHANGE QuantityFilled={result.QuantityFilled} ManagedThreadId = {Thread.CurrentThread.ManagedThreadId}");
                 if (setMode == 20) ListJob.Remove(job);
                 OnTraceLog($"Order canceled ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price}, quantity={result.Quantity}, QuantityFilled={result.QuantityFilled}");
             }
