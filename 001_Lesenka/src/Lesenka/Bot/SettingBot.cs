@@ -296,26 +296,26 @@ namespace Lesenka.Bot
         public decimal GetCorrectQuantity(decimal num)
         {
             string strStep = LotSizeFilter.StepSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
-            decimal num1 = 0;
+            decimal rounded = 0;
             if (strStep.Trim(new char[] { '0'}) == "1" && LotSizeFilter.StepSize != 1)
             {
-                num1= Math.Round(num, strStep.Length);
+                rounded= Math.Round(num, strStep.Length);
             }
             else
             {
                 if (LotSizeFilter.StepSize == 1)
-                    num1= Math.Round(num, 0);
+                    rounded= Math.Round(num, 0);
                 else
                     throw new Exception("Проблемма в public decimal GetCorrectQuantity() тут не 0,...");
             }
 
-            if (num1 > LotSizeFilter.MaxQuantity)
-                num1 = LotSizeFilter.MaxQuantity;
+            if (rounded > LotSizeFilter.MaxQuantity)
+                rounded = LotSizeFilter.MaxQuantity;
 
-            if (num1 < LotSizeFilter.MinQuantity)
-                num1 = LotSizeFilter.MinQuantity;
+            if (rounded < LotSizeFilter.MinQuantity)
+                rounded = LotSizeFilter.MinQuantity;
 
-            return num1;
+            return rounded;
         }
 
         /// <summary>
@@ -325,26 +325,26 @@ namespace Lesenka.Bot
         public decimal GetCorrectPrice(decimal num)
         {
             string strStep = PriceFilter.TickSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
-            decimal num1 =0;
+            decimal rounded =0;
             if (strStep.Trim(new char[] { '0' }) == "1" && PriceFilter.TickSize != 1)
             {
-                num1= Math.Round(num, strStep.Length);
+                rounded= Math.Round(num, strStep.Length);
             }
             else
             {
                 if (PriceFilter.TickSize == 1)
-                    num1 = Math.Round(num, 0);
+                    rounded = Math.Round(num, 0);
                 else
                     throw new Exception("Проблемма в public decimal GetCorrectPrice() тут не 0,...");
             }
 
-            if (num1 > PriceFilter.MaxPrice)
-                num1 = PriceFilter.MaxPrice;
+            if (rounded > PriceFilter.MaxPrice)
+                rounded = PriceFilter.MaxPrice;
 
-            if (num1 < PriceFilter.MinPrice)
-                num1 = PriceFilter.MinPrice;
+            if (rounded < PriceFilter.MinPrice)
+                rounded = PriceFilter.MinPrice;
 
-            return num1;
+            return rounded;
         }
     }
 }
