@@ -339,9 +339,9 @@ namespace Lesenka.Bot
         {
             if (setting.strateg == 0)
             {
-                var x = sumVal1 * (1 + (setting.profit + sk.Buy1) / 100);
-                quantityBack = setting.SVal.GetCorrectQuantity(x);
-                while (x>quantityBack)
+                var minQuantityBack = sumVal1 * (1 + (setting.profit + sk.Buy1) / 100);
+                quantityBack = setting.SVal.GetCorrectQuantity(minQuantityBack);
+                while (minQuantityBack>quantityBack)
                 { quantityBack = quantityBack + setting.SVal.LotSizeFilter.StepSize;
                     if (quantityBack > setting.SVal.LotSizeFilter.MaxQuantity)
                         throw new Exception("quantityBack > setting.SVal.LotSizeFilter.MaxQuantity (void CalcProfit)");
@@ -363,9 +363,9 @@ namespace Lesenka.Bot
                     if (quantityBack< setting.SVal.LotSizeFilter.MinQuantity)
                         throw new Exception("quantityBack < setting.SVal.LotSizeFilter.MinQuantity (void CalcProfit)");
                 }
-                var x = sumVal2 * (1 + (setting.profit + sk.Sell2) / 100);
-                priceBack = setting.SVal.GetCorrectPrice(x/ quantityBack);
-                while (x> priceBack * quantityBack)
+                var minProceeds = sumVal2 * (1 + (setting.profit + sk.Sell2) / 100);
+                priceBack = setting.SVal.GetCorrectPrice(minProceeds/ quantityBack);
+                while (minProceeds> priceBack * quantityBack)
                 {
                     priceBack = priceBack + setting.SVal.PriceFilter.TickSize;
                     if (priceBack > setting.SVal.PriceFilter.MaxPrice)
