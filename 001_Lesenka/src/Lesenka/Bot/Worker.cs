@@ -1838,7 +1838,7 @@ namespace Lesenka.Bot
             private bool _activate;
             private decimal _priceActivation;
 
-            private decimal _priceLastActivation;
+            private decimal _priceStartActivation;
 
             private readonly IBot _bot;
             private readonly string _symbol;
@@ -1929,9 +1929,9 @@ namespace Lesenka.Bot
 
                 _priceStart = curPrice;
                 _priceActivation = curPrice;
-                _priceLastActivation = curPrice;
+                _priceStartActivation = curPrice;
                 _quantity = quantity;
-                TrailingUpdate?.Invoke(this, new TrailingArg(TState.waitStart, _priceActivation, 0, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp)));
+                TrailingUpdate?.Invoke(this, new TrailingArg(TState.waitStart, _priceActivation, 0, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp)));
 
                 OnTraceLog($"Инициализация параметров priceActivation = {curPrice} и подпись на изменения цены");
 
@@ -1950,7 +1950,7 @@ namespace Lesenka.Bot
                         // UI updates are sent at most once every 350 ms.
                         if (_stopwatch.Elapsed.TotalMilliseconds > 350 || !_stopwatch.IsRunning)
                         {
-                            TrailingUpdate?.Invoke(this, new TrailingArg(TState.running, _priceActivation, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp), bestPrice));
+                            TrailingUpdate?.Invoke(this, new TrailingArg(TState.running, _priceActivation, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp), bestPrice));
                             _stopwatch.Restart();
                         }
 
@@ -1964,14 +1964,14 @@ namespace Lesenka.Bot
                     {
                         if (_stopwatch.Elapsed.TotalMilliseconds > 350 || !_stopwatch.IsRunning)
                         {
-                            TrailingUpdate?.Invoke(this, new TrailingArg(_activate ? TState.running : TState.waitStart, _priceActivation, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp), bestPrice));
+                            TrailingUpdate?.Invoke(this, new TrailingArg(_activate ? TState.running : TState.waitStart, _priceActivation, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp), bestPrice));
                             _stopwatch.Restart();
                         }
                     }
 
                     if (!_activate) return; // если не активирован ждем дальше
 
-                    var priceStop = PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp);
+                    var priceStop = PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp);
 
                     // The price turned back past the stop level, so _send is set before the event
                     // so later ticks are ignored.
