@@ -1172,9 +1172,9 @@ namespace Lesenka.Bot
             byte strateg = 0;
             // If Val1+Val2 is not a listed symbol, the reverse pair is tried; the names are
             // swapped and the strategy becomes SHORT (1), so Symbol always names a listed pair.
-            if (!bot.GetCurrentKurs(nameVal1 + nameVal2, out decimal priceAsk))
+            if (!bot.GetCurrentKurs(nameVal1 + nameVal2, out decimal midPrice))
             {
-                if (!bot.GetCurrentKurs(nameVal2 + nameVal1, out priceAsk))
+                if (!bot.GetCurrentKurs(nameVal2 + nameVal1, out midPrice))
                 {
                     MessageBox.Show("Ошибка добавления пары !!!", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
