@@ -27,15 +27,15 @@ namespace Lesenka.Bot
             IBot objBot = null;
             try
             {
-                var Conn = from x in ListBot
+                var cached = from x in ListBot
                            where x.Key == idBirga
                            select x;
 
                 // A cached client is shared: the form passed in holds it too (below).
-                if (Conn.ToList().Count == 1)
+                if (cached.ToList().Count == 1)
                 {
-                    var con = Conn.ToList()[0];
-                    objBot = con.Value;
+                    var entry = cached.ToList()[0];
+                    objBot = entry.Value;
                 }
                 else
                 {
