@@ -26,7 +26,7 @@ namespace Lesenka.Bot
 {
   /// <summary>
   /// Adapter between the bot and the exchange spot API: REST calls go through Client, live prices
-  /// and order events come from _socketClient, and known orders are kept in _cash, which the user
+  /// and order events come from _socketClient, and known orders are kept in _cache, which the user
   /// stream and a timer both keep current.
   /// </summary>
   public class BotBinance : IBot, IDisposable
@@ -37,7 +37,7 @@ namespace Lesenka.Bot
     /// Static so that every instance sees it; when it is set, LoadExchangeInfo returns at once and
     /// leaves ExchangeInfo as it stands.
     /// </summary>
-    public static    bool                flLoadExchangeInfo;
+    public static    bool                SkipLoadExchangeInfo;
     private const    string              nameFile = "BinanceExchangeInfo.xml";
 
     #region Log
@@ -63,7 +63,7 @@ namespace Lesenka.Bot
     /// Static lock shared by every instance, and it guards only _actionList. _bookPrices, which the
     /// user-stream task and GetCurrentKurs callers both reach, is guarded by its own lock.
     /// </summary>
-    public static object _lockDB = new object();
+    public static object _lockActionList = new object();
     private readonly List<BookPrice> _bookPrices = new List<BookPrice>();
     /// <summary>
     /// Keys have the form "symbol_idBot_add", and the price callback selects subscribers by the
@@ -121,7 +121,7 @@ namespace Lesenka.Bot
         // Removing first makes a repeated subscribe replace the old callback; Dictionary.Add would
         // otherwise throw on a duplicate key.
         UnSubscribeBook(symbol, idBot, add);
-        lock (_lockDB)
+        lock (_lockActionList)
         {
           _actionList.Add($"{symbol}_{idBot}_{add}", action);
         }
@@ -137,7 +137,7 @@ namespace Lesenka.Bot
       var dbg = new Dbg(symbol, idBot, add);
       try
       {
-        lock (_lockDB)
+        lock (_lockActionList)
         {
           if (_actionList.ContainsKey($"{symbol}_{idBot}_{add}"))
             _actionList.Remove($"{symbol}_{idBot}_{add}");
@@ -219,7 +219,7 @@ namespace Lesenka.Bot
         var order = ToOrderUpdate(orderUpdate);
         // replaceExists is true so that the stream's state overwrites the cached copy; the
         // OrderUpdate subscribers then see the same state.
-        CashReload(order, true);
+        CacheReload(order, true);
         OrderUpdate?.Invoke(this, order);
       }
       catch (Exception e)
@@ -284,7 +284,7 @@ namespace Lesenka.Bot
                                                                         current.BestBidPrice     = data.BestBidPrice;
                                                                         current.BestBidQuantity  = data.BestBidQuantity;
                                                                         current.UpdateId         = data.UpdateId;
-                                                                        lock (_lockDB)
+                                                                        lock (_lockActionList)
                                                                         {
                                                                           // The list is walked backwards by index under the
                                                                           // lock, so handlers run in reverse order of the
@@ -470,7 +470,7 @@ namespace Lesenka.Bot
 
     public void Dispose()
     {
-      lock (_lockDB)
+      lock (_lockActionList)
       {
         _actionList.Clear();
       }
@@ -485,38 +485,38 @@ namespace Lesenka.Bot
     /// </summary>
     private bool _disposed;
 
-    #region Cash
+    #region Cache
 
-    public static object _lockCashOrder = new object();
+    public static object _lockCacheOrder = new object();
     /// <summary>
-    /// Updates both the DateCash freshness of the order and the cached state. SetMyOrders runs
+    /// Updates both the DateCached freshness of the order and the cached state. SetMyOrders runs
     /// first, so the entry always exists when the lookup below runs, and with replaceExists false
     /// nothing more happens.
     /// </summary>
-    private void CashReload(Order order, bool replaceExists)
+    private void CacheReload(Order order, bool replaceExists)
     {
       var dbg = new Dbg(order);
       try
       {
         SetMyOrders(order);
-        lock (_lockCashOrder)
+        lock (_lockCacheOrder)
         {
           // Identity is the triple (ClientOrderId, Symbol, OrderId). Non-short-circuit & is used,
           // which gives the same result for bools.
-          var existCash = _cash.Find(x => x.ClientOrderId == order.ClientOrderId
-                                          & x.Symbol == order.Symbol
-                                          & x.OrderId == order.OrderId);
-          if (existCash == null)
-            _cash.Add(order);
+          var existCached = _cache.Find(x => x.ClientOrderId == order.ClientOrderId
+                                             & x.Symbol == order.Symbol
+                                             & x.OrderId == order.OrderId);
+          if (existCached == null)
+            _cache.Add(order);
           else
           {
             if (!replaceExists)
               return;
 
-            _cash.Remove(existCash);
+            _cache.Remove(existCached);
             // A copy is stored so that later changes to the caller's Order do not alter the cache.
-            // The copy's DateCash comes from the Order copy constructor, not from DateTime.Now.
-            _cash.Add(new Order(order));
+            // The copy's DateCached comes from the Order copy constructor, not from DateTime.Now.
+            _cache.Add(new Order(order));
           }
         }
       }
@@ -525,18 +525,18 @@ namespace Lesenka.Bot
         dbg.SendLogExept(e);
       }
     }
-    private void CashRemove(Order order)
+    private void CacheRemove(Order order)
     {
       var dbg = new Dbg(order);
       try
       {
-        lock (_lockCashOrder)
+        lock (_lockCacheOrder)
         {
-          var existCash = _cash.Find(x => x.ClientOrderId == order.ClientOrderId
-                                          & x.Symbol == order.Symbol
-                                          & x.OrderId == order.OrderId);
-          if (existCash != null)
-            _cash.Remove(existCash);
+          var existCached = _cache.Find(x => x.ClientOrderId == order.ClientOrderId
+                                             & x.Symbol == order.Symbol
+                                             & x.OrderId == order.OrderId);
+          if (existCached != null)
+            _cache.Remove(existCached);
         }
       }
       catch (Exception e)
@@ -544,19 +544,19 @@ namespace Lesenka.Bot
         dbg.SendLogExept(e);
       }
     }
-    private Order CashGetOrder(string symbol, long orderId, string clientOrderId)
+    private Order CacheGetOrder(string symbol, long orderId, string clientOrderId)
     {
       var dbg = new Dbg(symbol, orderId, clientOrderId);
       try
       {
-        lock (_lockCashOrder)
+        lock (_lockCacheOrder)
         {
-          var existCash = _cash.Find(x => x.ClientOrderId == clientOrderId
-                                          & x.Symbol == symbol
-                                          & x.OrderId == orderId);
+          var existCached = _cache.Find(x => x.ClientOrderId == clientOrderId
+                                             & x.Symbol == symbol
+                                             & x.OrderId == orderId);
           // Returns the cached instance itself, not a copy, so callers share the object held in
-          // _cash.
-          return existCash;
+          // _cache.
+          return existCached;
         }
       }
       catch (Exception e)
@@ -574,27 +574,27 @@ namespace Lesenka.Bot
       var dbg = new Dbg(orders);
       try
       {
-        lock (_lockCashOrder)
+        lock (_lockCacheOrder)
         {
           foreach (var order in orders)
           {
-            var find = _cash.Find(x => x.Symbol       == order.Symbol
-                                       & x.OrderId    == order.OrderId
-                                       & x.ClientOrderId == order.ClientOrderId);
+            var find = _cache.Find(x => x.Symbol       == order.Symbol
+                                        & x.OrderId    == order.OrderId
+                                        & x.ClientOrderId == order.ClientOrderId);
             if (find == null)
             {
               var newOrder = new Order(order);
-              newOrder.DateCash = DateTime.Now;
-              _cash.Add(newOrder);
+              newOrder.DateCached = DateTime.Now;
+              _cache.Add(newOrder);
             }
             else
             {
               // A cached fill ahead of the one handed in (a fill the worker's orders lack) raises
               // OrderUpdate asynchronously with the cached object. A newer fill handed in through
-              // CashReload raises nothing here: its caller raises it with the new order.
+              // CacheReload raises nothing here: its caller raises it with the new order.
               if (find.QuantityFilled > order.QuantityFilled)
                 Task.Run(() => { OrderUpdate?.Invoke(this, find); });
-              find.DateCash = DateTime.Now;
+              find.DateCached = DateTime.Now;
             }
           }
         }
@@ -625,31 +625,31 @@ namespace Lesenka.Bot
       {
         var kol = 0;
         var testOrder = new List<Order>();
-        lock (_lockCashOrder)
+        lock (_lockCacheOrder)
         {
           // An empty cache is reported through the log path as an exception, which skips the
           // check; the timer is still re-armed below.
-          if (_cash.Count == 0)
+          if (_cache.Count == 0)
             throw new Exception("Ордеров нет !!!");
 
-          foreach (var order in _cash)
+          foreach (var order in _cache)
           {
             testOrder.Add(new Order(order));
           }
-          // Entries whose DateCash is more than 10 minutes old are evicted. CashRemove takes
-          // _lockCashOrder again, which works because the lock is re-entrant. Iterating the copies
-          // avoids changing _cash while it is being enumerated.
+          // Entries whose DateCached is more than 10 minutes old are evicted. CacheRemove takes
+          // _lockCacheOrder again, which works because the lock is re-entrant. Iterating the copies
+          // avoids changing _cache while it is being enumerated.
           foreach (var order in testOrder)
           {
-            if (order.DateCash.AddMinutes(10) < DateTime.Now)
-              CashRemove(order);
+            if (order.DateCached.AddMinutes(10) < DateTime.Now)
+              CacheRemove(order);
           }
           testOrder.Clear();
-          sb.AppendLine($"Ордера в кеше Count={_cash.Count}");
-          foreach (var order in _cash)
+          sb.AppendLine($"Ордера в кеше Count={_cache.Count}");
+          foreach (var order in _cache)
           {
             testOrder.Add(new Order(order));
-            sb.AppendLine($"{++kol} {order.Symbol} p:{order.Price} q:{order.Quantity.ToStringTrim()} qf:{order.QuantityFilled.ToStringTrim()} id:{order.OrderId} idc:{order.ClientOrderId} s:{order.Status} el:{(DateTime.Now - order.DateCash).Minutes}minute");
+            sb.AppendLine($"{++kol} {order.Symbol} p:{order.Price} q:{order.Quantity.ToStringTrim()} qf:{order.QuantityFilled.ToStringTrim()} id:{order.OrderId} idc:{order.ClientOrderId} s:{order.Status} el:{(DateTime.Now - order.DateCached).Minutes}minute");
           }
         }
           
@@ -687,7 +687,7 @@ namespace Lesenka.Bot
           // filled quantity with the same status is ignored.
           if(order.QuantityFilled < currentOrder.QuantityFilled || currentOrder.Status != order.Status)
           {
-            CashReload(currentOrder, true);
+            CacheReload(currentOrder, true);
             OrderUpdate?.Invoke(this, currentOrder);
           }
         }
@@ -991,7 +991,7 @@ namespace Lesenka.Bot
       var fileName = $"{Application.StartupPath}\\{nameFile}";
       var tempName = fileName.Replace(nameFile, "~BinanceExchangeInfo.xml");
       // The flag is checked after the names are built; tempName is not used.
-      if (flLoadExchangeInfo) return;
+      if (SkipLoadExchangeInfo) return;
       if (!File.Exists(fileName))
       {
         // With no file, the table is downloaded and saved. On failure ExchangeInfo stays an empty
@@ -1021,29 +1021,29 @@ namespace Lesenka.Bot
         {
           foreach (var symbol in exinfo.Data.Symbols)
           {
-            var ex = new SettingSymbolExchange();
-            ex.Symbol               = symbol.Name;
+            var symbolSetting = new SettingSymbolExchange();
+            symbolSetting.Symbol               = symbol.Name;
             // Assumes every symbol has lot-size, price and min-notional filters. A missing one
             // throws a NullReferenceException, and the whole download is lost.
-            ex.LotSizeFilter = new SettingSymbolExchange.SymbolLotSizeFilter()
+            symbolSetting.LotSizeFilter = new SettingSymbolExchange.SymbolLotSizeFilter()
                                {
                                  MaxQuantity = symbol.LotSizeFilter.MaxQuantity,
                                  StepSize    = symbol.LotSizeFilter.StepSize,
                                  MinQuantity = symbol.LotSizeFilter.MinQuantity,
                                };
-            ex.PriceFilter = new SettingSymbolExchange.SymbolPriceFilter()
+            symbolSetting.PriceFilter = new SettingSymbolExchange.SymbolPriceFilter()
                              {
                                MinPrice = symbol.PriceFilter.MinPrice,
                                TickSize = symbol.PriceFilter.TickSize,
                                MaxPrice = symbol.PriceFilter.MaxPrice,
                              };
-            ex.MinNotionalFilter = new SettingSymbolExchange.SymbolMinNotionalFilter()
+            symbolSetting.MinNotionalFilter = new SettingSymbolExchange.SymbolMinNotionalFilter()
                                    {
                                      MinNotional        = symbol.MinNotionalFilter.MinNotional,
                                      ApplyToMarketOrders = symbol.MinNotionalFilter.ApplyToMarketOrders,
                                      AveragePriceMinutes = symbol.MinNotionalFilter.AveragePriceMinutes,
                                    };
-            setting.ListSymbol.Add(ex);
+            setting.ListSymbol.Add(symbolSetting);
           }
           // The file is rewritten only after every symbol has mapped.
           if (File.Exists(fileName))
@@ -1069,7 +1069,7 @@ namespace Lesenka.Bot
     #endregion
     #region Ордера
     private System.Threading.Timer _timerRefresh;
-    private readonly List<Order> _cash = new List<Order>();
+    private readonly List<Order> _cache = new List<Order>();
 
     public Order PlaceOrderSpot(string symbol, OrderSide side, OrderType type, decimal quantity, string clientOrderId, decimal price, TimeInForce timeInForce)
     {
@@ -1103,7 +1103,7 @@ namespace Lesenka.Bot
       // arrives first keeps its state and is not overwritten by this snapshot.
       Task.Run(() =>
                {
-                 CashReload(result, false);
+                 CacheReload(result, false);
                });
       Dbg.StatLog.Info($"PlaceOrder {symbol} {side} price={price} quantity={quantity} QuantityFilled = {placeResult.Data.QuantityFilled} AverageFillPrice = {placeResult.Data.AverageFillPrice}");
       return result;
@@ -1132,7 +1132,7 @@ namespace Lesenka.Bot
       // then ages out after 10 minutes.
       Task.Run(() =>
                {
-                 CashRemove(result);
+                 CacheRemove(result);
                });
       return result;
     }
@@ -1141,8 +1141,8 @@ namespace Lesenka.Bot
     {
       // A cache hit returns the locally held state without any request, so that state can be as
       // stale as the last stream or poll update.
-      var cash = CashGetOrder(symbol, orderId, clientOrderId);
-      if (cash != null) return cash;
+      var cached = CacheGetOrder(symbol, orderId, clientOrderId);
+      if (cached != null) return cached;
       var getOrderResult = Client.Spot.Order.GetOrder(symbol, orderId, clientOrderId);
       if (getOrderResult.Error != null)
         throw new Exception($"GetOrder error orderId={orderId} {symbol} ErrorNum: {getOrderResult.Error.Code} ErrorText: {getOrderResult.Error.Message}");
@@ -1162,7 +1162,7 @@ namespace Lesenka.Bot
                    };
       Task.Run(() =>
                {
-                 CashReload(result, true);
+                 CacheReload(result, true);
                });
       return result;
     }

@@ -13,7 +13,7 @@ namespace Lesenka.Bot
         public decimal Price { get; set; }
         public OrderSide Side { get; set; }
         public DateTime CreateTime { get; set; }
-        public DateTime DateCash { get; set; }
+        public DateTime DateCached { get; set; }
         public TimeInForce TimeInForce { get; set; }
         public OrderStatus Status { get; set; }
         public OrderType Type { get; set; }
@@ -21,11 +21,11 @@ namespace Lesenka.Bot
 
 
         /// <summary>
-        /// Both times start at local now; DateCash is later compared with other local times.
+        /// Both times start at local now; DateCached is later compared with other local times.
         /// </summary>
         public Order()
         {
-            DateCash = DateTime.Now;
+            DateCached = DateTime.Now;
             CreateTime = DateTime.Now;
         }
 
