@@ -35,32 +35,32 @@ namespace Lesenka.Bot.Hitbtc
         public event EventHandler<Lesenka.Bot.BookPrice> BookPriceUpdate;
 
 
-        public BotHitbtc(string _apikey, string _secretkey, bool demo = false)
+        public BotHitbtc(string apiKey, string secretKey, bool demo = false)
         {
             _symbolList = new List<string>();
             var dbg = new Dbg(null);
 
             try
             {
-                var url = "https://api.hitbtc.com/api/2";
-                var url2 = "wss://api.hitbtc.com/api/2/ws/public";
-                var url3 = "wss://api.hitbtc.com/api/2/ws/trading";
+                var restUrl = "https://api.hitbtc.com/api/2";
+                var publicSocketUrl = "wss://api.hitbtc.com/api/2/ws/public";
+                var tradingSocketUrl = "wss://api.hitbtc.com/api/2/ws/trading";
                 if (demo)
                 {
-                    url = "https://api.demo.hitbtc.com/api/2";
-                    url2 = "wss://api.demo.hitbtc.com/api/2/ws/public";
-                    url3 = "wss://api.demo.hitbtc.com/api/2/ws/trading";
+                    restUrl = "https://api.demo.hitbtc.com/api/2";
+                    publicSocketUrl = "wss://api.demo.hitbtc.com/api/2/ws/public";
+                    tradingSocketUrl = "wss://api.demo.hitbtc.com/api/2/ws/trading";
                 }
 
                 // Two REST clients with the same key: Client serves orders, ClientData serves
                 // price lookups.
-                Client = new HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(_apikey, _secretkey), BaseAddress = url });
-                ClientData = new HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(_apikey, _secretkey), BaseAddress = url });
+                Client = new HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(apiKey, secretKey), BaseAddress = restUrl });
+                ClientData = new HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(apiKey, secretKey), BaseAddress = restUrl });
 
                 // The data socket talks to the public endpoint for tickers, the other to the
                 // trading endpoint for orders and balances.
-                _socketClientData = new HitBTCSocketClient(new HitBTC.Net.HitBTCSocketClientOptions() { ApiCredentials = new ApiCredentials(_apikey, _secretkey), BaseAddress = url2 });
-                _socketClient = new HitBTCSocketClient(new HitBTC.Net.HitBTCSocketClientOptions() { ApiCredentials = new ApiCredentials(_apikey, _secretkey), BaseAddress = url3 });
+                _socketClientData = new HitBTCSocketClient(new HitBTC.Net.HitBTCSocketClientOptions() { ApiCredentials = new ApiCredentials(apiKey, secretKey), BaseAddress = publicSocketUrl });
+                _socketClient = new HitBTCSocketClient(new HitBTC.Net.HitBTCSocketClientOptions() { ApiCredentials = new ApiCredentials(apiKey, secretKey), BaseAddress = tradingSocketUrl });
             }
             catch (Exception ex)
             {
@@ -70,12 +70,12 @@ namespace Lesenka.Bot.Hitbtc
 
             // The symbol rules file sits next to the executable and is rebuilt from the exchange
             // only when it is absent.
-            var exchange = string.Format(@"{0}\HitbtcExchangeInfo.xml", Application.StartupPath);
-            if (!System.IO.File.Exists(exchange))
+            var fileName = string.Format(@"{0}\HitbtcExchangeInfo.xml", Application.StartupPath);
+            if (!System.IO.File.Exists(fileName))
             {
                 // This client is built without a base address, so it uses the library default
                 // endpoint even in demo mode.
-                using (var client = new HitBTC.Net.HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(_apikey, _secretkey) }))
+                using (var client = new HitBTC.Net.HitBTCClient(new HitBTC.Net.Objects.HitBTCClientOptions() { ApiCredentials = new ApiCredentials(apiKey, secretKey) }))
                 {
                     var symbols = client.GetSymbols();
                     if (symbols.Success)
@@ -99,7 +99,7 @@ namespace Lesenka.Bot.Hitbtc
                         }
                         // Saved only when the symbol request succeeded; on failure nothing is
                         // written and the next start asks again.
-                        TypeLib.MyXml.ObjectToFileXml(exchange, ExchangeInfo);
+                        TypeLib.MyXml.ObjectToFileXml(fileName, ExchangeInfo);
                     }
                     else
                     {
@@ -112,13 +112,13 @@ namespace Lesenka.Bot.Hitbtc
             {
                 var ok = false;
                 // ExchangeInfo is static, so every instance shares the same symbol rules.
-                ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(exchange, out ok);
+                ExchangeInfo = MyXml.ObjectFromFileXml<SettingSumbol>(fileName, out ok);
                 if (!ok)
                 {
-                    MessageBox.Show(string.Format("Ошибка загрузки справочника {0}", exchange), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(string.Format("Ошибка загрузки справочника {0}", fileName), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     // A file that fails to load is deleted so the next start downloads the rules
                     // again.
-                    System.IO.File.Delete(exchange);
+                    System.IO.File.Delete(fileName);
                 }
             }
         }
@@ -359,11 +359,11 @@ namespace Lesenka.Bot.Hitbtc
             else
                 ExchangeInfo.ListSymbol[ExchangeInfo.ListSymbol.IndexOf(t)] = cfg;
 
-            var exchange = string.Format(@"{0}\HitbtcExchangeInfo.xml", Application.StartupPath);
+            var fileName = string.Format(@"{0}\HitbtcExchangeInfo.xml", Application.StartupPath);
             // File.Delete does nothing when the file does not exist, so the first save does not
             // throw.
-            System.IO.File.Delete(exchange);
-            TypeLib.MyXml.ObjectToFileXml(exchange, ExchangeInfo);
+            System.IO.File.Delete(fileName);
+            TypeLib.MyXml.ObjectToFileXml(fileName, ExchangeInfo);
         }
 
         public string GetNameUSD()
@@ -569,10 +569,10 @@ namespace Lesenka.Bot.Hitbtc
 
                         // Every symbol already present in the price cache is resubscribed so
                         // prices keep arriving for symbols requested before the restart.
-                        var currs1 = BotHitbtc.BookPrices.Select(x => x.Symbol).Distinct().ToList();
-                        foreach (var curr in currs1)
+                        var symbols = BotHitbtc.BookPrices.Select(x => x.Symbol).Distinct().ToList();
+                        foreach (var symbol in symbols)
                         {
-                            SubscribeBookPrice(_socketClientData, curr);
+                            SubscribeBookPrice(_socketClientData, symbol);
                         }
 
                         // Raised after each rebuild so listeners can reload any state they lost
