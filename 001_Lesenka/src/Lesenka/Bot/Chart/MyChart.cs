@@ -12,9 +12,10 @@ namespace Lesenka.Bot.Chart
     /// The main window's price chart. The pair's price is asked from the bot's rate function at each
     /// SetChart and then every few seconds, kept per symbol for the longest span offered, and drawn
     /// over the span chosen in cmbTime with a horizontal line per open order.
-    /// Labels: l1 current price, l2/l3 highest/lowest in the span, l4 change over the span,
-    /// l5 nearest ladder order (above the price for strateg 0, below otherwise), l6 nearest order
-    /// on the other side (the buyback), each with its distance from the price in %.
+    /// Labels: lblPrice current price, lblMax/lblMin highest/lowest in the span, lblChange change
+    /// over the span, lblLadder nearest ladder order (above the price for strateg 0, below
+    /// otherwise), lblBuyBack nearest order on the other side (the buyback), each with its distance
+    /// from the price in %.
     /// </summary>
     public class MyChart
     {
@@ -53,11 +54,11 @@ namespace Lesenka.Bot.Chart
         private List<MyLine> _lines = new List<MyLine>();
         private byte _strateg;
 
-        public MyChart(Chart chart, ComboBox cmbTime, Label l1, Label l2, Label l3, Label l4, Label l5, Label l6)
+        public MyChart(Chart chart, ComboBox cmbTime, Label lblPrice, Label lblMax, Label lblMin, Label lblChange, Label lblLadder, Label lblBuyBack)
         {
             _chart = chart;
             _cmbTime = cmbTime;
-            _labels = new[] { l1, l2, l3, l4, l5, l6 };
+            _labels = new[] { lblPrice, lblMax, lblMin, lblChange, lblLadder, lblBuyBack };
             _chart.ChartAreas.Add(new ChartArea("Price"));
             _cmbTime.Items.AddRange(Spans.Select(x => (object)x.Text).ToArray());
             _cmbTime.SelectedIndex = 1;
