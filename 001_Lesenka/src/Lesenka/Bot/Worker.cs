@@ -83,13 +83,12 @@ namespace Lesenka.Bot
         /// top up the ladder. Every path that does not stop the worker schedules the next pass, so
         /// only one chain of passes should exist per worker.
         /// </summary>
-        private async Task StartWork(object parameter)
+        private async Task StartWork(IncomingData inPar)
         {
-            Dbg dbg = new Dbg(parameter);
+            Dbg dbg = new Dbg(inPar);
             var sb = new StringBuilder();
             try
             {
-                IncomingData inPar = (IncomingData)parameter;
                 sb.AppendLine($"{DateTime.Now:dd.MM.yyyy HH:mm:ss.ms} !!! {CurrentSetting.Symbol} !!! {CurrentSetting.Symbol} !!! {CurrentSetting.Symbol} !!!");
                 sb.AppendLine($"{CurrentSetting.Symbol} Run StartWork from {inPar.From} restartMyWork = {_restartMyWork} inPar.RunMyWork = {inPar.RunMyWork}");
                 // Non-short-circuit &: the pass exits only when no restart was requested and the
