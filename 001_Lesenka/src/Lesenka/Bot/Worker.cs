@@ -833,11 +833,11 @@ namespace Lesenka.Bot
                 JobCalc job = new JobCalc();
                 // Status, Side and Type are stored as tinyint, so the casts to byte must match the
                 // column types or unboxing throws.
-                job.Status = (OrderStatus)Enum.ToObject(typeof(OrderStatus), (byte)row["Status"]);
+                job.Status = (OrderStatus)(byte)row["Status"];
                 job.Quantity = Convert.ToDecimal(row["Quantity"]);
                 job.Price = Convert.ToDecimal(row["Price"]);
-                job.Side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
-                job.Type = (OrderType)Enum.ToObject(typeof(OrderType), (byte)row["Type"]);
+                job.Side = (OrderSide)(byte)row["Side"];
+                job.Type = (OrderType)(byte)row["Type"];
                 job.OrderId = Convert.ToInt64(row["OrderId"]);
                 job.ClientOrderId = row["ClientOrderId"].ToString();
                 job.QuantityFilled = Convert.ToDecimal(row["QuantityFilled"]);
@@ -987,7 +987,7 @@ namespace Lesenka.Bot
                     new Dictionary<string, object>() { { "@CurrentWorkID", CurrentWorkId } });
                 foreach (DataRow row in dt.Rows)
                 {
-                    var side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
+                    var side = (OrderSide)(byte)row["Side"];
                     decimal com1 = CalcLesenka.GetComission(Convert.ToDecimal(row["QuantityFilled"]), Convert.ToDecimal(row["Price"]), side, SK, true);
                     decimal com2 = CalcLesenka.GetComission(Convert.ToDecimal(row["QuantityFilled"]), Convert.ToDecimal(row["Price"]), side, SK, false);
                     var paramGrid = new Dictionary<string, object>()
@@ -1141,8 +1141,7 @@ namespace Lesenka.Bot
         {
             var xml = sql.GetScalarString($"Select xmlCurrentSetting From [Work] Where keyWork = {keyWork}");
             var setting = MyXml.XmlToObject<SettingWork>(xml);
-            var settingSymbol = bot.GetSettingSymbol(setting.Val1 + setting.Val2);
-            setting.SVal = settingSymbol;
+            setting.SVal = bot.GetSettingSymbol(setting.Val1 + setting.Val2);
             return setting;
 
         }
@@ -1219,7 +1218,7 @@ namespace Lesenka.Bot
             var parGrid = new Dictionary<string, object>();
             parGrid.Add("@Val1", cfg.Val1);
             parGrid.Add("@Val2", cfg.Val2);
-            parGrid.Add("@strateg", Convert.ToByte(cfg.strateg));
+            parGrid.Add("@strateg", cfg.strateg);
             parGrid.Add("@xmlCurrentSetting", MyXml.ObjectToXml(cfg));
             parGrid.Add("@DateActivate", DateTime.Now);
             parGrid.Add("@DateUpdate", DateTime.Now);
@@ -1283,7 +1282,7 @@ namespace Lesenka.Bot
             else
             {
                 if (val1 == bot.GetNameUSD())
-                    priceVal1Btc = (decimal)1 / priceBtcUsdt;
+                    priceVal1Btc = 1m / priceBtcUsdt;
                 else
                     priceVal1Btc = 1;
             }
@@ -1467,8 +1466,7 @@ namespace Lesenka.Bot
                 quantity = job[0].quantity;
                 decimal price = job[0].price;
                 OnTraceLog($"{Thread.CurrentThread.ManagedThreadId} For create first order quantity={quantity} price={price} (Current {(CurrentSetting.strateg == 0 ? "bidPrice" : "askPrice")} = {priceVal1Val2}) price restart={priceReload}");
-                var result = PlaceOrder(CurrentSetting.Symbol, sideNormal, OrderType.Limit, CurrentSetting.SVal.GetCorrectQuantity(quantity), CurrentSetting.SVal.GetCorrectPrice(price), TimeInForce.GoodTillCancel, 0);
-                return result;
+                return PlaceOrder(CurrentSetting.Symbol, sideNormal, OrderType.Limit, CurrentSetting.SVal.GetCorrectQuantity(quantity), CurrentSetting.SVal.GetCorrectPrice(price), TimeInForce.GoodTillCancel, 0);
             }
 
             catch (Exception e)
@@ -1603,11 +1601,11 @@ namespace Lesenka.Bot
             foreach (DataRow row in dt.Rows)
             {
                 JobCalc job = new JobCalc();
-                job.Status = (OrderStatus)Enum.ToObject(typeof(OrderStatus), (byte)row["Status"]);
+                job.Status = (OrderStatus)(byte)row["Status"];
                 job.Quantity = Convert.ToDecimal(row["Quantity"]);
                 job.Price = Convert.ToDecimal(row["Price"]);
-                job.Side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
-                job.Type = (OrderType)Enum.ToObject(typeof(OrderType), (byte)row["Type"]);
+                job.Side = (OrderSide)(byte)row["Side"];
+                job.Type = (OrderType)(byte)row["Type"];
                 job.OrderId = Convert.ToInt64(row["OrderId"]);
                 job.ClientOrderId = row["ClientOrderId"].ToString();
                 job.QuantityFilled = Convert.ToDecimal(row["QuantityFilled"]);
