@@ -97,14 +97,13 @@ namespace Lesenka.Bot
         /// </summary>
         public static SettingKomsa ConvertSettingKomsa(SettingKomsa sk, decimal comission)
         {
-            SettingKomsa k = new SettingKomsa
+            return new SettingKomsa
             {
                 Sell1 = sk.Sell1 == -1 ? comission : sk.Sell1,
                 Sell2 = sk.Sell2 == -1 ? comission : sk.Sell2,
                 Buy1 = sk.Buy1 == -1 ? comission : sk.Buy1,
                 Buy2 = sk.Buy2 == -1 ? comission : sk.Buy2,
             };
-            return k;
         }
 
         /// <summary>
@@ -169,8 +168,8 @@ namespace Lesenka.Bot
                         job.coms1Txt = string.Format("{0} / {1}", HelperType.ToStringTrim(job.comission1Left), HelperType.ToStringTrim(job.comission1Right));
                         // Totals over all filled levels, so the counter order covers the whole
                         // position, net of sell fees.
-                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
-                        job.sumVal2 = historyJob.Select(x => x).Sum(x => x.Quantity * x.Price - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, false));
+                        job.sumVal1 = historyJob.Sum(x => x.Quantity - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
+                        job.sumVal2 = historyJob.Sum(x => x.Quantity * x.Price - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, false));
                         job.quantityOther = job.quantity * job.price - job.comission1Right;
                         decimal quantityBack;
                         decimal priceBack;
@@ -186,8 +185,8 @@ namespace Lesenka.Bot
                     else
                         if (setting.strateg == 1)
                     {
-                        job.sumVal2 = historyJob.Select(x => x).Sum(x => x.Quantity * x.Price);
-                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity - GetComission(x.Quantity, 0, OrderSide.Buy, sk, true));
+                        job.sumVal2 = historyJob.Sum(x => x.Quantity * x.Price);
+                        job.sumVal1 = historyJob.Sum(x => x.Quantity - GetComission(x.Quantity, 0, OrderSide.Buy, sk, true));
                         job.comission1Left = GetComission(job.quantity, job.price, OrderSide.Buy, sk, true);
                         job.comission1Right = GetComission(job.quantity, job.price, OrderSide.Buy, sk, false);
                         job.coms1Txt = string.Format("{0} / {1}", HelperType.ToStringTrim(job.comission1Left), HelperType.ToStringTrim(job.comission1Right));
@@ -234,7 +233,7 @@ namespace Lesenka.Bot
                         // 0.5, level 3 moves 2% from the previous price. Quantity grows by
                         // martingale percent each level.
                         prew = listJob[listJob.Count - 1];
-                        job.price = prew.price*(1+(setting.strateg == 0 ? 1 : (-1)) * (setting.orderStep + setting.plusStep * Convert.ToDecimal(job.id - 1)) / 100);
+                        job.price = prew.price*(1+(setting.strateg == 0 ? 1 : (-1)) * (setting.orderStep + setting.plusStep * (job.id - 1)) / 100);
                         job.price = setting.SVal.GetCorrectPrice(job.price);
                         job.quantity =  setting.SVal.GetCorrectQuantity(prew.quantity * (1 + setting.martingale / 100));
 
