@@ -114,7 +114,7 @@ namespace Lesenka.Bot
             depositOrderVal = "";
             // One order by default; reload starts at 0.5.
             KolOrder = 1;
-            reload = new decimal(0.5);
+            reload = 0.5m;
             trailingProc = 0;
             trailingProcUp = 0;
         }
@@ -235,9 +235,9 @@ namespace Lesenka.Bot
 
             public SymbolLotSizeFilter()
             {
-                MinQuantity = new decimal(0.01);
-                MaxQuantity = new decimal(100000000);
-                StepSize = new decimal(0.01);
+                MinQuantity = 0.01m;
+                MaxQuantity = 100000000m;
+                StepSize = 0.01m;
             }
         }
 
@@ -249,9 +249,9 @@ namespace Lesenka.Bot
 
             public SymbolPriceFilter()
             {
-                MinPrice = new decimal(0.01);
-                MaxPrice = new decimal(10000000);
-                TickSize = new decimal(0.01);
+                MinPrice = 0.01m;
+                MaxPrice = 10000000m;
+                TickSize = 0.01m;
             }
         }
 
@@ -264,7 +264,7 @@ namespace Lesenka.Bot
 
             public SymbolMinNotionalFilter()
             {
-                MinNotional = new decimal(0.01);
+                MinNotional = 0.01m;
             }
         }
 
