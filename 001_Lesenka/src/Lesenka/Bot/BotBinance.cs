@@ -989,8 +989,7 @@ namespace Lesenka.Bot
     private void LoadExchangeInfo()
     {
       var fileName = $"{Application.StartupPath}\\{nameFile}";
-      var tempName = fileName.Replace(nameFile, "~BinanceExchangeInfo.xml");
-      // The flag is checked after the names are built; tempName is not used.
+      // The flag is checked after the file name is built.
       if (SkipLoadExchangeInfo) return;
       if (!File.Exists(fileName))
       {
