@@ -943,7 +943,7 @@ namespace Lesenka.Bot
           ExchangeInfo.ListSymbol.Add(cfg);
         else
           ExchangeInfo.ListSymbol[ExchangeInfo.ListSymbol.IndexOf(exist)] = cfg;
-        var fileName = $"{Application.StartupPath}\\BinanceExchangeInfo.xml";
+        var fileName = $"{Application.StartupPath}\\{nameFile}";
         // The file is deleted before writing, so a failed write leaves no file, and the next start
         // downloads the table again.
         File.Delete(fileName);
