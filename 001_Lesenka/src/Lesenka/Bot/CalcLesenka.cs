@@ -47,28 +47,28 @@ namespace Lesenka.Bot
             quantity = 0;
             try
             {
-                decimal priceBTC = 0, priceUSD = 0;
+                decimal depositBtc = 0, depositUsd = 0;
                 decimal depositOrder = setting.depositOrder;
                 if ((setting.depositOrderVal == "BTC") | (setting.depositOrderVal == bot.GetNameUSD()))
                 {
                     if (setting.depositOrderVal == "BTC")
                     {
-                        priceBTC = depositOrder;
-                        priceUSD = priceBTC * priceBtcUsdt;
+                        depositBtc = depositOrder;
+                        depositUsd = depositBtc * priceBtcUsdt;
                     }
                     else
                     {
-                        priceUSD = depositOrder;
-                        priceBTC = priceUSD / priceBtcUsdt;
+                        depositUsd = depositOrder;
+                        depositBtc = depositUsd / priceBtcUsdt;
                     }
 
                     if (setting.Val1 == bot.GetNameUSD())
-                        quantity = priceUSD;
+                        quantity = depositUsd;
                     else
                     if (setting.Val1 == "BTC")
-                        quantity = priceBTC;
+                        quantity = depositBtc;
                     else
-                        quantity = priceBTC / priceVal1Btc;
+                        quantity = depositBtc / priceVal1Btc;
                 }
                 else
                 {
@@ -97,14 +97,13 @@ namespace Lesenka.Bot
         /// </summary>
         public static SettingKomsa ConvertSettingKomsa(SettingKomsa sk, decimal comission)
         {
-            SettingKomsa k = new SettingKomsa
+            return new SettingKomsa
             {
                 Sell1 = sk.Sell1 == -1 ? comission : sk.Sell1,
                 Sell2 = sk.Sell2 == -1 ? comission : sk.Sell2,
                 Buy1 = sk.Buy1 == -1 ? comission : sk.Buy1,
                 Buy2 = sk.Buy2 == -1 ? comission : sk.Buy2,
             };
-            return k;
         }
 
         /// <summary>
@@ -169,8 +168,8 @@ namespace Lesenka.Bot
                         job.coms1Txt = string.Format("{0} / {1}", HelperType.ToStringTrim(job.comission1Left), HelperType.ToStringTrim(job.comission1Right));
                         // Totals over all filled levels, so the counter order covers the whole
                         // position, net of sell fees.
-                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
-                        job.sumVal2 = historyJob.Select(x => x).Sum(x => x.Quantity * x.Price - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, false));
+                        job.sumVal1 = historyJob.Sum(x => x.Quantity - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, true));
+                        job.sumVal2 = historyJob.Sum(x => x.Quantity * x.Price - GetComission(x.Quantity, x.Price, OrderSide.Sell, sk, false));
                         job.quantityOther = job.quantity * job.price - job.comission1Right;
                         decimal quantityBack;
                         decimal priceBack;
@@ -186,8 +185,8 @@ namespace Lesenka.Bot
                     else
                         if (setting.strateg == 1)
                     {
-                        job.sumVal2 = historyJob.Select(x => x).Sum(x => x.Quantity * x.Price);
-                        job.sumVal1 = historyJob.Select(x => x).Sum(x => x.Quantity - GetComission(x.Quantity, 0, OrderSide.Buy, sk, true));
+                        job.sumVal2 = historyJob.Sum(x => x.Quantity * x.Price);
+                        job.sumVal1 = historyJob.Sum(x => x.Quantity - GetComission(x.Quantity, 0, OrderSide.Buy, sk, true));
                         job.comission1Left = GetComission(job.quantity, job.price, OrderSide.Buy, sk, true);
                         job.comission1Right = GetComission(job.quantity, job.price, OrderSide.Buy, sk, false);
                         job.coms1Txt = string.Format("{0} / {1}", HelperType.ToStringTrim(job.comission1Left), HelperType.ToStringTrim(job.comission1Right));
@@ -234,7 +233,7 @@ namespace Lesenka.Bot
                         // 0.5, level 3 moves 2% from the previous price. Quantity grows by
                         // martingale percent each level.
                         prew = listJob[listJob.Count - 1];
-                        job.price = prew.price*(1+(setting.strateg == 0 ? 1 : (-1)) * (setting.orderStep + setting.plusStep * Convert.ToDecimal(job.id - 1)) / 100);
+                        job.price = prew.price*(1+(setting.strateg == 0 ? 1 : (-1)) * (setting.orderStep + setting.plusStep * (job.id - 1)) / 100);
                         job.price = setting.SVal.GetCorrectPrice(job.price);
                         job.quantity =  setting.SVal.GetCorrectQuantity(prew.quantity * (1 + setting.martingale / 100));
 
@@ -339,9 +338,9 @@ namespace Lesenka.Bot
         {
             if (setting.strateg == 0)
             {
-                var x = sumVal1 * (1 + (setting.profit + sk.Buy1) / 100);
-                quantityBack = setting.SVal.GetCorrectQuantity(x);
-                while (x>quantityBack)
+                var minQuantityBack = sumVal1 * (1 + (setting.profit + sk.Buy1) / 100);
+                quantityBack = setting.SVal.GetCorrectQuantity(minQuantityBack);
+                while (minQuantityBack>quantityBack)
                 { quantityBack = quantityBack + setting.SVal.LotSizeFilter.StepSize;
                     if (quantityBack > setting.SVal.LotSizeFilter.MaxQuantity)
                         throw new Exception("quantityBack > setting.SVal.LotSizeFilter.MaxQuantity (void CalcProfit)");
@@ -363,9 +362,9 @@ namespace Lesenka.Bot
                     if (quantityBack< setting.SVal.LotSizeFilter.MinQuantity)
                         throw new Exception("quantityBack < setting.SVal.LotSizeFilter.MinQuantity (void CalcProfit)");
                 }
-                var x = sumVal2 * (1 + (setting.profit + sk.Sell2) / 100);
-                priceBack = setting.SVal.GetCorrectPrice(x/ quantityBack);
-                while (x> priceBack * quantityBack)
+                var minProceeds = sumVal2 * (1 + (setting.profit + sk.Sell2) / 100);
+                priceBack = setting.SVal.GetCorrectPrice(minProceeds/ quantityBack);
+                while (minProceeds> priceBack * quantityBack)
                 {
                     priceBack = priceBack + setting.SVal.PriceFilter.TickSize;
                     if (priceBack > setting.SVal.PriceFilter.MaxPrice)

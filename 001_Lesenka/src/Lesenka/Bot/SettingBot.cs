@@ -114,7 +114,7 @@ namespace Lesenka.Bot
             depositOrderVal = "";
             // One order by default; reload starts at 0.5.
             KolOrder = 1;
-            reload = new decimal(0.5);
+            reload = 0.5m;
             trailingProc = 0;
             trailingProcUp = 0;
         }
@@ -235,9 +235,9 @@ namespace Lesenka.Bot
 
             public SymbolLotSizeFilter()
             {
-                MinQuantity = new decimal(0.01);
-                MaxQuantity = new decimal(100000000);
-                StepSize = new decimal(0.01);
+                MinQuantity = 0.01m;
+                MaxQuantity = 100000000m;
+                StepSize = 0.01m;
             }
         }
 
@@ -249,9 +249,9 @@ namespace Lesenka.Bot
 
             public SymbolPriceFilter()
             {
-                MinPrice = new decimal(0.01);
-                MaxPrice = new decimal(10000000);
-                TickSize = new decimal(0.01);
+                MinPrice = 0.01m;
+                MaxPrice = 10000000m;
+                TickSize = 0.01m;
             }
         }
 
@@ -264,7 +264,7 @@ namespace Lesenka.Bot
 
             public SymbolMinNotionalFilter()
             {
-                MinNotional = new decimal(0.01);
+                MinNotional = 0.01m;
             }
         }
 
@@ -296,26 +296,26 @@ namespace Lesenka.Bot
         public decimal GetCorrectQuantity(decimal num)
         {
             string strStep = LotSizeFilter.StepSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
-            decimal num1 = 0;
+            decimal rounded = 0;
             if (strStep.Trim(new char[] { '0'}) == "1" && LotSizeFilter.StepSize != 1)
             {
-                num1= Math.Round(num, strStep.Length);
+                rounded= Math.Round(num, strStep.Length);
             }
             else
             {
                 if (LotSizeFilter.StepSize == 1)
-                    num1= Math.Round(num, 0);
+                    rounded= Math.Round(num, 0);
                 else
                     throw new Exception("Проблемма в public decimal GetCorrectQuantity() тут не 0,...");
             }
 
-            if (num1 > LotSizeFilter.MaxQuantity)
-                num1 = LotSizeFilter.MaxQuantity;
+            if (rounded > LotSizeFilter.MaxQuantity)
+                rounded = LotSizeFilter.MaxQuantity;
 
-            if (num1 < LotSizeFilter.MinQuantity)
-                num1 = LotSizeFilter.MinQuantity;
+            if (rounded < LotSizeFilter.MinQuantity)
+                rounded = LotSizeFilter.MinQuantity;
 
-            return num1;
+            return rounded;
         }
 
         /// <summary>
@@ -325,26 +325,26 @@ namespace Lesenka.Bot
         public decimal GetCorrectPrice(decimal num)
         {
             string strStep = PriceFilter.TickSize.ToString().Trim(new char[] { '0'}).TrimStart(new char[] { ',' });
-            decimal num1 =0;
+            decimal rounded =0;
             if (strStep.Trim(new char[] { '0' }) == "1" && PriceFilter.TickSize != 1)
             {
-                num1= Math.Round(num, strStep.Length);
+                rounded= Math.Round(num, strStep.Length);
             }
             else
             {
                 if (PriceFilter.TickSize == 1)
-                    num1 = Math.Round(num, 0);
+                    rounded = Math.Round(num, 0);
                 else
                     throw new Exception("Проблемма в public decimal GetCorrectPrice() тут не 0,...");
             }
 
-            if (num1 > PriceFilter.MaxPrice)
-                num1 = PriceFilter.MaxPrice;
+            if (rounded > PriceFilter.MaxPrice)
+                rounded = PriceFilter.MaxPrice;
 
-            if (num1 < PriceFilter.MinPrice)
-                num1 = PriceFilter.MinPrice;
+            if (rounded < PriceFilter.MinPrice)
+                rounded = PriceFilter.MinPrice;
 
-            return num1;
+            return rounded;
         }
     }
 }

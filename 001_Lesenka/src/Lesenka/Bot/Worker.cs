@@ -51,7 +51,7 @@ namespace Lesenka.Bot
         /// <summary>
         /// Delay in milliseconds before every self-scheduled rerun of StartWork.
         /// </summary>
-        public const int waitError = 2000;
+        public const int RerunDelay = 2000;
 
         /// <summary>
         /// OnChangeOrderInfo fires ChangeOrderInfo only after this many milliseconds pass with no
@@ -83,13 +83,12 @@ namespace Lesenka.Bot
         /// top up the ladder. Every path that does not stop the worker schedules the next pass, so
         /// only one chain of passes should exist per worker.
         /// </summary>
-        private async Task StartWork(object parameter)
+        private async Task StartWork(IncomingData inPar)
         {
-            Dbg dbg = new Dbg(parameter);
+            Dbg dbg = new Dbg(inPar);
             var sb = new StringBuilder();
             try
             {
-                IncomingData inPar = (IncomingData)parameter;
                 sb.AppendLine($"{DateTime.Now:dd.MM.yyyy HH:mm:ss.ms} !!! {CurrentSetting.Symbol} !!! {CurrentSetting.Symbol} !!! {CurrentSetting.Symbol} !!!");
                 sb.AppendLine($"{CurrentSetting.Symbol} Run StartWork from {inPar.From} restartMyWork = {_restartMyWork} inPar.RunMyWork = {inPar.RunMyWork}");
                 // Non-short-circuit &: the pass exits only when no restart was requested and the
@@ -534,20 +533,20 @@ namespace Lesenka.Bot
                         sb.AppendLine("Restart StartWorkReInitOrder");
 
                         OnTraceLog(sb.ToString());
-                        Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkReInitOrder", true)));
+                        Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkReInitOrder", true)));
                         return;
                     }
 
                     _wait?.StopWait();
                     _wait = null;
                     // Everything was bought back while running, so the next cycle starts after
-                    // waitError.
+                    // RerunDelay.
                     if (otkupFill & Status == BotStatus.Runned)
                     {
                         sb.AppendLine("Restart StartWorkAllFill");
 
                         OnTraceLog(sb.ToString());
-                        Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkAllFill", true)));
+                        Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkAllFill", true)));
                         return;
                     }
                     // Значит поступало предложение остановить бота
@@ -591,7 +590,7 @@ namespace Lesenka.Bot
                 OnTraceLog(sb.ToString());
                 // RunMyWork false: the rerun goes on only if something called StartRecicle since
                 // this pass began; otherwise the chain ends until the next trigger.
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkFullCicle", false)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkFullCicle", false)));
 
             }
             catch (AggregateException err)
@@ -610,7 +609,7 @@ namespace Lesenka.Bot
                 OnErrorLog(sb.ToString());
                 // The pass is always rescheduled. A missing-funds message makes the rerun depend
                 // on a restart request, as in the Exception handler.
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkException", rerun)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkException", rerun)));
                 return;
             }
             catch (Exception e)
@@ -636,7 +635,7 @@ namespace Lesenka.Bot
                 if (_lastError == err) _stopwatch.Restart();
                 _lastError = err;
 
-                Task.Run(() => StartWork(new IncomingData(waitError, "StartWorkException", rerun)));
+                Task.Run(() => StartWork(new IncomingData(RerunDelay, "StartWorkException", rerun)));
             }
         }
 
@@ -834,11 +833,11 @@ namespace Lesenka.Bot
                 JobCalc job = new JobCalc();
                 // Status, Side and Type are stored as tinyint, so the casts to byte must match the
                 // column types or unboxing throws.
-                job.Status = (OrderStatus)Enum.ToObject(typeof(OrderStatus), (byte)row["Status"]);
+                job.Status = (OrderStatus)(byte)row["Status"];
                 job.Quantity = Convert.ToDecimal(row["Quantity"]);
                 job.Price = Convert.ToDecimal(row["Price"]);
-                job.Side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
-                job.Type = (OrderType)Enum.ToObject(typeof(OrderType), (byte)row["Type"]);
+                job.Side = (OrderSide)(byte)row["Side"];
+                job.Type = (OrderType)(byte)row["Type"];
                 job.OrderId = Convert.ToInt64(row["OrderId"]);
                 job.ClientOrderId = row["ClientOrderId"].ToString();
                 job.QuantityFilled = Convert.ToDecimal(row["QuantityFilled"]);
@@ -988,7 +987,7 @@ namespace Lesenka.Bot
                     new Dictionary<string, object>() { { "@CurrentWorkID", CurrentWorkId } });
                 foreach (DataRow row in dt.Rows)
                 {
-                    var side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
+                    var side = (OrderSide)(byte)row["Side"];
                     decimal com1 = CalcLesenka.GetComission(Convert.ToDecimal(row["QuantityFilled"]), Convert.ToDecimal(row["Price"]), side, SK, true);
                     decimal com2 = CalcLesenka.GetComission(Convert.ToDecimal(row["QuantityFilled"]), Convert.ToDecimal(row["Price"]), side, SK, false);
                     var paramGrid = new Dictionary<string, object>()
@@ -1142,8 +1141,7 @@ namespace Lesenka.Bot
         {
             var xml = sql.GetScalarString($"Select xmlCurrentSetting From [Work] Where keyWork = {keyWork}");
             var setting = MyXml.XmlToObject<SettingWork>(xml);
-            var settingSymbol = bot.GetSettingSymbol(setting.Val1 + setting.Val2);
-            setting.SVal = settingSymbol;
+            setting.SVal = bot.GetSettingSymbol(setting.Val1 + setting.Val2);
             return setting;
 
         }
@@ -1172,9 +1170,9 @@ namespace Lesenka.Bot
             byte strateg = 0;
             // If Val1+Val2 is not a listed symbol, the reverse pair is tried; the names are
             // swapped and the strategy becomes SHORT (1), so Symbol always names a listed pair.
-            if (!bot.GetCurrentKurs(nameVal1 + nameVal2, out decimal priceAsk))
+            if (!bot.GetCurrentKurs(nameVal1 + nameVal2, out decimal midPrice))
             {
-                if (!bot.GetCurrentKurs(nameVal2 + nameVal1, out priceAsk))
+                if (!bot.GetCurrentKurs(nameVal2 + nameVal1, out midPrice))
                 {
                     MessageBox.Show("Ошибка добавления пары !!!", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
@@ -1220,7 +1218,7 @@ namespace Lesenka.Bot
             var parGrid = new Dictionary<string, object>();
             parGrid.Add("@Val1", cfg.Val1);
             parGrid.Add("@Val2", cfg.Val2);
-            parGrid.Add("@strateg", Convert.ToByte(cfg.strateg));
+            parGrid.Add("@strateg", cfg.strateg);
             parGrid.Add("@xmlCurrentSetting", MyXml.ObjectToXml(cfg));
             parGrid.Add("@DateActivate", DateTime.Now);
             parGrid.Add("@DateUpdate", DateTime.Now);
@@ -1284,7 +1282,7 @@ namespace Lesenka.Bot
             else
             {
                 if (val1 == bot.GetNameUSD())
-                    priceVal1Btc = (decimal)1 / priceBtcUsdt;
+                    priceVal1Btc = 1m / priceBtcUsdt;
                 else
                     priceVal1Btc = 1;
             }
@@ -1412,8 +1410,8 @@ namespace Lesenka.Bot
             dt.Columns.Add("birga", typeof(string));
 
             // A secret saved empty is stored encrypted, so it is the decrypted one that is empty.
-            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, 0, KeyBirga.Binance.ToString());
-            if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, 1, KeyBirga.Hitbtc.ToString());
+            if (MyProg.SettingKey.Data.YOURSECRET_Binance != "" && MyProg.SettingKey.Data.YOURSECRETCrypt_Binance != "") AddBirga(dt, (int)KeyBirga.Binance, KeyBirga.Binance.ToString());
+            if (MyProg.SettingKey.Data.YOURSECRETCrypt_HitBtc != "") AddBirga(dt, (int)KeyBirga.Hitbtc, KeyBirga.Hitbtc.ToString());
 
             switch (dt.Rows.Count)
             {
@@ -1468,8 +1466,7 @@ namespace Lesenka.Bot
                 quantity = job[0].quantity;
                 decimal price = job[0].price;
                 OnTraceLog($"{Thread.CurrentThread.ManagedThreadId} For create first order quantity={quantity} price={price} (Current {(CurrentSetting.strateg == 0 ? "bidPrice" : "askPrice")} = {priceVal1Val2}) price restart={priceReload}");
-                var result = PlaceOrder(CurrentSetting.Symbol, sideNormal, OrderType.Limit, CurrentSetting.SVal.GetCorrectQuantity(quantity), CurrentSetting.SVal.GetCorrectPrice(price), TimeInForce.GoodTillCancel, 0);
-                return result;
+                return PlaceOrder(CurrentSetting.Symbol, sideNormal, OrderType.Limit, CurrentSetting.SVal.GetCorrectQuantity(quantity), CurrentSetting.SVal.GetCorrectPrice(price), TimeInForce.GoodTillCancel, 0);
             }
 
             catch (Exception e)
@@ -1560,10 +1557,10 @@ namespace Lesenka.Bot
             Dbg dbg = new Dbg(job, setMode);
             try
             {
-                var q0 = job.QuantityFilled;
+                var filledBefore = job.QuantityFilled;
                 var result = MyBot.CancelOrderSpot(job.Symbol, job.OrderId, job.ClientOrderId);
-                var flagInsert = result.QuantityFilled != q0;
-                if (flagInsert) setMode = 1;
+                var filledMeanwhile = result.QuantityFilled != filledBefore;
+                if (filledMeanwhile) setMode = 1;
                 job.QuantityFilled = result.QuantityFilled;
                 job.Comission1 = CalcLesenka.GetComission(result.QuantityFilled, result.Price, result.Side, SK, true);
                 job.Comission2 = CalcLesenka.GetComission(result.QuantityFilled, result.Price, result.Side, SK, false);
@@ -1580,7 +1577,7 @@ namespace Lesenka.Bot
                               $"[mode] = @mode, [Level] = {job.Level} " +
                               $"Where [keyWork] = {KeyWork} AND [ClientOrderId] = @ClientOrderId", paramGrid)) Debugger.Break();
                 OnChangeOrderInfo("OrderCancel");
-                if (flagInsert) throw new Exception($"Order canceled QuantityFilled > 0 ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price} quantity={result.Quantity} CHANGE QuantityFilled={result.QuantityFilled} ManagedThreadId = {Thread.CurrentThread.ManagedThreadId}");
+                if (filledMeanwhile) throw new Exception($"Order canceled QuantityFilled > 0 ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price} quantity={result.Quantity} CHANGE QuantityFilled={result.QuantityFilled} ManagedThreadId = {Thread.CurrentThread.ManagedThreadId}");
                 if (setMode == 20) ListJob.Remove(job);
                 OnTraceLog($"Order canceled ClientOrderId={job.ClientOrderId} {result.Symbol} {result.Side}: price={result.Price}, quantity={result.Quantity}, QuantityFilled={result.QuantityFilled}");
             }
@@ -1604,11 +1601,11 @@ namespace Lesenka.Bot
             foreach (DataRow row in dt.Rows)
             {
                 JobCalc job = new JobCalc();
-                job.Status = (OrderStatus)Enum.ToObject(typeof(OrderStatus), (byte)row["Status"]);
+                job.Status = (OrderStatus)(byte)row["Status"];
                 job.Quantity = Convert.ToDecimal(row["Quantity"]);
                 job.Price = Convert.ToDecimal(row["Price"]);
-                job.Side = (OrderSide)Enum.ToObject(typeof(OrderSide), (byte)row["Side"]);
-                job.Type = (OrderType)Enum.ToObject(typeof(OrderType), (byte)row["Type"]);
+                job.Side = (OrderSide)(byte)row["Side"];
+                job.Type = (OrderType)(byte)row["Type"];
                 job.OrderId = Convert.ToInt64(row["OrderId"]);
                 job.ClientOrderId = row["ClientOrderId"].ToString();
                 job.QuantityFilled = Convert.ToDecimal(row["QuantityFilled"]);
@@ -1693,7 +1690,7 @@ namespace Lesenka.Bot
                 MessageBox.Show(e.Message);
             }
 
-            StartRecicle(waitError, "UserBuySell");
+            StartRecicle(RerunDelay, "UserBuySell");
         }
 
         private static bool Zapros(string valute, IBot bot, out decimal kol)
@@ -1750,29 +1747,29 @@ namespace Lesenka.Bot
             {
                 kol1 = CurrentSetting.SVal.GetCorrectQuantity(kol1);
                 kol2 = CurrentSetting.SVal.GetCorrectQuantity(kol2);
-                decimal sumprod, proda;
+                decimal quantityBack, priceBack;
                 bool testMinNotional;
                 if (CurrentSetting.strateg == 0)
                 {
-                    decimal allPrice = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled + x.Comission1) + kol1;
-                    decimal allAmount = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price - x.Comission2) + kol2;
-                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, allPrice, allAmount, out sumprod, out proda, out testMinNotional);
+                    decimal sumVal1 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled + x.Comission1) + kol1;
+                    decimal sumVal2 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price - x.Comission2) + kol2;
+                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, sumVal1, sumVal2, out quantityBack, out priceBack, out testMinNotional);
                 }
                 else
                 {
-                    decimal allPrice = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled - x.Comission1) + kol2;
-                    decimal allAmount = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price + x.Comission2) + kol1;
-                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, allPrice, allAmount, out sumprod, out proda, out testMinNotional);
+                    decimal sumVal1 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled - x.Comission1) + kol2;
+                    decimal sumVal2 = ListJob.Where(x => x.Side == sideNormal).Sum(x => x.QuantityFilled * x.Price + x.Comission2) + kol1;
+                    CalcLesenka.CalcBackForProfit(CurrentSetting, SK, sumVal1, sumVal2, out quantityBack, out priceBack, out testMinNotional);
                 }
 
-                MessageBox.Show($"Параметры нового откупного ордера q={sumprod} p={proda}");
+                MessageBox.Show($"Параметры нового откупного ордера q={quantityBack} p={priceBack}");
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
             }
 
-            StartRecicle(waitError, "UserBuySell");
+            StartRecicle(RerunDelay, "UserBuySell");
         }
 
         public void UserReset()
@@ -1838,7 +1835,7 @@ namespace Lesenka.Bot
             private bool _activate;
             private decimal _priceActivation;
 
-            private decimal _priceLastActivation;
+            private decimal _priceStartActivation;
 
             private readonly IBot _bot;
             private readonly string _symbol;
@@ -1929,9 +1926,9 @@ namespace Lesenka.Bot
 
                 _priceStart = curPrice;
                 _priceActivation = curPrice;
-                _priceLastActivation = curPrice;
+                _priceStartActivation = curPrice;
                 _quantity = quantity;
-                TrailingUpdate?.Invoke(this, new TrailingArg(TState.waitStart, _priceActivation, 0, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp)));
+                TrailingUpdate?.Invoke(this, new TrailingArg(TState.waitStart, _priceActivation, 0, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp)));
 
                 OnTraceLog($"Инициализация параметров priceActivation = {curPrice} и подпись на изменения цены");
 
@@ -1950,7 +1947,7 @@ namespace Lesenka.Bot
                         // UI updates are sent at most once every 350 ms.
                         if (_stopwatch.Elapsed.TotalMilliseconds > 350 || !_stopwatch.IsRunning)
                         {
-                            TrailingUpdate?.Invoke(this, new TrailingArg(TState.running, _priceActivation, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp), bestPrice));
+                            TrailingUpdate?.Invoke(this, new TrailingArg(TState.running, _priceActivation, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp), bestPrice));
                             _stopwatch.Restart();
                         }
 
@@ -1964,21 +1961,21 @@ namespace Lesenka.Bot
                     {
                         if (_stopwatch.Elapsed.TotalMilliseconds > 350 || !_stopwatch.IsRunning)
                         {
-                            TrailingUpdate?.Invoke(this, new TrailingArg(_activate ? TState.running : TState.waitStart, _priceActivation, PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp), bestPrice));
+                            TrailingUpdate?.Invoke(this, new TrailingArg(_activate ? TState.running : TState.waitStart, _priceActivation, PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp), bestPrice));
                             _stopwatch.Restart();
                         }
                     }
 
                     if (!_activate) return; // если не активирован ждем дальше
 
-                    var priceCurrent = PriceStop(_priceActivation, _priceLastActivation, _strateg, _percentStop, _percentUp);
+                    var priceStop = PriceStop(_priceActivation, _priceStartActivation, _strateg, _percentStop, _percentUp);
 
                     // The price turned back past the stop level, so _send is set before the event
                     // so later ticks are ignored.
-                    if ((_strateg == 0 & bestPrice >= priceCurrent) || (_strateg == 1 & bestPrice <= priceCurrent))
+                    if ((_strateg == 0 & bestPrice >= priceStop) || (_strateg == 1 & bestPrice <= priceStop))
                     {
-                        TrailingUpdate?.Invoke(this, new TrailingArg(TState.finish, bestPrice, priceCurrent, bestPrice));
-                        OnTraceLog($"Цена хуже - откупаемся priceCurrent={bestPrice}/priceStop={priceCurrent}/priceStart={_priceStart}/priceMinMax{_priceActivation}/%UP={Lesenka.Raznica(_priceStart, _priceActivation)}");
+                        TrailingUpdate?.Invoke(this, new TrailingArg(TState.finish, bestPrice, priceStop, bestPrice));
+                        OnTraceLog($"Цена хуже - откупаемся priceCurrent={bestPrice}/priceStop={priceStop}/priceStart={_priceStart}/priceMinMax{_priceActivation}/%UP={Lesenka.Raznica(_priceStart, _priceActivation)}");
                         if (_send)
                         {
                             return;
