@@ -405,10 +405,10 @@ namespace Lesenka
             };
             // This holds the worker whose ping and trailing events are currently subscribed. The
             // manual-action buttons below act on it and do nothing while it is null.
-            Worker oldWork = null;
+            Worker selectedWork = null;
 		    btn_Reload.Click += (snd, arg) =>
 		    {
-                oldWork?.ManualReload();
+                selectedWork?.ManualReload();
             };
 
             // Events are detached and bots closed before the database is touched.
@@ -417,10 +417,10 @@ namespace Lesenka
                 // An exception in this handler is logged and shown, and the program stays running.
                 try
                 {
-                    if (oldWork != null)
+                    if (selectedWork != null)
                     {
-                        oldWork.Worker_PingPrice -= Frm_PingPrice;
-                        oldWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.Worker_PingPrice -= Frm_PingPrice;
+                        selectedWork.TrailingUpdate -= TrailingUpdate;
                     }
 
                     works.CloseProgram();
@@ -462,10 +462,10 @@ namespace Lesenka
                 {
                     // The previous worker is unsubscribed first, so only the selected bot writes
                     // to lPingPrice and no handler is added twice.
-                    if (oldWork != null)
+                    if (selectedWork != null)
                     {
-                        oldWork.Worker_PingPrice -= Frm_PingPrice;
-                        oldWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.Worker_PingPrice -= Frm_PingPrice;
+                        selectedWork.TrailingUpdate -= TrailingUpdate;
                         SQLConnectWait.InvokeEx(lPingPrice, () =>
                         {
                             lPingPrice.Text = "";
@@ -481,7 +481,7 @@ namespace Lesenka
                         work.TrailingUpdate += TrailingUpdate;
                     }
 
-                    oldWork = work;
+                    selectedWork = work;
                     changeOrderInfo(this, work);
                 }
                 catch (Exception e)
@@ -541,19 +541,19 @@ namespace Lesenka
 
             userBuySell.Click += (snd, arg) =>
             {
-                oldWork?.UserBuySell();
+                selectedWork?.UserBuySell();
             };
             userBuySellCalc.Click += (snd, arg) =>
             {
-                oldWork?.UserBuySellCalc();
+                selectedWork?.UserBuySellCalc();
             };
             btn_Reset.Click += (snd, arg) =>
             {
-                oldWork?.UserReset();
+                selectedWork?.UserReset();
             };
             btn_clearExchangeInfo.Click += (snd, arg) =>
             {
-                oldWork?.MyBot.ClearExchangeInfo();
+                selectedWork?.MyBot.ClearExchangeInfo();
             };
         }
 
