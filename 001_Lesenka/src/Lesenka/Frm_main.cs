@@ -139,7 +139,7 @@ namespace Lesenka
 		    works.StartOldRunning();
 
             OrdersDataGrid order = new OrdersDataGrid(dataGridView_Orders, checkBox_onlyCurrent);
-            string lastPreWorkId = "";
+            string lastPrevSessionKey = "";
             // This redraws the whole info panel for one worker on the UI thread, and a null worker
             // hides the panel. Exceptions are logged through Dbg and do not leave the UI call.
             EventHandler<Worker> changeOrderInfo = (snd, arg) =>
@@ -256,14 +256,14 @@ namespace Lesenka
 
 		                // This is the latest earlier session of this bot that closed with profit.
 		                // A result of -1 stands for none and is checked below.
-		                int ckWork = MyProg.sqlBot.GetScalarInt($"Select MAX([CurrentWorkId]) From [Work_Job] Where [CurrentWorkID] < {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0", null, -1);
-		                string comareid = $"{_currentWork.KeyWork}+{ckWork}";
+		                int prevWorkId = MyProg.sqlBot.GetScalarInt($"Select MAX([CurrentWorkId]) From [Work_Job] Where [CurrentWorkID] < {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0", null, -1);
+		                string prevSessionKey = $"{_currentWork.KeyWork}+{prevWorkId}";
 		                // When the bot key and previous session are unchanged, the handler returns
 		                // here. The previous-session block and the all-time totals below are then
 		                // recomputed only after a switch of bot or a new profitable session.
-		                if (lastPreWorkId == comareid) return;
-		                lastPreWorkId = comareid;
-		                if (ckWork == -1)
+		                if (lastPrevSessionKey == prevSessionKey) return;
+		                lastPrevSessionKey = prevSessionKey;
+		                if (prevWorkId == -1)
                         {
 		                    label_000V.Text = "";
 		                    label_001V.Text = "0";
@@ -278,11 +278,11 @@ namespace Lesenka
 		                    // Rows[0] supplies date, profit and remainder of that previous
 		                    // session. Its orders are then reloaded into oldListJob for the sold
 		                    // and bought sums.
-		                    DataTable dt802 = MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where [CurrentWorkID] = {ckWork} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
-		                    label_000V.Text = ((DateTime)dt802.Rows[0]["CreateTime"]).ConvertTimeFromUtc().ToString103();
-		                    label_001V.Text = Convert.ToDecimal(dt802.Rows[0]["Profit"]).ToStringTrim();
-		                    label_004V.Text = Convert.ToDecimal(dt802.Rows[0]["Ostatok"]).ToStringTrim();
-		                    Worker.LoadOrderInBaza(_currentWork.KeyWork, ckWork, oldListJob, MyProg.sqlBot);
+		                    DataTable prevSessionRow = MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where [CurrentWorkID] = {prevWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
+		                    label_000V.Text = ((DateTime)prevSessionRow.Rows[0]["CreateTime"]).ConvertTimeFromUtc().ToString103();
+		                    label_001V.Text = Convert.ToDecimal(prevSessionRow.Rows[0]["Profit"]).ToStringTrim();
+		                    label_004V.Text = Convert.ToDecimal(prevSessionRow.Rows[0]["Ostatok"]).ToStringTrim();
+		                    Worker.LoadOrderInBaza(_currentWork.KeyWork, prevWorkId, oldListJob, MyProg.sqlBot);
                             // The strateg split is the same as for the current session.
                             if(_currentWork.CurrentSetting.strateg == 0)
 		                        label_002V.Text = oldListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideNormal).Sum(x => x.QuantityFilled).ToStringTrim();
@@ -299,14 +299,14 @@ namespace Lesenka
 		                    if (Convert.ToDecimal(label_002V.Text) == 0)
 		                        label_005V.Text = "0";
 		                    else
-                                label_005V.Text = (Convert.ToDecimal(dt802.Rows[0]["Profit"]) * 100 / Convert.ToDecimal(label_002V.Text)).ToStringTrim();
+                                label_005V.Text = (Convert.ToDecimal(prevSessionRow.Rows[0]["Profit"]) * 100 / Convert.ToDecimal(label_002V.Text)).ToStringTrim();
 		                }
 
                         // Totals cover every other session of this bot. Only level 0 normal-side
                         // rows with Profit above 0 are summed, and SUM(1) counts them as sessions.
                         // With no match SUM gives DBNull, which is handled below.
-                        DataTable dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
-		                if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+                        DataTable profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
+		                if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                {
 		                    label_ALL001V.Text = "0";
 		                    label_ALL002V.Text = "0";
@@ -315,20 +315,20 @@ namespace Lesenka
 		                }
 		                else
 		                {
-		                    label_ALL001V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
-		                    label_ALL002V.Text = Convert.ToInt32(dt902.Rows[0]["CountSession"]).ToString();
+		                    label_ALL001V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
+		                    label_ALL002V.Text = Convert.ToInt32(profitTotals.Rows[0]["CountSession"]).ToString();
 		                    // The cut-off is now minus one day, converted to UTC to match how
 		                    // CreateTime is stored.
-		                    dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
-		                    if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+		                    profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
+		                    if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                        label_ALL003V.Text = "0";
 		                    else
-		                        label_ALL003V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
-		                    dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
-		                    if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+		                        label_ALL003V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
+		                    profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
+		                    if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                        label_ALL004V.Text = "0";
 		                    else
-		                        label_ALL004V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
+		                        label_ALL004V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
 		                }
 		            }
 		            catch (Exception e)
