@@ -169,15 +169,15 @@ namespace Lesenka
 
 
                         // Раздел для графика
-                        var line1 = new List<MyChart.MyLine>();
+                        var priceLines = new List<MyChart.MyLine>();
 		                // Only open orders (Mode 0) become chart lines, sorted by price: sells
 		                // red, the rest green.
-		                var list1 = from x in _currentWork.ListJob where x.Mode == 0 orderby x.Price select x;
-		                foreach (JobCalc job in list1)
+		                var openOrders = from x in _currentWork.ListJob where x.Mode == 0 orderby x.Price select x;
+		                foreach (JobCalc job in openOrders)
 		                {
-		                    line1.Add(new MyChart.MyLine(job.Price, job.Side == OrderSide.Sell ? Color.Red : Color.LimeGreen));
+		                    priceLines.Add(new MyChart.MyLine(job.Price, job.Side == OrderSide.Sell ? Color.Red : Color.LimeGreen));
                         }
-                        _chart.SetChart(_currentWork.CurrentSetting.Symbol, DateTime.Now.AddDays(1), _currentWork.MyBot.GetCurrentKurs, line1, _currentWork.CurrentSetting.strateg);
+                        _chart.SetChart(_currentWork.CurrentSetting.Symbol, DateTime.Now.AddDays(1), _currentWork.MyBot.GetCurrentKurs, priceLines, _currentWork.CurrentSetting.strateg);
 
 
                         decimal calcProf = 0;
@@ -187,33 +187,33 @@ namespace Lesenka
 		                    // Profit and remainder are projected as if every open buyback order
 		                    // filled. The input is the open orders on the buyback side plus every
 		                    // order with any fill. With no fill at all, both values stay 0.
-		                    var sss = _currentWork.ListJob.Where(x => (x.Side == _currentWork.CurrentSetting.SideOtkup & x.Mode == 0) | x.QuantityFilled > 0).ToList();
-		                    var ssl = new List<JobCalc>();
-		                    foreach (var job in sss)
+		                    var projectionInput = _currentWork.ListJob.Where(x => (x.Side == _currentWork.CurrentSetting.SideOtkup & x.Mode == 0) | x.QuantityFilled > 0).ToList();
+		                    var projectedJobs = new List<JobCalc>();
+		                    foreach (var job in projectionInput)
 		                    {
 		                        // The simulated fill is written to the result of GetCopy, so the
 		                        // items of ListJob are left as they are.
-		                        var jb = job.GetCopy();
+		                        var projected = job.GetCopy();
 		                        // An open buyback order is treated as fully filled at its own
 		                        // price, with both commissions worked out for that quantity.
-		                        if (jb.Side == _currentWork.CurrentSetting.SideOtkup & jb.Mode == 0)
+		                        if (projected.Side == _currentWork.CurrentSetting.SideOtkup & projected.Mode == 0)
 		                        {
-		                            jb.QuantityFilled = jb.Quantity;
+		                            projected.QuantityFilled = projected.Quantity;
                                     var setKomsa = CalcLesenka.ConvertSettingKomsa(_currentWork.MyBot.GetSettingKomsa(_currentWork.CurrentSetting.Symbol), _currentWork.CurrentSetting.trailing);
-                                    jb.Comission1 = CalcLesenka.GetComission(jb.QuantityFilled, jb.Price, jb.Side, setKomsa, true);
-                                    jb.Comission2 = CalcLesenka.GetComission(jb.QuantityFilled, jb.Price, jb.Side, setKomsa, false);
+                                    projected.Comission1 = CalcLesenka.GetComission(projected.QuantityFilled, projected.Price, projected.Side, setKomsa, true);
+                                    projected.Comission2 = CalcLesenka.GetComission(projected.QuantityFilled, projected.Price, projected.Side, setKomsa, false);
                                 }
-                                ssl.Add(jb);
+                                projectedJobs.Add(projected);
                             }
-		                    Worker.CalcProfitAndOstatok(_currentWork.CurrentSetting, ssl, out calcProf, out sumostatok);
+		                    Worker.CalcProfitAndOstatok(_currentWork.CurrentSetting, projectedJobs, out calcProf, out sumostatok);
 		                }
 
 
 
                         // The current session starts at the creation time of its level 0 order on
                         // the normal side. CreateTime is stored in UTC and converted for display.
-                        var dd = MyProg.sqlBot.GetScalarDateTime($"Select [CreateTime] From [Work_Job] Where [CurrentWorkID] = {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int) _currentWork.CurrentSetting.SideNormal}");
-		                label_00V.Text = dd.ConvertTimeFromUtc().ToString103();
+                        var sessionStart = MyProg.sqlBot.GetScalarDateTime($"Select [CreateTime] From [Work_Job] Where [CurrentWorkID] = {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int) _currentWork.CurrentSetting.SideNormal}");
+		                label_00V.Text = sessionStart.ConvertTimeFromUtc().ToString103();
 		                label_01.Text = string.Format("Ожидаемый профит {0}:", setting.ValUp);
 		                label_001.Text = string.Format("Полученный профит {0}:", setting.ValUp);
 		                label_ALL001.Text = string.Format("Полученный профит {0}:", setting.ValUp);
