@@ -78,38 +78,38 @@ namespace Lesenka
             {
                 try
                 {
-                    string val1 = "";
-                    TypeLib.ServiceTelvoRa.GetParam<Responce> xml = new TypeLib.ServiceTelvoRa.GetParam<Responce>("http://bot-service.example:5123/XComBot/", "GetBot/" + MySender.IdKlient);
+                    string captionPrefix = "";
+                    TypeLib.ServiceTelvoRa.GetParam<Responce> botInfo = new TypeLib.ServiceTelvoRa.GetParam<Responce>("http://bot-service.example:5123/XComBot/", "GetBot/" + MySender.IdKlient);
                     // A failed download or Code -1 leaves the caption prefix as "Empty info".
-                    if (!xml.DownloadOk || xml.Data.Code == -1)
-                        val1 = "Empty info";
+                    if (!botInfo.DownloadOk || botInfo.Data.Code == -1)
+                        captionPrefix = "Empty info";
                     else
                     {
-                        var info = MyXml.XmlToObject<SerializableDictionary<string, string>>(xml.Data.CodeDescr);
-                        val1 = info["http"];
+                        var info = MyXml.XmlToObject<SerializableDictionary<string, string>>(botInfo.Data.CodeDescr);
+                        captionPrefix = info["http"];
                     }
                     // Only the id from its sixth character on is shown. An id shorter than five
                     // characters makes Substring throw; the catch below then logs it and SignalR
                     // is not started.
-                    string capt = string.Format("{0} (*****{1}) ", val1, MySender.IdKlient.ToString().Substring(5));
-                    FileInfo f2 = new FileInfo(Application.ExecutablePath);
-                    SerializableDictionary<string, string> info2 = new SerializableDictionary<string, string>();
-                    info2.SetParameter("idBot", MySender.IdKlient.ToString());
-                    info2.SetParameter("externalip", HelperLan.GetExternalIp());
-                    info2.SetParameter("internalip", HelperLan.LocalIP());
-                    info2.SetParameter("folder", Application.StartupPath);
-                    info2.SetParameter("dataexe", f2.CreationTime.ToString103() + " - " + f2.FullName);
-                    info2.SetParameter("def_lang", Thread.CurrentThread.CurrentCulture.Name);
+                    string caption = string.Format("{0} (*****{1}) ", captionPrefix, MySender.IdKlient.ToString().Substring(5));
+                    FileInfo exeFile = new FileInfo(Application.ExecutablePath);
+                    SerializableDictionary<string, string> connectionInfo = new SerializableDictionary<string, string>();
+                    connectionInfo.SetParameter("idBot", MySender.IdKlient.ToString());
+                    connectionInfo.SetParameter("externalip", HelperLan.GetExternalIp());
+                    connectionInfo.SetParameter("internalip", HelperLan.LocalIP());
+                    connectionInfo.SetParameter("folder", Application.StartupPath);
+                    connectionInfo.SetParameter("dataexe", exeFile.CreationTime.ToString103() + " - " + exeFile.FullName);
+                    connectionInfo.SetParameter("def_lang", Thread.CurrentThread.CurrentCulture.Name);
 
 
-                    MyProg.SignalR = new SirnR(info2);
+                    MyProg.SignalR = new SirnR(connectionInfo);
                     MyProg.SignalR.ConnectionStateChanged += (o, s) =>
                     {
                         try
                         {
                             SQLConnectWait.InvokeEx(this, () =>
                             {
-                                Text = String.Format("{0} {1}", capt, s);
+                                Text = String.Format("{0} {1}", caption, s);
                                 // The label is green only while the state text contains "new:
                                 // Connected"; any other state is red.
                                 strNamePara.ForeColor = s.IndexOf("new: Connected") == -1 ? Color.Red : Color.DarkGreen;
