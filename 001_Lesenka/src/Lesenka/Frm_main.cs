@@ -341,29 +341,29 @@ namespace Lesenka
             {
                 changeOrderInfo(this, (Worker)snd);
             };
-            EventHandler<WorkerTrailing.TrailingArg> TrailingUpdate = (snd, arg) =>
+            EventHandler<WorkerTrailing.TrailingArg> trailingUpdateHandler = (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(this, () =>
                 {
                     Dbg d = new Dbg(snd, arg);
                     try
                     {
-                        string val1 = "";
+                        string text = "";
                         switch (arg.Mode)
                         {
                             case WorkerTrailing.TState.waitStart:
-                                val1 = $"Прайс для активации {arg.PriceAct.ToStringTrim()}\nТекущий прайс {arg.PriceCur.ToStringTrim()}\n" +
+                                text = $"Прайс для активации {arg.PriceAct.ToStringTrim()}\nТекущий прайс {arg.PriceCur.ToStringTrim()}\n" +
                                         $"Расстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceAct), 3)}%";
                                 break;
                             case WorkerTrailing.TState.running:
-                                val1 = $"Идет трейлинг:\nЛучшая цена {arg.PriceAct.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
-                                val1 += $"\nТекущая цена {arg.PriceCur.ToStringTrim()}\nРасстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceStop), 3)}%";
+                                text = $"Идет трейлинг:\nЛучшая цена {arg.PriceAct.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
+                                text += $"\nТекущая цена {arg.PriceCur.ToStringTrim()}\nРасстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceStop), 3)}%";
                                 break;
                             case WorkerTrailing.TState.finish:
-                                val1 = $"Стоп:\nТекущий прайс {arg.PriceCur.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
+                                text = $"Стоп:\nТекущий прайс {arg.PriceCur.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
                                 break;
                         }
-                        lPingPrice.Text = val1;
+                        lPingPrice.Text = text;
                         // The colour flips between red and blue on every update, so a fresh value
                         // is visible even when the text repeats.
                         lPingPrice.ForeColor = lPingPrice.ForeColor != Color.Red ? Color.Red : Color.Blue;
@@ -375,7 +375,7 @@ namespace Lesenka
                 });
             };
 
-            EventHandler<WorkerWait.PingArg> Frm_PingPrice = (snd, arg) =>
+            EventHandler<WorkerWait.PingArg> pingPriceHandler = (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(lPingPrice, () =>
                 {
@@ -419,8 +419,8 @@ namespace Lesenka
                 {
                     if (selectedWork != null)
                     {
-                        selectedWork.Worker_PingPrice -= Frm_PingPrice;
-                        selectedWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.Worker_PingPrice -= pingPriceHandler;
+                        selectedWork.TrailingUpdate -= trailingUpdateHandler;
                     }
 
                     works.CloseProgram();
@@ -464,8 +464,8 @@ namespace Lesenka
                     // to lPingPrice and no handler is added twice.
                     if (selectedWork != null)
                     {
-                        selectedWork.Worker_PingPrice -= Frm_PingPrice;
-                        selectedWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.Worker_PingPrice -= pingPriceHandler;
+                        selectedWork.TrailingUpdate -= trailingUpdateHandler;
                         SQLConnectWait.InvokeEx(lPingPrice, () =>
                         {
                             lPingPrice.Text = "";
@@ -477,8 +477,8 @@ namespace Lesenka
 
                     if (work != null)
                     {
-                        work.Worker_PingPrice += Frm_PingPrice;
-                        work.TrailingUpdate += TrailingUpdate;
+                        work.Worker_PingPrice += pingPriceHandler;
+                        work.TrailingUpdate += trailingUpdateHandler;
                     }
 
                     selectedWork = work;
