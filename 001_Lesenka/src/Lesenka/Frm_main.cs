@@ -138,7 +138,7 @@ namespace Lesenka
             works.SetBoxUnRunning(listBox_UnRunning, btnRunUnRunning, btnSettingJobUnRunning, btnNewJob);
 		    works.StartOldRunning();
 
-            OrdersDataGrid order = new OrdersDataGrid(dataGridView_Orders, checkBox_onlyCurrent);
+            OrdersDataGrid ordersGrid = new OrdersDataGrid(dataGridView_Orders, checkBox_onlyCurrent);
             string lastPrevSessionKey = "";
             // This redraws the whole info panel for one worker on the UI thread, and a null worker
             // hides the panel. Exceptions are logged through Dbg and do not leave the UI call.
@@ -252,7 +252,7 @@ namespace Lesenka
 		                    label_05V.Text = _currentWork.ListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideOtkup && x.Mode == 0).Sum(x => (x.Quantity - x.QuantityFilled)).ToStringTrim();
 		                else
 		                    label_05V.Text = _currentWork.ListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideOtkup && x.Mode == 0).Sum(x => x.Quantity * x.Price - x.QuantityFilled * x.Price).ToStringTrim();
-		                order.SetData(_currentWork.ListJob, _currentWork.CurrentSetting);
+		                ordersGrid.SetData(_currentWork.ListJob, _currentWork.CurrentSetting);
 
 		                // This is the latest earlier session of this bot that closed with profit.
 		                // A result of -1 stands for none and is checked below.
@@ -600,11 +600,11 @@ namespace Lesenka
             // At least seven days are always kept, so entering 3 still keeps 7. Non-numeric input
             // or Cancel deletes nothing.
             if (Kol < 7) Kol = 7;
-            Dictionary<string, object> uu = new Dictionary<string, object>();
-            uu.Add("@Date", DateTime.Now.AddDays(-Kol).ConvertTimeToUtc());
+            Dictionary<string, object> sqlParams = new Dictionary<string, object>();
+            sqlParams.Add("@Date", DateTime.Now.AddDays(-Kol).ConvertTimeToUtc());
             // This removes rows older than the cut-off whose session has no matching row in Work
             // for the same keyWork.
-            if(MyProg.sqlBot.RunSql($"DELETE FROM Work_Job AS wj WHERE CreateTime < @Date AND CurrentWorkID NOT IN (SELECT CurrentWorkID FROM [Work] AS W WHERE W.CurrentWorkID = Wj.CurrentWorkID AND W.keyWork = Wj.keyWork)", uu, false))
+            if(MyProg.sqlBot.RunSql($"DELETE FROM Work_Job AS wj WHERE CreateTime < @Date AND CurrentWorkID NOT IN (SELECT CurrentWorkID FROM [Work] AS W WHERE W.CurrentWorkID = Wj.CurrentWorkID AND W.keyWork = Wj.keyWork)", sqlParams, false))
                 MessageBox.Show("Лишние данные удалены!");
         }
     }
