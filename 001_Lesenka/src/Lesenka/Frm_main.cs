@@ -32,10 +32,10 @@ namespace Lesenka
 	    public Frm_main()
 	    {
 	        InitializeComponent();
-			string xx = XCoinBotSrv.Srv.CurrentUrl();
+			XCoinBotSrv.Srv.CurrentUrl();
 			this.Load += Frm_main_Load;
 
-            var pref = new MyForm.StoredControl(this, checkBox1);
+            new MyForm.StoredControl(this, checkBox1);
             // The three buttons switch between the bot, log and SWC panels.
             MyTabControl t = new MyTabControl(new MyTabControl.MyTabStruct() { But = btn_VisBot, Image1 = null, Panel = panelBotInfo });
             t.MyTabControlAdd(new MyTabControl.MyTabStruct() { But = btn_VisLog, Image1 = null, Panel = panel_Logger });
