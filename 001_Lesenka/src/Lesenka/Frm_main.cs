@@ -419,7 +419,7 @@ namespace Lesenka
                 {
                     if (selectedWork != null)
                     {
-                        selectedWork.Worker_PingPrice -= pingPriceHandler;
+                        selectedWork.PingPrice -= pingPriceHandler;
                         selectedWork.TrailingUpdate -= trailingUpdateHandler;
                     }
 
@@ -464,7 +464,7 @@ namespace Lesenka
                     // to lPingPrice and no handler is added twice.
                     if (selectedWork != null)
                     {
-                        selectedWork.Worker_PingPrice -= pingPriceHandler;
+                        selectedWork.PingPrice -= pingPriceHandler;
                         selectedWork.TrailingUpdate -= trailingUpdateHandler;
                         SQLConnectWait.InvokeEx(lPingPrice, () =>
                         {
@@ -477,7 +477,7 @@ namespace Lesenka
 
                     if (work != null)
                     {
-                        work.Worker_PingPrice += pingPriceHandler;
+                        work.PingPrice += pingPriceHandler;
                         work.TrailingUpdate += trailingUpdateHandler;
                     }
 

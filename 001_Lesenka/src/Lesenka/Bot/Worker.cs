@@ -575,7 +575,7 @@ namespace Lesenka.Bot
                         sb.AppendLine("Cтарт сканирования цены (чтобы не ушла в другую сторону)");
                         sb.AppendLine("Task.Run(() => { PriceView(firstJob.Price); });");
                         _wait = new WorkerWait(MyBot, firstJob.Price, CurrentSetting, KeyWork);
-                        _wait.PingPrice += (snd, arg) => { Worker_PingPrice?.Invoke(snd, arg); };
+                        _wait.PingPrice += (snd, arg) => { PingPrice?.Invoke(snd, arg); };
                         _wait.RestartOrder += (snd, arg) => { StartRecicle(0, $"Restart {arg}"); };
                         _wait.TraceLog += (snd, arg) => { TraceLog?.Invoke(snd, new LogTrace(arg.Message, arg.Error, KeyWork)); };
                     }
@@ -1789,7 +1789,7 @@ namespace Lesenka.Bot
 
         public event EventHandler<LogTrace> TraceLog;
         public event EventHandler<WorkerTrailing.TrailingArg> TrailingUpdate;
-        public event EventHandler<WorkerWait.PingArg> Worker_PingPrice;
+        public event EventHandler<WorkerWait.PingArg> PingPrice;
 
         private bool TrailingEnabled => CurrentSetting.trailingProc > 0;
 
