@@ -131,8 +131,8 @@ namespace Lesenka
 
                 // Subscribers receive the settings only after every check passes. The form closes
                 // right after.
-                SettingWork ns = GetCurrentSetting();
-                UpdateSetting?.Invoke(this, new SettingWorkUpdArg(ns));
+                SettingWork newSetting = GetCurrentSetting();
+                UpdateSetting?.Invoke(this, new SettingWorkUpdArg(newSetting));
                 Close();
             };
 
@@ -281,9 +281,9 @@ namespace Lesenka
 
             // With a non-zero trailing percent the profit field is labelled "Активация". The label
             // is re-evaluated after each validated edit and once at start.
-            Action R = () => label_profit.Text = (MyConvert.GetDecimal(trailingProc.Text) == 0m) ? "Прибыль" : "Активация";
-            trailingProc.Validated += (snd, arg) => R();
-            R();
+            Action updateProfitLabel = () => label_profit.Text = (MyConvert.GetDecimal(trailingProc.Text) == 0m) ? "Прибыль" : "Активация";
+            trailingProc.Validated += (snd, arg) => updateProfitLabel();
+            updateProfitLabel();
         }
 
         #region SupportDial
@@ -314,14 +314,14 @@ namespace Lesenka
         }
 
         /// <summary>
-        /// Parses with the current culture. A value equal to numError also fails.
+        /// Parses with the current culture. A value equal to limit also fails.
         /// </summary>
-        private void TestMin(TextBox data, decimal numError, string errorText)
+        private void TestMin(TextBox box, decimal limit, string errorText)
         {
-            decimal val = Convert.ToDecimal(data.Text);
-            if (numError >= val)
+            decimal val = Convert.ToDecimal(box.Text);
+            if (limit >= val)
             {
-                data.Focus();
+                box.Focus();
                 throw new Exception(errorText);
             }
         }
@@ -338,31 +338,31 @@ namespace Lesenka
 
         private void btn_InsertDepo_Click(object sender, EventArgs e)
         {
-            if (!Worker.GetBirgaBalance(out List<Balance> bl, _bot))
+            if (!Worker.GetBirgaBalance(out List<Balance> balances, _bot))
                 return;
             // Find returns null when the asset has no balance entry. That case is handled below.
-            Balance b = bl.Find(x => x.Asset == _settingWork.ValUp);
-            if (b == null)
+            Balance balance = balances.Find(x => x.Asset == _settingWork.ValUp);
+            if (balance == null)
             {
                 MessageBox.Show("На балансе нет данной валюты", "Внимание!!!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
             // The deposit is filled with the total balance plus WaitPlus, not the free amount.
-            limitDeposit.Text = HelperType.ToStringTrim(b.Total + b.WaitPlus);
+            limitDeposit.Text = HelperType.ToStringTrim(balance.Total + balance.WaitPlus);
             StringBuilder info = new StringBuilder();
             info.AppendLine(string.Format("Валюта {0} текущий баланс:", _settingWork.ValUp));
-            info.AppendLine(string.Format("Свободно {0}", HelperType.ToStringTrim(b.Free)));
-            info.AppendLine(string.Format("В ордерах {0}", HelperType.ToStringTrim(b.Locked)));
-            info.AppendLine(string.Format("Всего {0}", HelperType.ToStringTrim(b.Total)));
+            info.AppendLine(string.Format("Свободно {0}", HelperType.ToStringTrim(balance.Free)));
+            info.AppendLine(string.Format("В ордерах {0}", HelperType.ToStringTrim(balance.Locked)));
+            info.AppendLine(string.Format("Всего {0}", HelperType.ToStringTrim(balance.Total)));
 
             // The breakdown is added only when WaitPlus is non-zero.
-            if (b.WaitPlus != 0)
+            if (balance.WaitPlus != 0)
             {
                 info.AppendLine();
-                info.AppendLine(string.Format("В ордерах на покупку {0}", HelperType.ToStringTrim(b.WaitPlus)));
-                info.AppendLine(string.Format("В ордерах на продажу {0}", HelperType.ToStringTrim(b.WaitMinus)));
+                info.AppendLine(string.Format("В ордерах на покупку {0}", HelperType.ToStringTrim(balance.WaitPlus)));
+                info.AppendLine(string.Format("В ордерах на продажу {0}", HelperType.ToStringTrim(balance.WaitMinus)));
                 info.AppendLine("Всего + В ордерах на покупку:");
-                info.AppendLine(string.Format("{0} + {1} = {2}", HelperType.ToStringTrim(b.Total), HelperType.ToStringTrim(b.WaitPlus), HelperType.ToStringTrim(b.Total + b.WaitPlus)));
+                info.AppendLine(string.Format("{0} + {1} = {2}", HelperType.ToStringTrim(balance.Total), HelperType.ToStringTrim(balance.WaitPlus), HelperType.ToStringTrim(balance.Total + balance.WaitPlus)));
             }
 
             textBox_Info.ForeColor = Color.Blue;
