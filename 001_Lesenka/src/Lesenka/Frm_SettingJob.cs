@@ -378,10 +378,9 @@ namespace Lesenka
         {
             try
             {
-                SettingWork settingWorkMy = GetCurrentSetting();
                 // Only the fields of SWC travel through the clipboard. Pasting writes them back
                 // into groupBox1 alone, so the pair and filters of this job are kept.
-                SWC swc = SWC.FromObject(settingWorkMy);
+                SWC swc = SWC.FromObject(GetCurrentSetting());
                 Clipboard.SetText(MyXml.ObjectToXml(swc));
             }
             catch (Exception e1)
@@ -394,9 +393,8 @@ namespace Lesenka
         {
             try
             {
-                string s1 = Clipboard.GetText();
                 // Malformed or foreign clipboard text throws here and is shown in the message box.
-                SWC swc = MyXml.XmlToObject<SWC>(s1);
+                SWC swc = MyXml.XmlToObject<SWC>(Clipboard.GetText());
                 HelperControls.ObjectToControls(groupBox1, swc);
             }
             catch (Exception e1)
