@@ -290,7 +290,7 @@ namespace Lesenka
 					Screen frmScreen = Screen.FromRectangle(frmRectangle);
 
 					SettingValuesStoreFrm.StructStoreForm strForm = _mySetting.Data.StoreForms[intNumFrm];
-					bool useBeautyWalls = false;
+					bool clamped = false;
 
 					// With noStoreSize the form's designed size replaces the stored one in the
 					// settings and in the copy, so the clamping below measures the designed size.
@@ -305,38 +305,38 @@ namespace Lesenka
 					// 2300, so X becomes 1120.
 					if (strForm.SizeH > frmScreen.Bounds.Height)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.SizeH = frmScreen.Bounds.Height;
 					}
 					if (strForm.SizeW > frmScreen.Bounds.Width)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.SizeW = frmScreen.Bounds.Width;
 					}
 					if (strForm.X < frmScreen.Bounds.X)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.X = frmScreen.Bounds.X;
 					}
 					if (strForm.X + strForm.SizeW > frmScreen.Bounds.X + frmScreen.Bounds.Width)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.X = frmScreen.Bounds.X + frmScreen.Bounds.Width - strForm.SizeW;
 					}
 					if (strForm.Y < frmScreen.Bounds.Y)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.Y = frmScreen.Bounds.Y;
 					}
 					if (strForm.Y + strForm.SizeH > frmScreen.Bounds.Y + frmScreen.Bounds.Height)
 					{
-						useBeautyWalls = true;
+						clamped = true;
 						strForm.Y = frmScreen.Bounds.Y + frmScreen.Bounds.Height - strForm.SizeH;
 					}
 
 					// The settings file is written again only when something was clamped, so the
 					// corrected bounds are used next time.
-					if (useBeautyWalls)
+					if (clamped)
 					{
 						_mySetting.Data.StoreForms[intNumFrm] = strForm;
 						_mySetting.Store();
