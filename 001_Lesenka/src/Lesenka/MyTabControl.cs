@@ -71,7 +71,7 @@ namespace Lesenka
         }
 
         private MyTabStruct[] _myTabStructs;
-        private readonly Form _oldFrm;
+        private readonly Form _hostForm;
         /// <summary>
         /// Set in MyTabStruct not null for Tabs panels
         /// </summary>
@@ -100,7 +100,7 @@ namespace Lesenka
             // The form is looked up once, so the first panel must already sit on its form when
             // this runs; a panel not yet added gives null and ButGotFocus then fails on
             // SuspendLayout.
-            _oldFrm = _myTabStructs[0].Panel.FindForm();
+            _hostForm = _myTabStructs[0].Panel.FindForm();
             _myTabStructs[0].But.GotFocus += ButGotFocus;
         }
 
@@ -124,7 +124,7 @@ namespace Lesenka
         {
             // Layout is held until all panels are switched, so the form does not reflow once per
             // tab.
-            _oldFrm.SuspendLayout();
+            _hostForm.SuspendLayout();
             foreach (var s in _myTabStructs)
             {
                 // A gray bitmap made here before is disposed as it is replaced.
@@ -154,7 +154,7 @@ namespace Lesenka
                     }
                 }
             }
-            _oldFrm.ResumeLayout();
+            _hostForm.ResumeLayout();
         }
 
         /// <summary>
