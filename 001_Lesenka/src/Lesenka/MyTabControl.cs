@@ -64,8 +64,8 @@ namespace Lesenka
             public Bitmap Image1;
             /// <summary> Button </summary>
             public Button But;
-            /// <summary> if uses -> Color == true </summary>
-            public bool Color;
+            /// <summary> if uses -> UseBackColor == true </summary>
+            public bool UseBackColor;
             /// <summary> CheckBox on form: controls "But" visibility </summary>
             public CheckBox Check;
         }
@@ -136,7 +136,7 @@ namespace Lesenka
                     s.Panel.Visible = true;
                     s.But.ForeColor = Color.Red;
                     s.But.BackgroundImage = s.Image1;
-                    if (s.Color)
+                    if (s.UseBackColor)
                     {
                         s.But.BackColor = Color.Yellow;
                     }
@@ -148,7 +148,7 @@ namespace Lesenka
                     // A new grayed bitmap is made on every focus change for each unselected tab;
                     // MakeGray returns null when Image1 is null, which clears the image.
                     s.But.BackgroundImage = MakeGray(s.Image1);
-                    if (s.Color)
+                    if (s.UseBackColor)
                     {
                         s.But.BackColor = Color.Silver;
                     }
