@@ -195,7 +195,7 @@ namespace Lesenka
 				}
 				else
 				{
-					int IndexBySours = combo.SelectedIndex;
+					int previousIndex = combo.SelectedIndex;
 					if (combo.SelectedIndex == -1)
 					{
 						combo.SelectedValue = val;
@@ -207,8 +207,8 @@ namespace Lesenka
 						combo.SelectedValue = val;
 					if (combo.SelectedIndex == -1)
 					{
-						if (combo.Items.Count >= IndexBySours - 1)
-							combo.SelectedIndex = IndexBySours;
+						if (combo.Items.Count >= previousIndex - 1)
+							combo.SelectedIndex = previousIndex;
 						else
 							combo.SelectedIndex = combo.Items.Count - 1;
 					}
@@ -240,16 +240,16 @@ namespace Lesenka
 
 		private void RefreshComboRefreshAll(object sender, RefreshCombo.MyArgs e)
 		{
-			bool Find = false;
+			bool found = false;
 			for (int i = 0; i < e.FindStr.Length; i++)
 			{
 				if (!(_selectQuery.IndexOf(e.FindStr[i], StringComparison.CurrentCultureIgnoreCase) == -1))
 				{
-					Find = true;
+					found = true;
 					break;
 				}
 			}
-			if (Find) OnRefresh();
+			if (found) OnRefresh();
 		}
 
 		public void OnRefresh()
@@ -387,33 +387,33 @@ namespace Lesenka
 				_findForRefresh = findForRefresh;
 				_connect = connect;
 
-				ContextMenuStrip cms0;
+				ContextMenuStrip menu;
 				if (control.ContextMenuStrip == null)
-					cms0 = new ContextMenuStrip();
+					menu = new ContextMenuStrip();
 				else
 				{
-					cms0 = control.ContextMenuStrip;
-					cms0.Items.Add("-");
+					menu = control.ContextMenuStrip;
+					menu.Items.Add("-");
 				}
 
 				if (_insertQuery != "")
-					cms0.Items.Add($"Создать {_nameObject}", null, PressAdd);
+					menu.Items.Add($"Создать {_nameObject}", null, PressAdd);
 
 				if (_updateQuery != "" & _selectQuery != "")
 				{
 					_menuUpd = new ToolStripMenuItem($"Изменить {_nameObject}", null, PressUpd);
-					cms0.Items.Add(_menuUpd);
+					menu.Items.Add(_menuUpd);
 					control.MyAddControls.Enabled.Add(_menuUpd);
 				}
 
 				if (_deleteQuery != "" & _selectQuery != "")
 				{
 					_menuDel = new ToolStripMenuItem($"Удалить {_nameObject}", null, PressDel);
-					cms0.Items.Add(_menuDel);
+					menu.Items.Add(_menuDel);
 					control.MyAddControls.Enabled.Add(_menuDel);
 				}
 
-				control.ContextMenuStrip = cms0;
+				control.ContextMenuStrip = menu;
 				control.SelectedValueChanged += ControlSelectedValueChanged;
 
 				ControlSelectedValueChanged(control, new EventArgs());
@@ -506,13 +506,13 @@ namespace Lesenka
 
 		public class MyStoreClass
 		{
-			private int _source;
+			private int _lastKey;
 
 			[XmlElement]
 			public int LastKey
 			{
-				get { return _source; }
-				set { _source = value; }
+				get { return _lastKey; }
+				set { _lastKey = value; }
 			}
 		}
 
