@@ -37,7 +37,7 @@ namespace Lesenka
 
 		private void MyComboBox_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyValue == Keys.PageDown.GetHashCode())
+			if (e.KeyCode == Keys.PageDown)
 			{
 				DroppedDown = true;
 				e.SuppressKeyPress = true;
