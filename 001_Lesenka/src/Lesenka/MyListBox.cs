@@ -32,13 +32,13 @@ namespace Lesenka
 
     public class MyStoreClass
     {
-      private int _source;
+      private int _lastKey;
 
       [XmlElement]
       public int LastKey
       {
-        get { return _source; }
-        set { _source = value; }
+        get { return _lastKey; }
+        set { _lastKey = value; }
       }
     }
 
@@ -215,8 +215,8 @@ namespace Lesenka
     }
     public void AddMenuTable(string nameObject, string selectQuery, string deleteQuery, string updateQuery, string insertQuery, string newValue, string[] findForRefresh, string[] verifiDel, string[] messageFound)
     {
-      var a = new AddMenuTableList(this,nameObject, selectQuery, deleteQuery, updateQuery, insertQuery, newValue, findForRefresh, _connect);
-      a.AddVerifiDel(verifiDel, messageFound);
+      var menu = new AddMenuTableList(this,nameObject, selectQuery, deleteQuery, updateQuery, insertQuery, newValue, findForRefresh, _connect);
+      menu.AddVerifiDel(verifiDel, messageFound);
     }
 
     // nameTable - таблица, keyFild - ключевое поле,
@@ -383,32 +383,32 @@ namespace Lesenka
     /// The single-item case only selects that item, ignoring val. Otherwise val is tried as a key,
     /// and if no row matches, the previous index is restored.
     /// </summary>
-    public static void SetValue(ListBox combo, int val)
+    public static void SetValue(ListBox list, int val)
     {
-      if (combo.Items.Count > 0)
+      if (list.Items.Count > 0)
       {
-        if (combo.Items.Count == 1)
+        if (list.Items.Count == 1)
         {
-          if (combo.SelectedIndex == -1)
+          if (list.SelectedIndex == -1)
           {
-            combo.SelectedIndex = 0;
+            list.SelectedIndex = 0;
           }
         }
         else
         {
-          int prev = combo.SelectedIndex;
-          if (combo.SelectedIndex == -1)
+          int prev = list.SelectedIndex;
+          if (list.SelectedIndex == -1)
           {
-            combo.SelectedValue = val;
-            if (combo.SelectedIndex != -1) return;
+            list.SelectedValue = val;
+            if (list.SelectedIndex != -1) return;
           }
           // Only an int key equals val; with another key type the previous index is kept.
-          if (combo.SelectedIndex != -1 && Equals(combo.SelectedValue, val)) return;
-          if (combo.SelectedIndex != -1 && !Equals(combo.SelectedValue, val)) combo.SelectedValue = val;
-          if (combo.SelectedIndex == -1)
+          if (list.SelectedIndex != -1 && Equals(list.SelectedValue, val)) return;
+          if (list.SelectedIndex != -1 && !Equals(list.SelectedValue, val)) list.SelectedValue = val;
+          if (list.SelectedIndex == -1)
           {
-            if (combo.Items.Count >= prev - 1) combo.SelectedIndex = prev;
-            else combo.SelectedIndex = combo.Items.Count - 1;
+            if (list.Items.Count >= prev - 1) list.SelectedIndex = prev;
+            else list.SelectedIndex = list.Items.Count - 1;
           }
         }
       }
@@ -416,18 +416,18 @@ namespace Lesenka
 
     private void RefreshComboRefreshAll(object sender, RefreshCombo.MyArgs e)
     {
-      bool f = false;
+      bool found = false;
       for (int i = 0; i < e.FindStr.Length; i++)
       {
         // A list reloads only when its query text contains one of the refresh words, compared
         // case-insensitively; the table, key and field names serve as those words.
         if (_selectQuery.IndexOf(e.FindStr[i], StringComparison.CurrentCultureIgnoreCase) != -1)
         {
-          f = true;
+          found = true;
           break;
         }
       }
-      if (f) OnRefresh();
+      if (found) OnRefresh();
     }
 
     public void OnRefresh()
@@ -517,8 +517,8 @@ namespace Lesenka
       var dt = new DataTable();
       for (int i = 0; i < arr.Rank; i++)
       {
-        var row = new DataColumn("Column" + i) { DataType = Type.GetType(i == 0 ? typeFirst : "System.String") };
-        dt.Columns.Add(row);
+        var column = new DataColumn("Column" + i) { DataType = Type.GetType(i == 0 ? typeFirst : "System.String") };
+        dt.Columns.Add(column);
       }
       for (int i = 0; i < arr.GetLength(0); i++)
       {
