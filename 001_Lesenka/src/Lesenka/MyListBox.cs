@@ -365,7 +365,7 @@ namespace Lesenka
         SetValue(this,val);
 
         var frm = FindForm();
-        if (frm != null) FindForm().Closing += ListBoxClosing;
+        if (frm != null) frm.Closing += ListBoxClosing;
       }
 
       // When nothing was restored and nothing had been chosen, one change event is still raised so
