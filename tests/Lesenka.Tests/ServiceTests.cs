@@ -81,13 +81,13 @@ public class ServiceTests
     }
 
     [Fact]
-    public void SirnRConnectsToTheHubWithTheInfoAndItsHubDeliversACommand()
+    public void SignalRConnectsToTheHubWithTheInfoAndItsHubDeliversACommand()
     {
         var info = new SerializableDictionary<string, string>();
         info.SetParameter("idBot", "1234567890");
         info.SetParameter("externalip", HelperLan.GetExternalIp());
         var connected = new ManualResetEventSlim();
-        var signalR = new SirnR(info);
+        var signalR = new SignalR(info);
         signalR.ConnectionStateChanged += (o, s) => { if (s.Contains("new: Connected")) connected.Set(); };
         Assert.True(connected.Wait(20000));
 

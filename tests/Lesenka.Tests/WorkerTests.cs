@@ -261,7 +261,7 @@ public class WorkerTests : IDisposable
         var info = new SerializableDictionary<string, string>();
         info.SetParameter("idBot", "1234567890");
         var connected = new ManualResetEventSlim();
-        new SirnR(info).ConnectionStateChanged += (o, s) => { if (s.Contains("new: Connected")) connected.Set(); };
+        new SignalR(info).ConnectionStateChanged += (o, s) => { if (s.Contains("new: Connected")) connected.Set(); };
         Assert.True(connected.Wait(20000));
 
         var worker = StartWorker(0.1m);

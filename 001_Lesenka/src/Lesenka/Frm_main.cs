@@ -102,7 +102,7 @@ namespace Lesenka
                     connectionInfo.SetParameter("def_lang", Thread.CurrentThread.CurrentCulture.Name);
 
 
-                    MyProg.SignalR = new SirnR(connectionInfo);
+                    MyProg.SignalR = new SignalR(connectionInfo);
                     MyProg.SignalR.ConnectionStateChanged += (o, s) =>
                     {
                         try

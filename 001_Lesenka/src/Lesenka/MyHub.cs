@@ -4,7 +4,7 @@ using Microsoft.AspNet.SignalR.Client;
 namespace Lesenka
 {
     /// <summary>
-    /// The hub of the maker's server as SirnR connects to it: commands for the server (the
+    /// The hub of the maker's server as SignalR connects to it: commands for the server (the
     /// dictionary's CommandForServer and its values, e.g. SendTelegram with TextTelegram).
     /// </summary>
     public class MyHub

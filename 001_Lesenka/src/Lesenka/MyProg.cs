@@ -16,7 +16,7 @@ namespace Lesenka
     public static SQL.ISqlData sqlBot;
     public static SQL.ISqlData sqlRevision;
     public static MyConnect Cnt;
-    public static SirnR SignalR;
+    public static SignalR SignalR;
     public static MySetting<SettingKey> SettingKey = new MySetting<SettingKey>("key.xml", true);
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace Lesenka
     /// change of the connection's state is reported as "old: X new: Y"; a closed connection is
     /// started again after a minute. Hub is what the program sends its commands through (SR.MyHUB).
     /// </summary>
-    public class SirnR
+    public class SignalR
     {
         private const string HubPort = "5123";
         private readonly HubConnection _connection;
@@ -20,7 +20,7 @@ namespace Lesenka
 
         public event EventHandler<string> ConnectionStateChanged;
 
-        public SirnR(SerializableDictionary<string, string> info)
+        public SignalR(SerializableDictionary<string, string> info)
         {
             _connection = new HubConnection(TelvoRa.AdressTelvoRa() + ":" + HubPort + "/", info);
             Hub = new MyHub(_connection.CreateHubProxy("MyHub"));
