@@ -32,10 +32,10 @@ namespace Lesenka
 	    public Frm_main()
 	    {
 	        InitializeComponent();
-			string xx = XCoinBotSrv.Srv.CurrentUrl();
+			XCoinBotSrv.Srv.CurrentUrl();
 			this.Load += Frm_main_Load;
 
-            var pref = new MyForm.StoredControl(this, checkBox1);
+            new MyForm.StoredControl(this, checkBox1);
             // The three buttons switch between the bot, log and SWC panels.
             MyTabControl t = new MyTabControl(new MyTabControl.MyTabStruct() { But = btn_VisBot, Image1 = null, Panel = panelBotInfo });
             t.MyTabControlAdd(new MyTabControl.MyTabStruct() { But = btn_VisLog, Image1 = null, Panel = panel_Logger });
@@ -78,38 +78,38 @@ namespace Lesenka
             {
                 try
                 {
-                    string val1 = "";
-                    TypeLib.ServiceTelvoRa.GetParam<Responce> xml = new TypeLib.ServiceTelvoRa.GetParam<Responce>("http://bot-service.example:5123/XComBot/", "GetBot/" + MySender.IdKlient);
+                    string captionPrefix = "";
+                    TypeLib.ServiceTelvoRa.GetParam<Responce> botInfo = new TypeLib.ServiceTelvoRa.GetParam<Responce>("http://bot-service.example:5123/XComBot/", "GetBot/" + MySender.IdKlient);
                     // A failed download or Code -1 leaves the caption prefix as "Empty info".
-                    if (!xml.DownloadOk || xml.Data.Code == -1)
-                        val1 = "Empty info";
+                    if (!botInfo.DownloadOk || botInfo.Data.Code == -1)
+                        captionPrefix = "Empty info";
                     else
                     {
-                        var info = MyXml.XmlToObject<SerializableDictionary<string, string>>(xml.Data.CodeDescr);
-                        val1 = info["http"];
+                        var info = MyXml.XmlToObject<SerializableDictionary<string, string>>(botInfo.Data.CodeDescr);
+                        captionPrefix = info["http"];
                     }
                     // Only the id from its sixth character on is shown. An id shorter than five
                     // characters makes Substring throw; the catch below then logs it and SignalR
                     // is not started.
-                    string capt = string.Format("{0} (*****{1}) ", val1, MySender.IdKlient.ToString().Substring(5));
-                    FileInfo f2 = new FileInfo(Application.ExecutablePath);
-                    SerializableDictionary<string, string> info2 = new SerializableDictionary<string, string>();
-                    info2.SetParameter("idBot", MySender.IdKlient.ToString());
-                    info2.SetParameter("externalip", HelperLan.GetExternalIp());
-                    info2.SetParameter("internalip", HelperLan.LocalIP());
-                    info2.SetParameter("folder", Application.StartupPath);
-                    info2.SetParameter("dataexe", f2.CreationTime.ToString103() + " - " + f2.FullName);
-                    info2.SetParameter("def_lang", Thread.CurrentThread.CurrentCulture.Name);
+                    string caption = string.Format("{0} (*****{1}) ", captionPrefix, MySender.IdKlient.ToString().Substring(5));
+                    FileInfo exeFile = new FileInfo(Application.ExecutablePath);
+                    SerializableDictionary<string, string> connectionInfo = new SerializableDictionary<string, string>();
+                    connectionInfo.SetParameter("idBot", MySender.IdKlient.ToString());
+                    connectionInfo.SetParameter("externalip", HelperLan.GetExternalIp());
+                    connectionInfo.SetParameter("internalip", HelperLan.LocalIP());
+                    connectionInfo.SetParameter("folder", Application.StartupPath);
+                    connectionInfo.SetParameter("dataexe", exeFile.CreationTime.ToString103() + " - " + exeFile.FullName);
+                    connectionInfo.SetParameter("def_lang", Thread.CurrentThread.CurrentCulture.Name);
 
 
-                    MyProg.SignalR = new SirnR(info2);
+                    MyProg.SignalR = new SignalR(connectionInfo);
                     MyProg.SignalR.ConnectionStateChanged += (o, s) =>
                     {
                         try
                         {
                             SQLConnectWait.InvokeEx(this, () =>
                             {
-                                Text = String.Format("{0} {1}", capt, s);
+                                Text = String.Format("{0} {1}", caption, s);
                                 // The label is green only while the state text contains "new:
                                 // Connected"; any other state is red.
                                 strNamePara.ForeColor = s.IndexOf("new: Connected") == -1 ? Color.Red : Color.DarkGreen;
@@ -138,8 +138,8 @@ namespace Lesenka
             works.SetBoxUnRunning(listBox_UnRunning, btnRunUnRunning, btnSettingJobUnRunning, btnNewJob);
 		    works.StartOldRunning();
 
-            OrdersDataGrid order = new OrdersDataGrid(dataGridView_Orders, checkBox_onlyCurrent);
-            string lastPreWorkId = "";
+            OrdersDataGrid ordersGrid = new OrdersDataGrid(dataGridView_Orders, checkBox_onlyCurrent);
+            string lastPrevSessionKey = "";
             // This redraws the whole info panel for one worker on the UI thread, and a null worker
             // hides the panel. Exceptions are logged through Dbg and do not leave the UI call.
             EventHandler<Worker> changeOrderInfo = (snd, arg) =>
@@ -169,15 +169,15 @@ namespace Lesenka
 
 
                         // Раздел для графика
-                        var line1 = new List<MyChart.MyLine>();
+                        var priceLines = new List<MyChart.MyLine>();
 		                // Only open orders (Mode 0) become chart lines, sorted by price: sells
 		                // red, the rest green.
-		                var list1 = from x in _currentWork.ListJob where x.Mode == 0 orderby x.Price select x;
-		                foreach (JobCalc job in list1)
+		                var openOrders = from x in _currentWork.ListJob where x.Mode == 0 orderby x.Price select x;
+		                foreach (JobCalc job in openOrders)
 		                {
-		                    line1.Add(new MyChart.MyLine(job.Price, job.Side == OrderSide.Sell ? Color.Red : Color.LimeGreen));
+		                    priceLines.Add(new MyChart.MyLine(job.Price, job.Side == OrderSide.Sell ? Color.Red : Color.LimeGreen));
                         }
-                        _chart.SetChart(_currentWork.CurrentSetting.Symbol, DateTime.Now.AddDays(1), _currentWork.MyBot.GetCurrentKurs, line1, _currentWork.CurrentSetting.strateg);
+                        _chart.SetChart(_currentWork.CurrentSetting.Symbol, DateTime.Now.AddDays(1), _currentWork.MyBot.GetCurrentKurs, priceLines, _currentWork.CurrentSetting.strateg);
 
 
                         decimal calcProf = 0;
@@ -187,33 +187,33 @@ namespace Lesenka
 		                    // Profit and remainder are projected as if every open buyback order
 		                    // filled. The input is the open orders on the buyback side plus every
 		                    // order with any fill. With no fill at all, both values stay 0.
-		                    var sss = _currentWork.ListJob.Where(x => (x.Side == _currentWork.CurrentSetting.SideOtkup & x.Mode == 0) | x.QuantityFilled > 0).ToList();
-		                    var ssl = new List<JobCalc>();
-		                    foreach (var job in sss)
+		                    var projectionInput = _currentWork.ListJob.Where(x => (x.Side == _currentWork.CurrentSetting.SideOtkup & x.Mode == 0) | x.QuantityFilled > 0).ToList();
+		                    var projectedJobs = new List<JobCalc>();
+		                    foreach (var job in projectionInput)
 		                    {
 		                        // The simulated fill is written to the result of GetCopy, so the
 		                        // items of ListJob are left as they are.
-		                        var jb = job.GetCopy();
+		                        var projected = job.GetCopy();
 		                        // An open buyback order is treated as fully filled at its own
 		                        // price, with both commissions worked out for that quantity.
-		                        if (jb.Side == _currentWork.CurrentSetting.SideOtkup & jb.Mode == 0)
+		                        if (projected.Side == _currentWork.CurrentSetting.SideOtkup & projected.Mode == 0)
 		                        {
-		                            jb.QuantityFilled = jb.Quantity;
+		                            projected.QuantityFilled = projected.Quantity;
                                     var setKomsa = CalcLesenka.ConvertSettingKomsa(_currentWork.MyBot.GetSettingKomsa(_currentWork.CurrentSetting.Symbol), _currentWork.CurrentSetting.trailing);
-                                    jb.Comission1 = CalcLesenka.GetComission(jb.QuantityFilled, jb.Price, jb.Side, setKomsa, true);
-                                    jb.Comission2 = CalcLesenka.GetComission(jb.QuantityFilled, jb.Price, jb.Side, setKomsa, false);
+                                    projected.Comission1 = CalcLesenka.GetComission(projected.QuantityFilled, projected.Price, projected.Side, setKomsa, true);
+                                    projected.Comission2 = CalcLesenka.GetComission(projected.QuantityFilled, projected.Price, projected.Side, setKomsa, false);
                                 }
-                                ssl.Add(jb);
+                                projectedJobs.Add(projected);
                             }
-		                    Worker.CalcProfitAndOstatok(_currentWork.CurrentSetting, ssl, out calcProf, out sumostatok);
+		                    Worker.CalcProfitAndOstatok(_currentWork.CurrentSetting, projectedJobs, out calcProf, out sumostatok);
 		                }
 
 
 
                         // The current session starts at the creation time of its level 0 order on
                         // the normal side. CreateTime is stored in UTC and converted for display.
-                        var dd = MyProg.sqlBot.GetScalarDateTime($"Select [CreateTime] From [Work_Job] Where [CurrentWorkID] = {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int) _currentWork.CurrentSetting.SideNormal}");
-		                label_00V.Text = dd.ConvertTimeFromUtc().ToString103();
+                        var sessionStart = MyProg.sqlBot.GetScalarDateTime($"Select [CreateTime] From [Work_Job] Where [CurrentWorkID] = {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int) _currentWork.CurrentSetting.SideNormal}");
+		                label_00V.Text = sessionStart.ConvertTimeFromUtc().ToString103();
 		                label_01.Text = string.Format("Ожидаемый профит {0}:", setting.ValUp);
 		                label_001.Text = string.Format("Полученный профит {0}:", setting.ValUp);
 		                label_ALL001.Text = string.Format("Полученный профит {0}:", setting.ValUp);
@@ -252,18 +252,18 @@ namespace Lesenka
 		                    label_05V.Text = _currentWork.ListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideOtkup && x.Mode == 0).Sum(x => (x.Quantity - x.QuantityFilled)).ToStringTrim();
 		                else
 		                    label_05V.Text = _currentWork.ListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideOtkup && x.Mode == 0).Sum(x => x.Quantity * x.Price - x.QuantityFilled * x.Price).ToStringTrim();
-		                order.SetData(_currentWork.ListJob, _currentWork.CurrentSetting);
+		                ordersGrid.SetData(_currentWork.ListJob, _currentWork.CurrentSetting);
 
 		                // This is the latest earlier session of this bot that closed with profit.
 		                // A result of -1 stands for none and is checked below.
-		                int ckWork = MyProg.sqlBot.GetScalarInt($"Select MAX([CurrentWorkId]) From [Work_Job] Where [CurrentWorkID] < {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0", null, -1);
-		                string comareid = $"{_currentWork.KeyWork}+{ckWork}";
+		                int prevWorkId = MyProg.sqlBot.GetScalarInt($"Select MAX([CurrentWorkId]) From [Work_Job] Where [CurrentWorkID] < {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0", null, -1);
+		                string prevSessionKey = $"{_currentWork.KeyWork}+{prevWorkId}";
 		                // When the bot key and previous session are unchanged, the handler returns
 		                // here. The previous-session block and the all-time totals below are then
 		                // recomputed only after a switch of bot or a new profitable session.
-		                if (lastPreWorkId == comareid) return;
-		                lastPreWorkId = comareid;
-		                if (ckWork == -1)
+		                if (lastPrevSessionKey == prevSessionKey) return;
+		                lastPrevSessionKey = prevSessionKey;
+		                if (prevWorkId == -1)
                         {
 		                    label_000V.Text = "";
 		                    label_001V.Text = "0";
@@ -278,11 +278,11 @@ namespace Lesenka
 		                    // Rows[0] supplies date, profit and remainder of that previous
 		                    // session. Its orders are then reloaded into oldListJob for the sold
 		                    // and bought sums.
-		                    DataTable dt802 = MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where [CurrentWorkID] = {ckWork} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
-		                    label_000V.Text = ((DateTime)dt802.Rows[0]["CreateTime"]).ConvertTimeFromUtc().ToString103();
-		                    label_001V.Text = Convert.ToDecimal(dt802.Rows[0]["Profit"]).ToStringTrim();
-		                    label_004V.Text = Convert.ToDecimal(dt802.Rows[0]["Ostatok"]).ToStringTrim();
-		                    Worker.LoadOrderInBaza(_currentWork.KeyWork, ckWork, oldListJob, MyProg.sqlBot);
+		                    DataTable prevSessionRow = MyProg.sqlBot.GetDataTable($"Select * From [Work_Job] Where [CurrentWorkID] = {prevWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
+		                    label_000V.Text = ((DateTime)prevSessionRow.Rows[0]["CreateTime"]).ConvertTimeFromUtc().ToString103();
+		                    label_001V.Text = Convert.ToDecimal(prevSessionRow.Rows[0]["Profit"]).ToStringTrim();
+		                    label_004V.Text = Convert.ToDecimal(prevSessionRow.Rows[0]["Ostatok"]).ToStringTrim();
+		                    Worker.LoadOrderInBaza(_currentWork.KeyWork, prevWorkId, oldListJob, MyProg.sqlBot);
                             // The strateg split is the same as for the current session.
                             if(_currentWork.CurrentSetting.strateg == 0)
 		                        label_002V.Text = oldListJob.Where(x => x.Side == _currentWork.CurrentSetting.SideNormal).Sum(x => x.QuantityFilled).ToStringTrim();
@@ -299,14 +299,14 @@ namespace Lesenka
 		                    if (Convert.ToDecimal(label_002V.Text) == 0)
 		                        label_005V.Text = "0";
 		                    else
-                                label_005V.Text = (Convert.ToDecimal(dt802.Rows[0]["Profit"]) * 100 / Convert.ToDecimal(label_002V.Text)).ToStringTrim();
+                                label_005V.Text = (Convert.ToDecimal(prevSessionRow.Rows[0]["Profit"]) * 100 / Convert.ToDecimal(label_002V.Text)).ToStringTrim();
 		                }
 
                         // Totals cover every other session of this bot. Only level 0 normal-side
                         // rows with Profit above 0 are summed, and SUM(1) counts them as sessions.
                         // With no match SUM gives DBNull, which is handled below.
-                        DataTable dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
-		                if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+                        DataTable profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}");
+		                if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                {
 		                    label_ALL001V.Text = "0";
 		                    label_ALL002V.Text = "0";
@@ -315,20 +315,20 @@ namespace Lesenka
 		                }
 		                else
 		                {
-		                    label_ALL001V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
-		                    label_ALL002V.Text = Convert.ToInt32(dt902.Rows[0]["CountSession"]).ToString();
+		                    label_ALL001V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
+		                    label_ALL002V.Text = Convert.ToInt32(profitTotals.Rows[0]["CountSession"]).ToString();
 		                    // The cut-off is now minus one day, converted to UTC to match how
 		                    // CreateTime is stored.
-		                    dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
-		                    if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+		                    profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
+		                    if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                        label_ALL003V.Text = "0";
 		                    else
-		                        label_ALL003V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
-		                    dt902 = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
-		                    if (dt902.Rows.Count == 0 || dt902.Rows[0]["Prof"] is DBNull)
+		                        label_ALL003V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
+		                    profitTotals = MyProg.sqlBot.GetDataTable($"Select SUM([Profit]) as Prof, SUM(1) as CountSession From [Work_Job] Where CreateTime > @Date AND [CurrentWorkID] <> {_currentWork.CurrentWorkId} AND [keyWork] = {_currentWork.KeyWork} AND [Profit] > 0 AND [Level] = 0 AND [Side] = {(int)_currentWork.CurrentSetting.SideNormal}", new Dictionary<string, object> { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() } });
+		                    if (profitTotals.Rows.Count == 0 || profitTotals.Rows[0]["Prof"] is DBNull)
 		                        label_ALL004V.Text = "0";
 		                    else
-		                        label_ALL004V.Text = Convert.ToDecimal(dt902.Rows[0]["Prof"]).ToStringTrim();
+		                        label_ALL004V.Text = Convert.ToDecimal(profitTotals.Rows[0]["Prof"]).ToStringTrim();
 		                }
 		            }
 		            catch (Exception e)
@@ -341,29 +341,29 @@ namespace Lesenka
             {
                 changeOrderInfo(this, (Worker)snd);
             };
-            EventHandler<WorkerTrailing.TrailingArg> TrailingUpdate = (snd, arg) =>
+            EventHandler<WorkerTrailing.TrailingArg> trailingUpdateHandler = (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(this, () =>
                 {
                     Dbg d = new Dbg(snd, arg);
                     try
                     {
-                        string val1 = "";
+                        string text = "";
                         switch (arg.Mode)
                         {
                             case WorkerTrailing.TState.waitStart:
-                                val1 = $"Прайс для активации {arg.PriceAct.ToStringTrim()}\nТекущий прайс {arg.PriceCur.ToStringTrim()}\n" +
+                                text = $"Прайс для активации {arg.PriceAct.ToStringTrim()}\nТекущий прайс {arg.PriceCur.ToStringTrim()}\n" +
                                         $"Расстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceAct), 3)}%";
                                 break;
                             case WorkerTrailing.TState.running:
-                                val1 = $"Идет трейлинг:\nЛучшая цена {arg.PriceAct.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
-                                val1 += $"\nТекущая цена {arg.PriceCur.ToStringTrim()}\nРасстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceStop), 3)}%";
+                                text = $"Идет трейлинг:\nЛучшая цена {arg.PriceAct.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
+                                text += $"\nТекущая цена {arg.PriceCur.ToStringTrim()}\nРасстояние {Math.Round(arg.PriceCur.Raznica(arg.PriceStop), 3)}%";
                                 break;
                             case WorkerTrailing.TState.finish:
-                                val1 = $"Стоп:\nТекущий прайс {arg.PriceCur.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
+                                text = $"Стоп:\nТекущий прайс {arg.PriceCur.ToStringTrim()}\nПрайс стоп {arg.PriceStop.ToStringTrim()}";
                                 break;
                         }
-                        lPingPrice.Text = val1;
+                        lPingPrice.Text = text;
                         // The colour flips between red and blue on every update, so a fresh value
                         // is visible even when the text repeats.
                         lPingPrice.ForeColor = lPingPrice.ForeColor != Color.Red ? Color.Red : Color.Blue;
@@ -375,7 +375,7 @@ namespace Lesenka
                 });
             };
 
-            EventHandler<WorkerWait.PingArg> Frm_PingPrice = (snd, arg) =>
+            EventHandler<WorkerWait.PingArg> pingPriceHandler = (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(lPingPrice, () =>
                 {
@@ -405,10 +405,10 @@ namespace Lesenka
             };
             // This holds the worker whose ping and trailing events are currently subscribed. The
             // manual-action buttons below act on it and do nothing while it is null.
-            Worker oldWork = null;
+            Worker selectedWork = null;
 		    btn_Reload.Click += (snd, arg) =>
 		    {
-                oldWork?.ManualReload();
+                selectedWork?.ManualReload();
             };
 
             // Events are detached and bots closed before the database is touched.
@@ -417,10 +417,10 @@ namespace Lesenka
                 // An exception in this handler is logged and shown, and the program stays running.
                 try
                 {
-                    if (oldWork != null)
+                    if (selectedWork != null)
                     {
-                        oldWork.Worker_PingPrice -= Frm_PingPrice;
-                        oldWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.PingPrice -= pingPriceHandler;
+                        selectedWork.TrailingUpdate -= trailingUpdateHandler;
                     }
 
                     works.CloseProgram();
@@ -462,10 +462,10 @@ namespace Lesenka
                 {
                     // The previous worker is unsubscribed first, so only the selected bot writes
                     // to lPingPrice and no handler is added twice.
-                    if (oldWork != null)
+                    if (selectedWork != null)
                     {
-                        oldWork.Worker_PingPrice -= Frm_PingPrice;
-                        oldWork.TrailingUpdate -= TrailingUpdate;
+                        selectedWork.PingPrice -= pingPriceHandler;
+                        selectedWork.TrailingUpdate -= trailingUpdateHandler;
                         SQLConnectWait.InvokeEx(lPingPrice, () =>
                         {
                             lPingPrice.Text = "";
@@ -477,11 +477,11 @@ namespace Lesenka
 
                     if (work != null)
                     {
-                        work.Worker_PingPrice += Frm_PingPrice;
-                        work.TrailingUpdate += TrailingUpdate;
+                        work.PingPrice += pingPriceHandler;
+                        work.TrailingUpdate += trailingUpdateHandler;
                     }
 
-                    oldWork = work;
+                    selectedWork = work;
                     changeOrderInfo(this, work);
                 }
                 catch (Exception e)
@@ -541,19 +541,19 @@ namespace Lesenka
 
             userBuySell.Click += (snd, arg) =>
             {
-                oldWork?.UserBuySell();
+                selectedWork?.UserBuySell();
             };
             userBuySellCalc.Click += (snd, arg) =>
             {
-                oldWork?.UserBuySellCalc();
+                selectedWork?.UserBuySellCalc();
             };
             btn_Reset.Click += (snd, arg) =>
             {
-                oldWork?.UserReset();
+                selectedWork?.UserReset();
             };
             btn_clearExchangeInfo.Click += (snd, arg) =>
             {
-                oldWork?.MyBot.ClearExchangeInfo();
+                selectedWork?.MyBot.ClearExchangeInfo();
             };
         }
 
@@ -600,11 +600,11 @@ namespace Lesenka
             // At least seven days are always kept, so entering 3 still keeps 7. Non-numeric input
             // or Cancel deletes nothing.
             if (Kol < 7) Kol = 7;
-            Dictionary<string, object> uu = new Dictionary<string, object>();
-            uu.Add("@Date", DateTime.Now.AddDays(-Kol).ConvertTimeToUtc());
+            Dictionary<string, object> sqlParams = new Dictionary<string, object>();
+            sqlParams.Add("@Date", DateTime.Now.AddDays(-Kol).ConvertTimeToUtc());
             // This removes rows older than the cut-off whose session has no matching row in Work
             // for the same keyWork.
-            if(MyProg.sqlBot.RunSql($"DELETE FROM Work_Job AS wj WHERE CreateTime < @Date AND CurrentWorkID NOT IN (SELECT CurrentWorkID FROM [Work] AS W WHERE W.CurrentWorkID = Wj.CurrentWorkID AND W.keyWork = Wj.keyWork)", uu, false))
+            if(MyProg.sqlBot.RunSql($"DELETE FROM Work_Job AS wj WHERE CreateTime < @Date AND CurrentWorkID NOT IN (SELECT CurrentWorkID FROM [Work] AS W WHERE W.CurrentWorkID = Wj.CurrentWorkID AND W.keyWork = Wj.keyWork)", sqlParams, false))
                 MessageBox.Show("Лишние данные удалены!");
         }
     }

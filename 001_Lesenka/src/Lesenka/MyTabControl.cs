@@ -64,14 +64,14 @@ namespace Lesenka
             public Bitmap Image1;
             /// <summary> Button </summary>
             public Button But;
-            /// <summary> if uses -> Color == true </summary>
-            public bool Color;
+            /// <summary> if uses -> UseBackColor == true </summary>
+            public bool UseBackColor;
             /// <summary> CheckBox on form: controls "But" visibility </summary>
             public CheckBox Check;
         }
 
         private MyTabStruct[] _myTabStructs;
-        private readonly Form _oldFrm;
+        private readonly Form _hostForm;
         /// <summary>
         /// Set in MyTabStruct not null for Tabs panels
         /// </summary>
@@ -100,7 +100,7 @@ namespace Lesenka
             // The form is looked up once, so the first panel must already sit on its form when
             // this runs; a panel not yet added gives null and ButGotFocus then fails on
             // SuspendLayout.
-            _oldFrm = _myTabStructs[0].Panel.FindForm();
+            _hostForm = _myTabStructs[0].Panel.FindForm();
             _myTabStructs[0].But.GotFocus += ButGotFocus;
         }
 
@@ -124,7 +124,7 @@ namespace Lesenka
         {
             // Layout is held until all panels are switched, so the form does not reflow once per
             // tab.
-            _oldFrm.SuspendLayout();
+            _hostForm.SuspendLayout();
             foreach (var s in _myTabStructs)
             {
                 // A gray bitmap made here before is disposed as it is replaced.
@@ -136,7 +136,7 @@ namespace Lesenka
                     s.Panel.Visible = true;
                     s.But.ForeColor = Color.Red;
                     s.But.BackgroundImage = s.Image1;
-                    if (s.Color)
+                    if (s.UseBackColor)
                     {
                         s.But.BackColor = Color.Yellow;
                     }
@@ -148,13 +148,13 @@ namespace Lesenka
                     // A new grayed bitmap is made on every focus change for each unselected tab;
                     // MakeGray returns null when Image1 is null, which clears the image.
                     s.But.BackgroundImage = MakeGray(s.Image1);
-                    if (s.Color)
+                    if (s.UseBackColor)
                     {
                         s.But.BackColor = Color.Silver;
                     }
                 }
             }
-            _oldFrm.ResumeLayout();
+            _hostForm.ResumeLayout();
         }
 
         /// <summary>
