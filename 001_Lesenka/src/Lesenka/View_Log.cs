@@ -73,7 +73,7 @@ namespace Lesenka
 				grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 				textBox_message.DataBindings.Add(new Binding("Text", bs, "Note", true));
 				new DataGridAdd(grid, null, false);
-				var B = new Action(() =>
+				var applyFilter = new Action(() =>
 				{
 					if (check.Checked)
 						bs.Filter = @"KeyWork = " + boxRunning.GetKeyWork();
@@ -82,11 +82,11 @@ namespace Lesenka
 				});
 				check.CheckedChanged += (snd, arg) =>
 				{
-					B();
+					applyFilter();
 				};
 				boxRunning.Update += (snd, arg) =>
 				{
-					B();
+					applyFilter();
 				};
 			}
 		}
