@@ -6,13 +6,13 @@ namespace Lesenka
 {
     /// <summary>
     /// A list of bots (their Workers), each shown by its pair; GetKeyWork gives the selected bot's
-    /// key and Update tells when that key changes.
+    /// key and KeyWorkChanged tells when that key changes.
     /// </summary>
     public class Box_Work : ListBox
     {
         private int _lastKey = -1;
 
-        public new event EventHandler Update;
+        public event EventHandler KeyWorkChanged;
 
         /// <summary>
         /// The keyWork of the selected bot, -1 when none is selected.
@@ -27,7 +27,7 @@ namespace Lesenka
             base.OnSelectedIndexChanged(e);
             if (GetKeyWork() == _lastKey) return;
             _lastKey = GetKeyWork();
-            Update?.Invoke(this, EventArgs.Empty);
+            KeyWorkChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnFormat(ListControlConvertEventArgs e)

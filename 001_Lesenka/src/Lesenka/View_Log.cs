@@ -84,7 +84,7 @@ namespace Lesenka
 				{
 					applyFilter();
 				};
-				boxRunning.Update += (snd, arg) =>
+				boxRunning.KeyWorkChanged += (snd, arg) =>
 				{
 					applyFilter();
 				};
