@@ -57,8 +57,8 @@ namespace Lesenka
         {
             try
             {
-                GetParam<string> tw = new GetParam<string>(adress, "TestConnected");
-                return tw.DownloadOk && tw.Data == "Connected";
+                GetParam<string> answer = new GetParam<string>(adress, "TestConnected");
+                return answer.DownloadOk && answer.Data == "Connected";
             }
             catch (Exception)
             {
@@ -78,13 +78,11 @@ namespace Lesenka
             };
             myBinding.Security.Mode = WebHttpSecurityMode.None;
             myBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
-            myBinding.MaxReceivedMessageSize = 2147483647;
+            myBinding.MaxReceivedMessageSize = int.MaxValue;
             myBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
             myBinding.ReaderQuotas.MaxArrayLength = int.MaxValue;
     
-            WebChannelFactory<XBotSrv.xCoinBotContract> myChannelFactory =
-                new WebChannelFactory<XBotSrv.xCoinBotContract>(myBinding, new Uri(this._srv.CurrentUrl()));
-            return myChannelFactory;
+            return new WebChannelFactory<XBotSrv.xCoinBotContract>(myBinding, new Uri(this._srv.CurrentUrl()));
         }
     
         //Получить таблицу ключей активных
@@ -105,10 +103,10 @@ namespace Lesenka
                 using (new OperationContextScope(proxyClient as IContextChannel))
                 {
                     //Проверка авторизации
-                    Dictionary<string, object> obj = new Dictionary<string, object>();
-                    obj.Add("idBot", idBot);
-                    obj.Add("saltSignR", saltSignR);
-                    string s = JWT.JsonWebToken.Encode(obj, JwtSecret, JWT.JwtHashAlgorithm.HS256);
+                    Dictionary<string, object> payload = new Dictionary<string, object>();
+                    payload.Add("idBot", idBot);
+                    payload.Add("saltSignR", saltSignR);
+                    string s = JWT.JsonWebToken.Encode(payload, JwtSecret, JWT.JwtHashAlgorithm.HS256);
                     s = "Bearer " + s;
     
                     OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] =
@@ -152,10 +150,10 @@ namespace Lesenka
                 using (new OperationContextScope(proxyClient as IContextChannel))
                 {
                     //Проверка авторизации
-                    Dictionary<string, object> obj = new Dictionary<string, object>();
-                    obj.Add("idBot", idBot);
-                    obj.Add("saltSignR", saltSignR);
-                    string s = JWT.JsonWebToken.Encode(obj, JwtSecret, JWT.JwtHashAlgorithm.HS256);
+                    Dictionary<string, object> payload = new Dictionary<string, object>();
+                    payload.Add("idBot", idBot);
+                    payload.Add("saltSignR", saltSignR);
+                    string s = JWT.JsonWebToken.Encode(payload, JwtSecret, JWT.JwtHashAlgorithm.HS256);
                     s = "Bearer " + s;
     
                     OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] =
@@ -197,10 +195,10 @@ namespace Lesenka
                 using (new OperationContextScope(proxyClient as IContextChannel))
                 {
                     //Проверка авторизации
-                    Dictionary<string, object> obj = new Dictionary<string, object>();
-                    obj.Add("idBot", idBot);
-                    obj.Add("saltSignR", saltSignR);
-                    string s = JWT.JsonWebToken.Encode(obj, JwtSecret, JWT.JwtHashAlgorithm.HS256);
+                    Dictionary<string, object> payload = new Dictionary<string, object>();
+                    payload.Add("idBot", idBot);
+                    payload.Add("saltSignR", saltSignR);
+                    string s = JWT.JsonWebToken.Encode(payload, JwtSecret, JWT.JwtHashAlgorithm.HS256);
                     s = "Bearer " + s;
     
                     OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] =
@@ -241,10 +239,10 @@ namespace Lesenka
                 using (new OperationContextScope(proxyClient as IContextChannel))
                 {
                     //Проверка авторизации
-                    Dictionary<string, object> obj = new Dictionary<string, object>();
-                    obj.Add("idBot", idBot);
-                    obj.Add("saltSignR", saltSignR);
-                    string s = JWT.JsonWebToken.Encode(obj, JwtSecret, JWT.JwtHashAlgorithm.HS256);
+                    Dictionary<string, object> payload = new Dictionary<string, object>();
+                    payload.Add("idBot", idBot);
+                    payload.Add("saltSignR", saltSignR);
+                    string s = JWT.JsonWebToken.Encode(payload, JwtSecret, JWT.JwtHashAlgorithm.HS256);
                     s = "Bearer " + s;
     
                     OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] =
