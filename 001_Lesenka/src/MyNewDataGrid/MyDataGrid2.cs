@@ -64,31 +64,31 @@ namespace MyNewDataGrid
         {
             // With no adapter there is no query text to match, so the broadcast is ignored.
             if (OleDa == null) return;
-            bool flPrgDoit = false;
+            bool queryMatches = false;
             if (findStr != null)
                 foreach (var s in findStr)
                     if (OleDa.SelectCommand.CommandText.IndexOf(s) >= 0)
                     {
                         // One substring of the query text is enough. A null or empty findStr never
                         // reloads.
-                        flPrgDoit = true;
+                        queryMatches = true;
                         break;
                     }
 
-            if (flPrgDoit)
+            if (queryMatches)
             {
-                bool flNa = false;
+                bool gridListed = false;
                 if (controlSetKey != null)
                     foreach (var s in controlSetKey)
                         if (s == NameDataGrid)
                         {
-                            flNa = true;
+                            gridListed = true;
                             break;
                         }
 
                 // The sender's key applies only when this grid's name is listed. Otherwise "0" is
                 // used, the same key as DgvStart().
-                _reloadSetKey = flNa ? key : "0";
+                _reloadSetKey = gridListed ? key : "0";
                 if (!FormDGV.Visible) _flReload = true;
                 else
                 {
