@@ -145,7 +145,7 @@ namespace MyLib
            _mySetting = new MySetting<SetMyIntDat>(Application.StartupPath + "\\Tmp\\" +
                 string.Format("MyIntDatSetting{0}.xml", ParentForm.Name), false);
             _mySetting.Load(DefSetting);
-            FindForm().Closing += MyIntDateNoClosing;
+            FindForm().Closing += MyIntDatClosing;
            
             _korrTime = korTime;
             // Values are loaded before the handlers are attached below, so loading does not run
@@ -220,7 +220,7 @@ namespace MyLib
             SettingFlag();
         }
 
-        private void MyIntDateNoClosing(object sender, CancelEventArgs e)
+        private void MyIntDatClosing(object sender, CancelEventArgs e)
         {
             _mySetting.Store("");
         }
@@ -267,9 +267,9 @@ namespace MyLib
 
         private void MenuClick(object sender, EventArgs e)
         {
-            DateTime d;
-            DateTime d2;
-            int i;
+            DateTime start;
+            DateTime end;
+            int dayOfWeek;
             switch (((ToolStripMenuItem)sender).Text)
             {
                 case "Включить/отключить интервал дат": _checkBox.Checked = !_checkBox.Checked; break;
@@ -280,18 +280,18 @@ namespace MyLib
     new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 23, 59, 59).Add(new TimeSpan(-1, _curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second)));
                     break;
                 case "Показать текущий день":
-                    d = DateTime.Today.Add(new TimeSpan( _curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second));
-                    d2 = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 23, 59, 59).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second));
-                    SetSost(false, true, d,d2);
+                    start = DateTime.Today.Add(new TimeSpan( _curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second));
+                    end = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 23, 59, 59).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second));
+                    SetSost(false, true, start,end);
                     break;
                 case "Показать текущую неделю":
                     // Week starts on Monday. Sunday is 0 in DayOfWeek, so it steps back 6 days.
                     // Wednesday (3) gives -3+1 = -2, which is Monday. The end is Monday+6 at
                     // 23:59:59.
-                    i = (int) DateTime.Today.DayOfWeek;
-                    SetSost(false, true, DateTime.Today.AddDays(-i + ((i == 0) ? -6 : 1)).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second)),
-                        new DateTime(DateTime.Today.AddDays(-i + 6 + ((i == 0) ? -6 : 1)).Year, DateTime.Today.AddDays(-i + 6 + ((i == 0) ? -6 : 1)).Month,
-                        DateTime.Today.AddDays(-i + 6 + ((i == 0) ? -6 : 1)).Day, 23, 59, 59).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second)));
+                    dayOfWeek = (int) DateTime.Today.DayOfWeek;
+                    SetSost(false, true, DateTime.Today.AddDays(-dayOfWeek + ((dayOfWeek == 0) ? -6 : 1)).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second)),
+                        new DateTime(DateTime.Today.AddDays(-dayOfWeek + 6 + ((dayOfWeek == 0) ? -6 : 1)).Year, DateTime.Today.AddDays(-dayOfWeek + 6 + ((dayOfWeek == 0) ? -6 : 1)).Month,
+                        DateTime.Today.AddDays(-dayOfWeek + 6 + ((dayOfWeek == 0) ? -6 : 1)).Day, 23, 59, 59).Add(new TimeSpan(_curkorrTime.Hour, _curkorrTime.Minute, _curkorrTime.Second)));
                    break;
                 case "Показать текущий месяц":
                     // With a shift, the end moves into the next month's first day, ending one
@@ -360,8 +360,7 @@ namespace MyLib
         private DateTime GetMyDt(DateTime date,DateTime time)
         {
             // Date part of date joined with time-of-day part of time.
-            DateTime tt =   GetDateTime(date.ToString("dd.MM.yyyy") + " " + time.ToString("HH:mm:ss"), "dd.MM.yyyy HH:mm:ss");
-            return tt;
+            return GetDateTime(date.ToString("dd.MM.yyyy") + " " + time.ToString("HH:mm:ss"), "dd.MM.yyyy HH:mm:ss");
         }
         /// <summary>
         /// Убираем копеечную проблему с различными региональными настройками
