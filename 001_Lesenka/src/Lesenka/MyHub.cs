@@ -17,9 +17,9 @@ namespace Lesenka
         }
 
         /// <summary>Sends the command and waits for the hub's answer; throws when it fails or none comes.</summary>
-        public void RunToServer_HUB(SerializableDictionary<string, string> obj)
+        public void RunToServer_HUB(SerializableDictionary<string, string> command)
         {
-            if (!_proxy.Invoke("RunToServer_HUB", obj).Wait(30000))
+            if (!_proxy.Invoke("RunToServer_HUB", command).Wait(30000))
                 throw new TimeoutException("RunToServer_HUB: no answer from the hub");
         }
     }

@@ -16,11 +16,11 @@ namespace Lesenka
             Dbg _log = new Dbg(message);
             try
             {
-                SerializableDictionary<string, string> obj = new SerializableDictionary<string, string>();
-                obj.Add("CommandForServer", "SendTelegram");
-                obj.Add("TextTelegram", message);
+                SerializableDictionary<string, string> command = new SerializableDictionary<string, string>();
+                command.Add("CommandForServer", "SendTelegram");
+                command.Add("TextTelegram", message);
 
-                MyHUB.RunToServer_HUB(obj);
+                MyHUB.RunToServer_HUB(command);
 
                 Dbg.StatLog.Debug($@"SendTelegram
 {message}");
@@ -49,34 +49,34 @@ namespace Lesenka
                 sb.AppendLine($"{em} {setting.Description} {em}");
                 sb.AppendLine($"Задействованы ордера {setting.SideNormal}");
                 List<JobCalc> lst = job.Where(t => t.Side == setting.SideNormal & t.Level >= 0 & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
-                foreach (var i in lst)
+                foreach (var order in lst)
                 {
-                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", order.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={order.Quantity.ToStringTrim()} p={order.Price.ToStringTrim()}");
                 }
 
                 lst = job.Where(t => t.Side == setting.SideNormal & t.Level == -1 & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
                 if (lst.Count > 0)
                 {
                     sb.AppendLine($"Задействованы ордера усреднения {setting.SideNormal}");
-                    foreach (var i in lst)
+                    foreach (var order in lst)
                     {
-                        sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                        sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", order.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={order.Quantity.ToStringTrim()} p={order.Price.ToStringTrim()}");
                     }
                 }
 
                 sb.AppendLine($"Откупные ордера {setting.SideOtkup}");
                 lst = job.Where(t => t.Side == setting.SideOtkup & t.QuantityFilled > 0).OrderBy(x => x.Level).ToList();
-                foreach (var i in lst)
+                foreach (var order in lst)
                 {
-                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", i.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={i.Quantity.ToStringTrim()} p={i.Price.ToStringTrim()}");
+                    sb.AppendLine($"{MyProg.sqlBot.GetScalarDateTime($@"Select CreateTime From Work_Job Where ClientOrderId = @ClientOrderId", new Dictionary<string, object>() { { "@ClientOrderId", order.ClientOrderId } }, false).ConvertTimeFromUtc().ToString103()} q={order.Quantity.ToStringTrim()} p={order.Price.ToStringTrim()}");
                 }
 
                 sb.AppendLine();
                 sb.AppendLine($"{Em(0x1F44D)} Профит {profit.ToStringTrim()}");
 
-                DataTable t2 = MyProg.sqlBot.GetDataTable($@"Select SUM([Profit]) as Prof, SUM(1) as CountSession 
+                DataTable profitDay = MyProg.sqlBot.GetDataTable($@"Select SUM([Profit]) as Prof, SUM(1) as CountSession 
 From [Work_Job] Where CreateTime > @Date AND [keyWork] = @keyWork AND [Profit] > 0 AND [Level] = 0 AND [Side] = @Side", new Dictionary<string, object>() { { "@Date", DateTime.Now.AddDays(-1).ConvertTimeToUtc() }, { "@keyWork", keyWork }, { "@Side", (int)setting.SideNormal } }, "myDataTable", false);
-                sb.AppendLine($"{Em(0x1F550)} Доход за 24 часа {(t2.Rows[0]["Prof"] is DBNull ? 0 : Convert.ToDecimal(t2.Rows[0]["Prof"])).ToStringTrim()}");
+                sb.AppendLine($"{Em(0x1F550)} Доход за 24 часа {(profitDay.Rows[0]["Prof"] is DBNull ? 0 : Convert.ToDecimal(profitDay.Rows[0]["Prof"])).ToStringTrim()}");
 
             }
             catch (Exception e)
