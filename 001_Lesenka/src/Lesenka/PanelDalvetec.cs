@@ -19,7 +19,7 @@ namespace Lesenka
         private readonly Button _btnStart;
         private readonly Button _btnStop;
         private readonly ListBox _listSendBinance;
-        private readonly Dalvetec _slav;
+        private readonly Dalvetec _dalvetec;
 
         public PanelDalvetec(Button btnBy, Button btnSell, Button btnStart, Button btnStop, CheckBox demoRegim, ListBox listEvent, TextBox swcVal, TextBox swcSum, TextBox swcEndBy, TextBox swcEndSell, TextBox swcLeverage, ListBox listHttpEvent, ListBox listSendBinance)
         {
@@ -71,11 +71,11 @@ namespace Lesenka
                 }
             };
             // Создаю управление панелью
-            _slav = new Dalvetec(_btnSell, _btnBy, _btnStop, _btnStart, _listEvent);
+            _dalvetec = new Dalvetec(_btnSell, _btnBy, _btnStop, _btnStart, _listEvent);
 
 
             // Отправить на заключение сделки в бинанс
-            _slav.OrderSell += (snd, arg) =>
+            _dalvetec.OrderSell += (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(frm, () =>
                 {
@@ -83,7 +83,7 @@ namespace Lesenka
                 });
             };
 
-            _slav.OrderBy += (snd, arg) =>
+            _dalvetec.OrderBy += (snd, arg) =>
             {
                 SQLConnectWait.InvokeEx(frm, () =>
                         {
@@ -119,7 +119,7 @@ namespace Lesenka
               SQLConnectWait.InvokeEx(_listHTTPEvent, () =>
               {
                 _listHTTPEvent.Items.Insert(0, $"{DateTime.Now} => {arg}");
-                if (_swcEndBy.Text != "" && arg.ToUpper().EndsWith(_swcEndBy.Text.ToUpper())) _slav.RunCommand("BY"); else if (_swcEndSell.Text != "" && arg.ToUpper().EndsWith(_swcEndSell.Text.ToUpper())) _slav.RunCommand("SELL");
+                if (_swcEndBy.Text != "" && arg.ToUpper().EndsWith(_swcEndBy.Text.ToUpper())) _dalvetec.RunCommand("BY"); else if (_swcEndSell.Text != "" && arg.ToUpper().EndsWith(_swcEndSell.Text.ToUpper())) _dalvetec.RunCommand("SELL");
               });
             };
         }
