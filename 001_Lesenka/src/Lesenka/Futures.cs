@@ -31,7 +31,7 @@ namespace Lesenka
         public Futures(Form form)
         {
             _form = form;
-            _botBinance = (BotBinance)BotCreate.CreateBot(0, _form);
+            _botBinance = (BotBinance)BotCreate.CreateBot((int)KeyBirga.Binance, _form);
         }
 
   
@@ -54,8 +54,8 @@ namespace Lesenka
                         return;
                     }
 
-                    string sid = Worker.GetSalt();
-                    Dbg.StatLog.Error($"Создаю ордер {side} {sid}");
+                    string clientOrderId = Worker.GetSalt();
+                    Dbg.StatLog.Error($"Создаю ордер {side} {clientOrderId}");
 
                     var resultLeverage = _botBinance.Client.FuturesUsdt.ChangeInitialLeverage(symbol, leverage);
                     if (!resultLeverage.Success)
@@ -74,7 +74,7 @@ namespace Lesenka
                             BotBinance.ToBinanceOrderType(OrderType.Market),
                             quantity, Binance.Net.Enums.PositionSide.Both,
                             null, null, null,
-                            sid + "c", // an id of its own: the exchange refuses one it has had
+                            clientOrderId + "c", // an id of its own: the exchange refuses one it has had
                             null, null, null, null, null,
                             Binance.Net.Enums.OrderResponseType.Result
                         );
@@ -95,7 +95,7 @@ namespace Lesenka
                         BotBinance.ToBinanceOrderType(OrderType.Market),
                         quantity, Binance.Net.Enums.PositionSide.Both,
                         null, null, null,
-                        sid,
+                        clientOrderId,
                         null, null, null, null, null,
                         Binance.Net.Enums.OrderResponseType.Result
                     );
