@@ -52,13 +52,13 @@ namespace Lesenka
                 {
                     try
                     {
-                        string finileString;
+                        string cultureName;
                         using (StreamReader sr = new StreamReader(fileLanguage, true))
                         {
-                            finileString = sr.ReadLine();
+                            cultureName = sr.ReadLine();
                         }
-                        Dbg.StatLog.Info("Начало установки языка " + finileString);
-                        SetCurrentCulture(finileString);
+                        Dbg.StatLog.Info("Начало установки языка " + cultureName);
+                        SetCurrentCulture(cultureName);
                         Dbg.StatLog.Info("Результат установки - язык " + CultureInfo.CurrentCulture.Name);
                     }
                     catch (Exception e)
@@ -113,13 +113,13 @@ namespace Lesenka
                     string fileLanguage = Application.StartupPath + "\\Language.txt";
                     if (File.Exists(fileLanguage))
                     {
-                        string finileString;
+                        string cultureName;
                         using (StreamReader sr = new StreamReader(fileLanguage, true))
                         {
                             //извлечен язык
-                            finileString = sr.ReadLine();
+                            cultureName = sr.ReadLine();
                             //переназначение значения источника по записям в файле языка
-                            cmb.SelectedValue = finileString;
+                            cmb.SelectedValue = cultureName;
                         }
                     }
                 }
