@@ -14,10 +14,9 @@ namespace Lesenka
 				_phrase = phrase;
 		}
 
-		public static string DecryptStringKey(string key, string phraze)
+		public static string DecryptStringKey(string key, string message)
 		{
-			MyCrypto cr = new MyCrypto(key);
-			return cr.DecryptString(phraze);
+			return new MyCrypto(key).DecryptString(message);
 		}
 
 		public  string EncryptString(string message)
