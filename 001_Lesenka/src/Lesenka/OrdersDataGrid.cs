@@ -52,7 +52,7 @@ namespace Lesenka
             };
             // noColor is true because row colours come from RowPrePaint, so the column colour menu
             // and stored colours are skipped.
-            var editGrid = new DataGridAdd(_grid,colOrder,true);
+            new DataGridAdd(_grid,colOrder,true);
 
             _grid.RowPrePaint += (snd, arg) =>
             {
