@@ -73,8 +73,7 @@ namespace Lesenka
         double res;
         // The local decimal separator is changed to a dot before calculating, e.g. "1,5*2" becomes
         // "1.5*2" where the separator is a comma.
-        bool flagRes = EnterSimviol.Calc(textBox.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator, "."), out res);
-        if (!flagRes)
+        if (!EnterSimviol.Calc(textBox.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator, "."), out res))
         {
           MessageBox.Show(@"Выражение не может быть вычислено !!!", @"Warning !!!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
           // An expression that can't be calculated keeps focus in the box.
