@@ -1,4 +1,4 @@
-// Stand-in for the maker's XComBot service (WCF REST, JSON; contract in 003_XBotSrv/src/xCoinBotContract.cs),
+// Stand-in for the maker's XComBot service (WCF REST, JSON; contract in XBotSrv/src/xCoinBotContract.cs),
 // only the paths the program calls: TestConnected and GetBot/{idBot}. It stands in for a licence server
 // and so refuses every key: GetBot always answers Code -1 with a refusal text.
 using System.Net;
