@@ -14,7 +14,7 @@ if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
 fi
 
-dotnet build 001_Lesenka/Lesenka.csproj -nologo -v q
+dotnet build Lesenka/Lesenka.csproj -nologo -v q
 dotnet build stubs/StandInServer/StandInServer.csproj -nologo -v q
 
 # The stand-in server takes a fixed port: one run (or test run) at a time on a machine.
@@ -26,7 +26,7 @@ for h in server.example bot-service.example; do
 done
 update="${STANDIN_UPDATE_FOLDER:-$PWD/Update}"
 mkdir -p "$update"
-exe=001_Lesenka/bin/Debug/net48
+exe=Lesenka/bin/Debug/net48
 mono stubs/StandInServer/bin/Debug/net48/StandInServer.exe UpdateFolder="$update" > "$exe/StandInServer.log" 2>&1 &
 srv=$!
 trap 'kill $srv 2>/dev/null' EXIT
