@@ -14,7 +14,8 @@ namespace Lesenka
     /// <summary>
     /// Stock-taking of one exchange account: its balances, each beside its amount at the previous
     /// stock-taking of the same exchange, and its open orders. Each stock-taking is kept in the
-    /// [Revision] table of Data.mdb. The window owns the bot it is given and disposes it on closing.
+    /// [Revision] table of Data.mdb. The window borrows the bot it is given: BotCreate, which
+    /// shares it with the running workers, releases it.
     /// </summary>
     public class Revision : MyForm
     {
@@ -48,7 +49,6 @@ namespace Lesenka
 
             btn_Revision.Click += (snd, arg) => TakeStock();
             Load += (snd, arg) => TakeStock();
-            FormClosed += (snd, arg) => _bot.Dispose();
         }
 
         static DataGridView NewGrid(string name)
