@@ -211,13 +211,7 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    // A try given up on fails the query; one retried after the wait may still succeed
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
-                    {
-                        _lastTextError = ex.Message;
-                        _lastError = true;
-                        break;
-                    }
+                    if (QueryGivenUp(ex, connectionString, messageError, noWait)) break;
                 }
             }
             return val;
@@ -396,13 +390,7 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    // A try given up on fails the query; one retried after the wait may still succeed
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
-                    {
-                        _lastTextError = ex.Message;
-                        _lastError = true;
-                        break;
-                    }
+                    if (QueryGivenUp(ex, connectionString, messageError, noWait)) break;
                 }
             }
 
@@ -456,13 +444,7 @@ public class SqlConnect
                 }
                 catch (Exception ex)
                 {
-                    // A try given up on fails the query; one retried after the wait may still succeed
-                    if (ExceptionBreak(ex, connectionString, messageError, noWait))
-                    {
-                        _lastTextError = ex.Message;
-                        _lastError = true;
-                        break;
-                    }
+                    if (QueryGivenUp(ex, connectionString, messageError, noWait)) break;
                 }
             }
 
@@ -518,6 +500,18 @@ public class SqlConnect
             return GetScalarInt("Select IDENT_CURRENT(@tableName)", new[] {new SqlParameter("@tableName", tableName ?? "")});
         }
         #region "ExceptionSys"
+
+        /// <summary>
+        /// ExceptionBreak for a read: a try given up on fails the query and is kept in LastError and
+        /// LastTextError; one retried after the wait may still succeed.
+        /// </summary>
+        private bool QueryGivenUp(Exception ex, string connectionString, bool messageError, bool noWait)
+        {
+            if (!ExceptionBreak(ex, connectionString, messageError, noWait)) return false;
+            _lastTextError = ex.Message;
+            _lastError = true;
+            return true;
+        }
 
         /// <summary>
         /// Вывод сообщения при ошибке. Создание задержки при подключении
