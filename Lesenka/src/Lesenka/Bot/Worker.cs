@@ -148,12 +148,7 @@ namespace Lesenka.Bot
                         sb.AppendLine("Restart (StartWorkUserEditOrder) ...");
                         if (!_sql.RunSql($"Update [Work_Job] SET mode = mode + 10 Where keyWork = {KeyWork}")) throw new Exception(_sql.LastError());
                         OnErrorLog("Обнаружено вмешательство! Останавливаю работу!");
-                        ResetWorkId(false);
-                        SetStatus(BotStatus.Stop);
-                        _wait?.StopWait();
-                        _wait = null;
-                        _trailing?.StopTrailing();
-                        _trailing = null;
+                        StopWithoutProfit();
                         _myWorkRunning = false;
                         return;
                     }
@@ -1776,6 +1771,15 @@ namespace Lesenka.Bot
         {
             if (MessageBox.Show($"Вы действительно хотите сделать сброс текущей задачи {CurrentSetting.Symbol}?", "Внимание !!!", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.Cancel)
                 return;
+            StopWithoutProfit();
+        }
+
+        /// <summary>
+        /// Stops the worker: the cycle counter moves on without profit, and its reload watcher and
+        /// trailing stop are let go.
+        /// </summary>
+        private void StopWithoutProfit()
+        {
             ResetWorkId(false);
             SetStatus(BotStatus.Stop);
             _wait?.StopWait();
