@@ -500,6 +500,15 @@ namespace Lesenka
             if (File.Exists(Application.StartupPath + @"\swc.txt"))
             {
                 Dbg d = new Dbg();
+                // A failed start is logged and listed among the panel's events.
+                Action<Exception> reportError = ex =>
+                {
+                    d.SendLogExept(ex);
+                    SQLConnectWait.InvokeEx(this, () =>
+                    {
+                        listBoxEvent.Items.Add($"{DateTime.Now.ToString103()} - {ex}");
+                    });
+                };
                 try
                 {
                     btn_VisSWC.Visible = true;
@@ -520,22 +529,11 @@ namespace Lesenka
                         {
                             server.Stop();
                         };
-                    }).ContinueWith(t =>
-                    {
-                        d.SendLogExept(t.Exception.InnerException);
-                        SQLConnectWait.InvokeEx(this, () =>
-                        {
-                            listBoxEvent.Items.Add($"{DateTime.Now.ToString103()} - {t.Exception.InnerException}");
-                        });
-                    }, TaskContinuationOptions.OnlyOnFaulted);
+                    }).ContinueWith(t => reportError(t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception e)
                 {
-                    d.SendLogExept(e);
-                    SQLConnectWait.InvokeEx(this, () =>
-                    {
-                        listBoxEvent.Items.Add($"{DateTime.Now.ToString103()} - {e}");
-                    });
+                    reportError(e);
                 }
             }
 
